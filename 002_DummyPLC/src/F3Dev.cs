@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using PLCImitation;
+using static DummyPLC.PLCImitation;
 
 namespace DummyPLC {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PLCImitation;
+using static DummyPLC.PLCImitation;
 
 namespace DummyPLC
 {
