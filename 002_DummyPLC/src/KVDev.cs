@@ -691,11 +691,11 @@ namespace DummyPLC
                         {
                             DevTyp = DEV_IDX_MR;
                             DevNum = int.Parse(aDev[0][1..]);
-                            // Without the second letter, the number is split into a bits-above-15
-                            // part and a low nibble. The low nibble comes from masking with
-                            // DEV_IDX_TS (15), and the result is rebuilt as d * 100 + n. For
-                            // example, M20 gives d = 16 and n = 4, so DevNum = 1604.
-                            int d = (DevNum & 0x7FFFFFF0);
+                            // Without the second letter, the number is split into a word part
+                            // (16 bits per word) and a low nibble. The low nibble comes from masking
+                            // with DEV_IDX_TS (15), and the result is rebuilt as d * 100 + n. For
+                            // example, M20 gives d = 1 and n = 4, so DevNum = 104.
+                            int d = (DevNum >> 4);
                             int n = (DevNum & DEV_IDX_TS);
                             DevNum = d * 100 + n;
                         }
@@ -710,7 +710,7 @@ namespace DummyPLC
                         {
                             DevTyp = DEV_IDX_LR;
                             DevNum = int.Parse(aDev[0][1..]);
-                            int d = (DevNum & 0x7FFFFFF0);
+                            int d = (DevNum >> 4);
                             int n = (DevNum & DEV_IDX_TS);
                             DevNum = d * 100 + n;
                         }
@@ -1004,79 +1004,79 @@ namespace DummyPLC
                 case DEV_IDX_R:
                     // Relay types compare the word part (num / 100) against the area size. The
                     // other types compare the raw number.
-                    if (num / 100 > DEV_SIZE_R)
+                    if (num / 100 >= DEV_SIZE_R)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_B:
-                    if (num > DEV_SIZE_W)
+                    if (num >= DEV_SIZE_W)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_MR:
-                    if (num / 100 > DEV_SIZE_MR)
+                    if (num / 100 >= DEV_SIZE_MR)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_LR:
-                    if (num / 100 > DEV_SIZE_LR)
+                    if (num / 100 >= DEV_SIZE_LR)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CR:
-                    if (num / 100 > DEV_SIZE_CR)
+                    if (num / 100 >= DEV_SIZE_CR)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_VB:
-                    if (num > DEV_SIZE_W)
+                    if (num >= DEV_SIZE_W)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_DM:
-                    if (num > DEV_SIZE_DM)
+                    if (num >= DEV_SIZE_DM)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_EM:
-                    if (num > DEV_SIZE_EM)
+                    if (num >= DEV_SIZE_EM)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_FM:
-                    if (num > DEV_SIZE_FM)
+                    if (num >= DEV_SIZE_FM)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_ZF:
-                    if (num > DEV_SIZE_ZF)
+                    if (num >= DEV_SIZE_ZF)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_W:
-                    if (num > DEV_SIZE_W)
+                    if (num >= DEV_SIZE_W)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_TM:
-                    if (num > DEV_SIZE_TM)
+                    if (num >= DEV_SIZE_TM)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_Z:
-                    if (num > DEV_SIZE_Z)
+                    if (num >= DEV_SIZE_Z)
                     {
                         return false;
                     }
@@ -1084,91 +1084,91 @@ namespace DummyPLC
                 case DEV_IDX_T:
                     // Timer and counter contacts are compared against size times 16, because
                     // GetMemoryIndex packs 16 contacts per slot.
-                    if (num > DEV_SIZE_T * 16)
+                    if (num >= DEV_SIZE_T * 16)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_TC:
-                    if (num > DEV_SIZE_TC)
+                    if (num >= DEV_SIZE_TC)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_TS:
-                    if (num > DEV_SIZE_TS)
+                    if (num >= DEV_SIZE_TS)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_C:
-                    if (num > DEV_SIZE_C * 16)
+                    if (num >= DEV_SIZE_C * 16)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CC:
-                    if (num > DEV_SIZE_CC)
+                    if (num >= DEV_SIZE_CC)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CS:
-                    if (num > DEV_SIZE_CS)
+                    if (num >= DEV_SIZE_CS)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CTH:
-                    if (num > DEV_SIZE_CTH * 16)
+                    if (num >= DEV_SIZE_CTH * 16)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CTHC:
-                    if (num > DEV_SIZE_CTHC)
+                    if (num >= DEV_SIZE_CTHC)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CTHS:
-                    if (num > DEV_SIZE_CTHS)
+                    if (num >= DEV_SIZE_CTHS)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CTC:
-                    if (num > DEV_SIZE_CTC * 16)
+                    if (num >= DEV_SIZE_CTC * 16)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CTCC:
-                    if (num > DEV_SIZE_CTCC)
+                    if (num >= DEV_SIZE_CTCC)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CTCS:
-                    if (num > DEV_SIZE_CTCS)
+                    if (num >= DEV_SIZE_CTCS)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_AT:
-                    if (num > DEV_SIZE_AT)
+                    if (num >= DEV_SIZE_AT)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_CM:
-                    if (num > DEV_SIZE_CM)
+                    if (num >= DEV_SIZE_CM)
                     {
                         return false;
                     }
                     break;
                 case DEV_IDX_VM:
-                    if (num > DEV_SIZE_VM)
+                    if (num >= DEV_SIZE_VM)
                     {
                         return false;
                     }
