@@ -201,8 +201,8 @@ namespace DummyPLC
 				else
 				{
 					// A doubleword read on a word device takes two words per point, so 3 points
-					// from DM10 end at DM15.
-					lastDevice = KVDev.RemakeDevice(dev, datlen * 2 - 1);
+					// from DM10 end at DM15. Z～CTC*(1スロットに32bit)は1点1スロット
+					lastDevice = KVDev.RemakeDevice(dev, datlen * (((devidx >= 12) && (devidx <= 24)) ? 1 : 2) - 1);
 				}
 			}
 			else
@@ -552,6 +552,9 @@ namespace DummyPLC
 			else
 			{
 				KVDev.GetMemoryIndex(dev, out long index, out int bitnum);
+				// 1スロットに32bitを持つデバイス(Z, TC, TS, CC, CS, CTH*, CTC*)
+				bool f32L = (devidx == 12) || (devidx == 14) || (devidx == 15) || (devidx == 17) || (devidx == 18)
+					|| (devidx == 20) || (devidx == 21) || (devidx == 23) || (devidx == 24);
 				switch (suffix)
 				{
 					case SUF_B:
@@ -756,8 +759,8 @@ namespace DummyPLC
 							for (int i = 0; i < datlen; i++)
 							{
 								// データ値
-								string str = MakeDataString(PLCMemory.ReadMemoryUINT32(Index, index));
-								index += 4 * 1;
+								string str = MakeDataString(f32L ? PLCMemory.ReadMemoryUINT32L(Index, index) : PLCMemory.ReadMemoryUINT32(Index, index));
+								index += 4 * (f32L ? 1 : 2);
 								// 区切り
 								if (i > 0)
 								{
@@ -815,8 +818,8 @@ namespace DummyPLC
 							for (int i = 0; i < datlen; i++)
 							{
 								// データ値
-								string str = MakeDataString(PLCMemory.ReadMemoryINT32(Index, index));
-								index += 4 * 1;
+								string str = MakeDataString(f32L ? PLCMemory.ReadMemoryINT32L(Index, index) : PLCMemory.ReadMemoryINT32(Index, index));
+								index += 4 * (f32L ? 1 : 2);
 								// 区切り
 								if (i > 0)
 								{
@@ -967,7 +970,7 @@ namespace DummyPLC
 				}
 				else
 				{
-					lastDevice = KVDev.RemakeDevice(dev, datlen * 2 - 1);
+					lastDevice = KVDev.RemakeDevice(dev, datlen * (((devidx >= 12) && (devidx <= 24)) ? 1 : 2) - 1);
 				}
 			}
 			else
@@ -1095,6 +1098,11 @@ namespace DummyPLC
 			{   // C
 				dev = "CC" + devnum.ToString();
 				devidx = 17;
+			}
+			else if (devidx == 19)
+			{   // CTH
+				dev = "CTHC" + devnum.ToString();
+				devidx = 20;
 			}
 			else if (devidx == 22)
 			{   // CTC
@@ -1242,7 +1250,7 @@ namespace DummyPLC
 								for (int i = 0; i < datlen; i++)
 								{
 									PLCMemory.WriteMemory(Index, index, vals[i]);
-									index += 4 * 1;
+									index += 4 * 2;
 								}
 							}
 						}
@@ -1342,7 +1350,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							devnum = ((devnum >> 4) * 100) + (devnum & 15);
-							dev = ("MR" + devnum.ToString());
+							dev = ("LR" + devnum.ToString());
 							devidx = 3;
 							suffix = SUF_B;
 						}
@@ -1402,18 +1410,15 @@ namespace DummyPLC
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("C" + devnum.ToString());
 							devidx = 16;
-							suffix = SUF_B;
+							suffix = SUF_D;
 						}
 						break;
 					case "V":
 						if (elmt[0].StartsWith("VB"))
 						{
 							num = elmt[0];
-							// VB addresses are written with the "B" prefix but keep devidx 5, so
-							// they are stored apart from ordinary B devices even though the name
-							// text looks the same.
 							devnum = int.Parse(num.Substring(2, num.Length - 2), System.Globalization.NumberStyles.HexNumber);
-							dev = ("B" + devnum.ToString("X"));
+							dev = ("VB" + devnum.ToString("X"));
 							devidx = 5;
 							suffix = SUF_B;
 						}
