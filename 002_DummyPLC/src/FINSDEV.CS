@@ -558,44 +558,44 @@ namespace DummyPLC
             {
                 case DEV_BIT_IO:
                 case DEV_WORD_IO:
-                    if (num > DEV_SIZE_IO) return false;
+                    if (num >= DEV_SIZE_IO) return false;
                     break;
                 case DEV_BIT_W:
                 case DEV_WORD_W:
-                    if (num > DEV_SIZE_W) return false;
+                    if (num >= DEV_SIZE_W) return false;
                     break;
                 case DEV_BIT_H:
                 case DEV_WORD_H:
-                    if (num > DEV_SIZE_H) return false;
+                    if (num >= DEV_SIZE_H) return false;
                     break;
                 case DEV_BIT_A:
                 case DEV_WORD_A:
-                    if (num > DEV_SIZE_A) return false;
+                    if (num >= DEV_SIZE_A) return false;
                     break;
                 case DEV_BIT_T:
                 case DEV_WORD_T:
-                    if (num > DEV_SIZE_TN) return false;
+                    if (num >= DEV_SIZE_TN) return false;
                     break;
                 case DEV_BIT_C:
                 case DEV_WORD_C:
-                    if (num > DEV_SIZE_CN) return false;
+                    if (num >= DEV_SIZE_CN) return false;
                     break;
                 case DEV_BIT_D:
                 case DEV_WORD_D:
-                    if (num > DEV_SIZE_D) return false;
+                    if (num >= DEV_SIZE_D) return false;
                     break;
                 case DEV_BIT_E:
                 case DEV_WORD_E:
-                    if (num > DEV_SIZE_E0) return false;
+                    if (num >= DEV_SIZE_E0) return false;
                     break;
                 default:
                     if (DEV_BIT_E0 <= idx && idx <= DEV_BIT_E1F)
                     {
-                        if (num > DEV_SIZE_E0) return false;
+                        if (num >= DEV_SIZE_E0) return false;
                     }
                     else if (DEV_WORD_E0 <= idx && idx <= DEV_WORD_E1F)
                     {
-                        if (num > DEV_SIZE_E0) return false;
+                        if (num >= DEV_SIZE_E0) return false;
                     }
                     else return false;
                     break;
@@ -628,7 +628,7 @@ namespace DummyPLC
                     sts = "TN" + num.ToString();
                     break;
                 case DEV_WORD_C:
-                    sts = "C" + num.ToString();
+                    sts = "CN" + num.ToString();
                     break;
                 case DEV_WORD_D:
                     sts = "D" + num.ToString();
@@ -860,13 +860,17 @@ namespace DummyPLC
                     case DEV_BIT_W:
                     case DEV_BIT_H:
                     case DEV_BIT_T:
-                    case DEV_BIT_D:
                         idx = typ;
+                        break;
+                    case DEV_BIT_D:
+                        idx = 3;    // D
+                        break;
+                    case DEV_BIT_A:
+                        idx = 8;    // A
                         break;
                     case DEV_BIT_C:
                         idx = typ + 1;
                         break;
-                    case DEV_BIT_A:
                     case DEV_BIT_E:
                         idx = typ + 2;
                         break;
@@ -887,8 +891,10 @@ namespace DummyPLC
                     case DEV_WORD_IO:
                     case DEV_WORD_W:
                     case DEV_WORD_H:
-                    case DEV_WORD_D:
                         idx = typ - DEV_WORD_IO;
+                        break;
+                    case DEV_WORD_D:
+                        idx = 3;    // D
                         break;
                     case DEV_WORD_T:
                         idx = 5;    // TN
@@ -897,6 +903,8 @@ namespace DummyPLC
                         idx = 7;    // CN
                         break;
                     case DEV_WORD_A:
+                        idx = 8;    // A
+                        break;
                     case DEV_WORD_E:
                         idx = typ - DEV_WORD_IO + 2;
                         break;

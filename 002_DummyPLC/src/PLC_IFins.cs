@@ -180,7 +180,7 @@ namespace DummyPLC
                 mask >>= 1;
                 sh++;
             }
-            int dlen = (sh - 1 + cnt - 1) / 16;
+            int dlen = (devidx == 4 || devidx == 5) ? cnt - 1 : (sh - 1 + cnt - 1) / 16;
             if (!FinsDev.CheckDeviceNumber(devidx, devnum + dlen))
             {
                 MakeHeaderData(ref rdat, 2, 0x1102, ref sdat, out slen);
@@ -307,7 +307,7 @@ namespace DummyPLC
                     mask >>= 1;
                     sh++;
                 }
-                int dlen = (sh - 1 + cnt - 1) / 16;
+                int dlen = (devidx == 4 || devidx == 5) ? cnt - 1 : (sh - 1 + cnt - 1) / 16;
                 if (!FinsDev.CheckDeviceNumber(devidx, devnum + dlen))
                 {
                     MakeHeaderData(ref rdat, 2, 0x1102, ref sdat, out slen);
@@ -397,7 +397,7 @@ namespace DummyPLC
                 return;
             }
 
-            MakeHeaderData(ref rdat, (short)reslen, 0, ref sdat, out slen);
+            MakeHeaderData(ref rdat, (short)(reslen + 2), 0, ref sdat, out slen);
 
             for (i = 0; i < cnt; i++)
             {
@@ -1030,7 +1030,7 @@ namespace DummyPLC
                 {
                     if (d.Index == t2)
                     {
-                        m = -1;
+                        m = 0;
                         return FinsDev.RemakeDevice(t, n, m, 0);
                     }
                 }
