@@ -342,13 +342,13 @@ namespace DummyPLC
                 int i4v, tsv, tcv, dv;
                 string hex;
 
-                // The contact and coil flags come from the LSTC/LSTS bits at the same device
-                // number. Their masks advance one bit per device and wrap to the next memory word,
-                // 4 bytes on, at 65536.
+                // The contact and coil flags come from the LTC/LTS (LSTN: LSTC/LSTS) bits at the
+                // same device number. Their masks advance one bit per device and wrap to the next
+                // memory word, 4 bytes on, at 65536.
                 if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum / 4) - 1)
                     || !MCDev.GetMemoryIndex(dev, out offs_dv, out dmyMask)
-                    || !MCDev.GetMemoryIndex("LSTC" + devnum.ToString(), out offs_tc, out mask_tc)
-                    || !MCDev.GetMemoryIndex("LSTS" + devnum.ToString(), out offs_ts, out mask_ts)) {
+                    || !MCDev.GetMemoryIndex((devidx == 30 ? "LTC" : "LSTC") + devnum.ToString(), out offs_tc, out mask_tc)
+                    || !MCDev.GetMemoryIndex((devidx == 30 ? "LTS" : "LSTS") + devnum.ToString(), out offs_ts, out mask_ts)) {
                     MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
@@ -401,7 +401,7 @@ namespace DummyPLC
 
                 reslen = (short)(dnum * 2 + 2);
                 MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
-                for (i = 0; i < dnum / 2; i++) {
+                for (i = 0; i < dnum / 4; i++) {
                     i4v = (int)PLCMemory.ReadMemoryINT32L(Index, offs_dv);
                     CopyMemory(ref sdat, slen, i4v, 4);
                     slen += 4;
@@ -451,6 +451,7 @@ namespace DummyPLC
                         // mask is reused here to hold the 32-bit value.
                         mask = (int)PLCMemory.ReadMemoryINT32L(Index, offset);
                         hex = mask.ToString("X8");
+                        hex = hex.Substring(4) + hex.Substring(0, 4);   // 下位ワードを先に送る
                         for (j = 0; j < hex.Length; j++) {
                             sdat[slen + j] = (byte)hex[j];
                         }
@@ -820,9 +821,8 @@ namespace DummyPLC
                     return;
                 }
 
-                // Two consecutive 16-bit values form one 32-bit value. The argument order is
-                // swapped between ASCII and binary, so the word order on the wire differs by
-                // format.
+                // Two consecutive 16-bit values form one 32-bit value, low word first in both
+                // ASCII and binary.
                 if (IsAscii) {
                     for (i = 0; i < dnum; i += 2) {
                         i4v = CommonLib.DataConvert.Word2DoubleWord(dv[i], dv[i + 1]);
@@ -832,15 +832,13 @@ namespace DummyPLC
                 }
                 else {
                     for (i = 0; i < dnum; i += 2) {
-                        i4v = CommonLib.DataConvert.Word2DoubleWord(dv[i + 1], dv[i]);
+                        i4v = CommonLib.DataConvert.Word2DoubleWord(dv[i], dv[i + 1]);
                         PLCMemory.WriteMemoryL(Index, ofs, i4v);
                         ofs += 4;
                     }
                 }
-                return;
             }
-
-            if (!fBit) {
+            else if (!fBit) {
                 // ワード単位
                 if (IsBitDev(devidx)) {
                     // ビットデバイスをワードで指定時
@@ -1474,9 +1472,9 @@ namespace DummyPLC
                     }
 
                     short sv;
-                    // Each bit entry carries a one-unit value (2 characters or 1 byte). Any
+                    // Each bit entry carries a two-unit value (4 characters or 2 bytes). Any
                     // nonzero value sets the bit.
-                    if (!CheckData1Info(ref rdat, ref idx, out sv)) {
+                    if (!CheckData2Info(ref rdat, ref idx, out sv)) {
                         MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);    // data acquisition failed
                         return;
                     }
@@ -1510,6 +1508,9 @@ namespace DummyPLC
                     PLCMemory.WriteMemoryL(Index, offset, rdata & 0xFFFF);
                 }
             }
+
+            // 書込み応答はエンドコードのみ
+            MakeHeaderData(ref rdat, (short)(IsAscii ? 4 : 2), 0, ref sdat, out slen);
         }
 
         /// <summary>
@@ -1564,7 +1565,7 @@ namespace DummyPLC
                     }
                     _f4E = true;
                     serial = i;
-                    idx += 4;
+                    idx += 8;   // 追番の後の固定値 0000 を読み飛ばす
                 }
 
                 // 14 characters cover the next five fields: station 2, I/O 2, network 4, station 2
@@ -1636,8 +1637,8 @@ namespace DummyPLC
                 }
 
                 // The length field counts everything after itself. Without a serial the field
-                // starts at idx 14, so rlen must equal 18 + j. With a serial it starts at 18, so
-                // rlen must equal 22 + j.
+                // starts at idx 14, so rlen must equal 18 + j. With a serial and its 0000 it starts
+                // at 22, so rlen must equal 26 + j.
                 if (j + idx + 4 != rlen) {
                     endcode = -16287;  // 要求データに異常あり
                     return false;
@@ -1697,7 +1698,7 @@ namespace DummyPLC
                     }
                     _f4E = true;
                     CopyMemory(out serial, rdat, idx);
-                    idx += 2;
+                    idx += 4;   // 追番の後の固定値 0000 を読み飛ばす
                 }
 
                 // 7 bytes: station 1, I/O 1, network 2, station 1 and length 2.
@@ -1740,8 +1741,8 @@ namespace DummyPLC
 
                 CopyMemory(out i, rdat, idx);
                 // Same rule as the ASCII form: the length counts the bytes after the length field.
-                // Without a serial it sits at idx 7, so rlen = 9 + i. With a serial it sits at 9,
-                // so rlen = 11 + i.
+                // Without a serial it sits at idx 7, so rlen = 9 + i. With a serial and its 0000 it
+                // sits at 11, so rlen = 13 + i.
                 if (i + idx + 2 != rlen) {
                     endcode = -16287;  // 要求データに異常あり
                     return false;
@@ -2513,6 +2514,12 @@ namespace DummyPLC
                     sdat[slen + 2] = (byte)resstr[2];
                     sdat[slen + 3] = (byte)resstr[3];
                     slen += 4;
+
+                    sdat[slen] = 0x30;      // 追番の後の固定値 0000
+                    sdat[slen + 1] = 0x30;
+                    sdat[slen + 2] = 0x30;
+                    sdat[slen + 3] = 0x30;
+                    slen += 4;
                 }
 
                 sdat[slen] = 0x30;
@@ -2579,7 +2586,9 @@ namespace DummyPLC
                 slen += 2;
 
                 CopyMemory(ref sdat, slen, serial, 2);
-                slen += 2;
+                sdat[slen + 2] = 0x00;      // 追番の後の固定値 0000
+                sdat[slen + 3] = 0x00;
+                slen += 4;
             }
 
             sdat[slen] = 0x00;
@@ -2654,6 +2663,13 @@ namespace DummyPLC
                     sdat[slen + 1] = rdat[ridx + 1];
                     sdat[slen + 2] = rdat[ridx + 2];
                     sdat[slen + 3] = rdat[ridx + 3];
+                    slen += 4;
+                    ridx += 4;
+
+                    sdat[slen] = 0x30;      // 追番の後の固定値 0000
+                    sdat[slen + 1] = 0x30;
+                    sdat[slen + 2] = 0x30;
+                    sdat[slen + 3] = 0x30;
                     slen += 4;
                     ridx += 4;
                 }
@@ -2749,11 +2765,14 @@ namespace DummyPLC
                 sdat[slen] = 0xD4;
                 sdat[slen + 1] = 0x00;
                 slen += 2;
+                ridx += 2;
 
                 sdat[slen] = rdat[ridx];
                 sdat[slen + 1] = rdat[ridx + 1];
-                slen += 2;
-                ridx += 2;
+                sdat[slen + 2] = 0x00;      // 追番の後の固定値 0000
+                sdat[slen + 3] = 0x00;
+                slen += 4;
+                ridx += 4;
             }
 
             int ss = ridx;
@@ -2851,6 +2870,13 @@ namespace DummyPLC
                     sdat[slen + 3] = rdat[ridx + 3];
                     slen += 4;
                     ridx += 4;
+
+                    sdat[slen] = 0x30;      // 追番の後の固定値 0000
+                    sdat[slen + 1] = 0x30;
+                    sdat[slen + 2] = 0x30;
+                    sdat[slen + 3] = 0x30;
+                    slen += 4;
+                    ridx += 4;
                 }
 
                 sdat[slen] = rdat[ridx];        // 接続先局番号 recv data in transmission
@@ -2909,8 +2935,10 @@ namespace DummyPLC
 
                 sdat[slen] = rdat[ridx];
                 sdat[slen + 1] = rdat[ridx + 1];
-                slen += 2;
-                ridx += 2;
+                sdat[slen + 2] = 0x00;      // 追番の後の固定値 0000
+                sdat[slen + 3] = 0x00;
+                slen += 4;
+                ridx += 4;
             }
 
             sdat[slen] = rdat[ridx];        // 接続先局番号 recv data in transmission
