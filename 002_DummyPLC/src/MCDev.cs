@@ -1083,6 +1083,10 @@ public class MCDev
                                         break;
                                 }
                             }
+                            else
+                            {
+                                return false;
+                            }
                             break;
 
                         // "LC" with no S, C or N after it is taken as LCS.
@@ -1320,235 +1324,235 @@ public class MCDev
         switch (idx)
         {
             case DEV_IDX_SM:
-                if (num > 2048)
+                if (num >= 2048)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_SD:
-                if (num > DEV_SIZE_SD)
+                if (num >= DEV_SIZE_SD)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_X:
-                if (num > 16384)
+                if (num >= 16384)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_Y:
-                if (num > 16384)
+                if (num >= 16384)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_M:
-                if (num > DEV_SIZE_W)
+                if (num >= DEV_SIZE_W)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_L:
-                if (num > DEV_SIZE_W)
+                if (num >= DEV_SIZE_W)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_F:
-                if (num > DEV_SIZE_W)
+                if (num >= DEV_SIZE_W)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_V:
-                if (num > DEV_SIZE_W)
+                if (num >= DEV_SIZE_W)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_B:
-                if (num > DEV_SIZE_W)
+                if (num >= DEV_SIZE_W)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_D:
-                if (num > DEV_SIZE_D)
+                if (num >= DEV_SIZE_D)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_W:
-                if (num > DEV_SIZE_W)
+                if (num >= DEV_SIZE_W)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_TS:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_TC:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_TN:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_SS:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_SC:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_SN:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_CS:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_CC:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_CN:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_SB:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_SW:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_S:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_DX:
-                if (num > 16384)
+                if (num >= 16384)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_DY:
-                if (num > 16384)
+                if (num >= 16384)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_Z:
-                if (num > DEV_SIZE_Z)
+                if (num >= DEV_SIZE_Z)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_R:
-                if (num > DEV_SIZE_R)
+                if (num >= DEV_SIZE_R)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_ZR:
-                if (num > DEV_SIZE_ZR)
+                if (num >= DEV_SIZE_ZR)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LTS:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LTC:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LTN:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LSTS:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LSTC:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LSTN:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LCS:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LCC:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LCN:
-                if (num > DEV_SIZE_TN)
+                if (num >= DEV_SIZE_TN)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_LZ:
-                if (num > DEV_SIZE_LZ)
+                if (num >= DEV_SIZE_LZ)
                 {
                     return false;
                 }
                 break;
             case DEV_IDX_RD:
-                if (num > DEV_SIZE_ZR)
+                if (num >= DEV_SIZE_ZR)
                 {
                     return false;
                 }
