@@ -531,7 +531,7 @@ namespace DummyPLC
                     }
                     else
                     {
-                        w = PLCMemory.ReadMemoryINT16(Index, ofs); ;
+                        w = PLCMemory.ReadMemoryINT32(Index, ofs);
                     }
                     CopyMemory(ref sdat, slen, w, 4);
                     slen += 4;
@@ -550,7 +550,7 @@ namespace DummyPLC
             {
                 if (!CheckData1Info(ref rdat, ref idx, out var cnw)) { MakeHeaderErrorData(-0x3F4B, ref rdat, ref sdat, out slen); return; }
                 if (!CheckData1Info(ref rdat, ref idx, out var cns)) { MakeHeaderErrorData(-0x3F4B, ref rdat, ref sdat, out slen); return; }
-                var cn = (short)(cnw * 12 + cns + 14);
+                var cn = (short)(cnw * 12 + cns * 14);
                 if (cn < 1 || cnw < 0 || cns < 0 || cn > 1920) { MakeHeaderErrorData(-0x3FAF, ref rdat, ref sdat, out slen); return; }
 
                 var lstwtyp = new List<int>();
@@ -691,6 +691,8 @@ namespace DummyPLC
                     PLCMemory.WriteMemoryL(Index, ofs, x & 0xFFFF);
                 }
             }
+            // バリアブルデータ部なし
+            MakeHeaderData(ref rdat, (short)(IsAscii ? 0x0004 : 0x0002), 0, ref sdat, out slen);
         }
 
         #region Check common Memebr
@@ -714,12 +716,12 @@ namespace DummyPLC
                 idx += 4;
                 if (hd == "5400")
                 {
-                    if (!HasData(rdat, 0, 34)) { endcode = -0x3F9F; return false; }
+                    if (!HasData(rdat, 0, 38)) { endcode = -0x3F9F; return false; }
                     hd = ((char)rdat[idx]).ToString() + ((char)rdat[idx + 1]).ToString() + ((char)rdat[idx + 2]).ToString() + ((char)rdat[idx + 3]).ToString();
                     if (!short.TryParse(hd, System.Globalization.NumberStyles.HexNumber, null, out sval)) { endcode = -0x3F4B; return false; }
                     _f4E = true;
                     serial = sval;
-                    idx += 4;
+                    idx += 8;   //  シリアル番号・固定値(0000)
                 }
                 hd = ((char)rdat[idx]).ToString() + ((char)rdat[idx + 1]).ToString();
                 if (!int.TryParse(hd, System.Globalization.NumberStyles.HexNumber, null, out ival)) { endcode = -0x3F4B; return false; }
@@ -759,12 +761,12 @@ namespace DummyPLC
             {   // バイナリフォーマット
                 if (rdat[idx + 0] != 0x50 && rdat[idx + 0] != 0x54 || rdat[idx + 1] != 0x00) { endcode = 0x50; return false; }
                 idx += 2;
-                if (rdat[idx] == 0x54)
+                if (rdat[0] == 0x54)
                 {
                     if (!HasData(rdat, 0, 19)) { endcode = -0x3F9F; return false; }
                     _f4E = true;
                     CopyMemory(out serial, rdat, idx);
-                    idx += 2;
+                    idx += 4;   //  シリアル番号・固定値(0000)
                 }
                 ival = rdat[idx++];
                 if (ival < 0x00 || ival > 0xF0) { endcode = -0x3F41; return false; }
@@ -1027,6 +1029,11 @@ namespace DummyPLC
                     sdat[slen++] = (byte)sr[1];
                     sdat[slen++] = (byte)sr[2];
                     sdat[slen++] = (byte)sr[3];
+                    //  固定値(0000)
+                    sdat[slen++] = (byte)'0';
+                    sdat[slen++] = (byte)'0';
+                    sdat[slen++] = (byte)'0';
+                    sdat[slen++] = (byte)'0';
                 }
                 //  応答ネットワーク番号
                 sdat[slen++] = (byte)'0';
@@ -1082,6 +1089,9 @@ namespace DummyPLC
                     sdat[slen++] = 0x00;
                     CopyMemory(ref sdat, slen, serial, 2);
                     slen += 2;
+                    //  固定値(0000)
+                    sdat[slen++] = 0x00;
+                    sdat[slen++] = 0x00;
                 }
                 //  応答ネットワーク番号
                 sdat[slen++] = 0x00;
@@ -1135,6 +1145,12 @@ namespace DummyPLC
                     sdat[slen++] = (byte)'0';
                     idx += 4;
                     //  シリアル番号
+                    sdat[slen++] = rdat[idx + 0];
+                    sdat[slen++] = rdat[idx + 1];
+                    sdat[slen++] = rdat[idx + 2];
+                    sdat[slen++] = rdat[idx + 3];
+                    idx += 4;
+                    //  固定値(0000)
                     sdat[slen++] = rdat[idx + 0];
                     sdat[slen++] = rdat[idx + 1];
                     sdat[slen++] = rdat[idx + 2];
@@ -1220,6 +1236,10 @@ namespace DummyPLC
                     sdat[slen++] = rdat[idx + 0];
                     sdat[slen++] = rdat[idx + 1];
                     idx += 2;
+                    //  固定値(0000)
+                    sdat[slen++] = rdat[idx + 0];
+                    sdat[slen++] = rdat[idx + 1];
+                    idx += 2;
                 }
                 //  要求ネットワーク番号
                 var tdx = idx;
@@ -1291,6 +1311,12 @@ namespace DummyPLC
                     sdat[slen++] = rdat[idx + 2];
                     sdat[slen++] = rdat[idx + 3];
                     idx += 4;
+                    //  固定値(0000)
+                    sdat[slen++] = rdat[idx + 0];
+                    sdat[slen++] = rdat[idx + 1];
+                    sdat[slen++] = rdat[idx + 2];
+                    sdat[slen++] = rdat[idx + 3];
+                    idx += 4;
                 }
                 //  要求ネットワーク番号
                 sdat[slen++] = rdat[idx];
@@ -1339,6 +1365,10 @@ namespace DummyPLC
                     sdat[slen++] = 0x00;
                     idx += 2;
                     //  シリアル番号
+                    sdat[slen++] = rdat[idx];
+                    sdat[slen++] = rdat[idx + 1];
+                    idx += 2;
+                    //  固定値(0000)
                     sdat[slen++] = rdat[idx];
                     sdat[slen++] = rdat[idx + 1];
                     idx += 2;
