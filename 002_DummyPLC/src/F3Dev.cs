@@ -363,65 +363,65 @@ namespace DummyPLC {
 					if (((dec << 6) | (sta << 2) | (cnt >> 4)) > DEV_SIZE_X) return false;
 					break;
 				case DEV_IDX_I:
-					if (num - 1 > DEV_SIZE_I * 16) return false;
+					if (num - 1 >= DEV_SIZE_I * 16) return false;
 					break;
 				case DEV_IDX_E:
-					if (num - 1 > DEV_SIZE_E * 16) return false;
+					if (num - 1 >= DEV_SIZE_E * 16) return false;
 					break;
 				case DEV_IDX_M:
-					if (num - 1 > DEV_SIZE_M * 16) return false;
+					if (num - 1 >= DEV_SIZE_M * 16) return false;
 					break;
 				case DEV_IDX_TU:
-					if (num - 1 > DEV_SIZE_TU * 16) return false;
+					if (num - 1 >= DEV_SIZE_TU * 16) return false;
 					break;
 				case DEV_IDX_CU:
-					if (num - 1 > DEV_SIZE_CU * 16) return false;
+					if (num - 1 >= DEV_SIZE_CU * 16) return false;
 					break;
 				case DEV_IDX_L:
 					dec = num / 10000;
 					cnt = (num % 10000) - 1;
-					if (((dec << 9) | (cnt >> 4)) > DEV_SIZE_L) return false;
+					if (((dec << 9) | (cnt >> 4)) >= DEV_SIZE_L) return false;
 					break;
 				case DEV_IDX_D:
-					if (num - 1 > DEV_SIZE_D) return false;
+					if (num - 1 >= DEV_SIZE_D) return false;
 					break;
 				case DEV_IDX_B:
-					if (num - 1 > DEV_SIZE_B) return false;
+					if (num - 1 >= DEV_SIZE_B) return false;
 					break;
 				case DEV_IDX_F:
-					if (num - 1 > DEV_SIZE_F) return false;
+					if (num - 1 >= DEV_SIZE_F) return false;
 					break;
 				case DEV_IDX_R:
-					if (num - 1 > DEV_SIZE_R) return false;
+					if (num - 1 >= DEV_SIZE_R) return false;
 					break;
 				case DEV_IDX_V:
-					if (num - 1 > DEV_SIZE_V) return false;
+					if (num - 1 >= DEV_SIZE_V) return false;
 					break;
 				case DEV_IDX_Z:
-					if (num - 1 > DEV_SIZE_Z) return false;
+					if (num - 1 >= DEV_SIZE_Z) return false;
 					break;
 				case DEV_IDX_W:
 					dec = num / 10000;
 					cnt = (num % 10000) - 1;
-					if (((dec << 13) | (cnt)) > DEV_SIZE_W) return false;
+					if (((dec << 13) + (cnt)) >= DEV_SIZE_W) return false;
 					break;
 				case DEV_IDX_TS:
-					if (num - 1 > DEV_SIZE_TS) return false;
+					if (num - 1 >= DEV_SIZE_TS) return false;
 					break;
 				case DEV_IDX_TP:
-					if (num - 1 > DEV_SIZE_TP) return false;
+					if (num - 1 >= DEV_SIZE_TP) return false;
 					break;
 				case DEV_IDX_TI:
-					if (num - 1 > DEV_SIZE_TI) return false;
+					if (num - 1 >= DEV_SIZE_TI) return false;
 					break;
 				case DEV_IDX_CS:
-					if (num - 1 > DEV_SIZE_CS) return false;
+					if (num - 1 >= DEV_SIZE_CS) return false;
 					break;
 				case DEV_IDX_CP:
-					if (num - 1 > DEV_SIZE_CP) return false;
+					if (num - 1 >= DEV_SIZE_CP) return false;
 					break;
 				case DEV_IDX_CI:
-					if (num - 1 > DEV_SIZE_CI) return false;
+					if (num - 1 >= DEV_SIZE_CI) return false;
 					break;
 				default:
 					return false;

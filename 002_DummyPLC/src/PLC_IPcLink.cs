@@ -146,9 +146,9 @@ namespace DummyPLC
                 return;
             }
             short tmpnum = len;
-            // Check the last bit number, devnum+len-1, so the whole run must exist, not just the
+            // Check the last bit, len-1 devices on, so the whole run must exist, not just the
             // starting device. Example: a start of 100 with len 16 checks device 115.
-            if (!F3Dev.CheckDeviceNumber(devidx, devnum+len-1) || !F3Dev.GetMemoryIndex(dev, out offset, out mask))
+            if (F3Dev.RemakeDevice(dev, len-1) == "" || !F3Dev.GetMemoryIndex(dev, out offset, out mask))
             {
                 MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                 return;
@@ -284,7 +284,7 @@ namespace DummyPLC
             }
             // The range check is done only after the values have parsed, so a short or malformed
             // body reports 0x04 even when the address is also out of range.
-            if (!F3Dev.CheckDeviceNumber(devidx, devnum+len-1) || !F3Dev.GetMemoryIndex(dev, out offset, out mask))
+            if (F3Dev.RemakeDevice(dev, len-1) == "" || !F3Dev.GetMemoryIndex(dev, out offset, out mask))
             {
                 MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                 return;
@@ -383,8 +383,7 @@ namespace DummyPLC
                 MakeHeaderErrorData(cmd, 0x02, ref sdat, out slen);
                 return;
             }
-            // retlen is set to len*2 even though only len bytes of bit data follow.
-            retlen = (short)(len * 2);
+            retlen = len;
             //データ作成
             MakeHeaderData(ref rdat, retlen, ref sdat, out slen);
             if (IsAscii)
@@ -430,9 +429,9 @@ namespace DummyPLC
             return;
         }
         /// <summary>
-        /// Bit random write: for each of 1 to 32 points, a device followed right away by its 0/1
-        /// value, with no separator in between here. Nothing is written until every pair has
-        /// parsed.
+        /// Bit random write: for each of 1 to 32 points, a device followed by its 0/1 value. In
+        /// ASCII a separator comes before each further device. Nothing is written until every pair
+        /// has parsed.
         /// </summary>
         private void CheckBitRandomWriting(byte cmd, ref byte[] rdat, ref int idx, ref byte[] sdat, ref int slen, ref string desc, bool fErr)
         {
@@ -462,6 +461,16 @@ namespace DummyPLC
             }
             for (i = 0; i < len; i++)
             {
+                //2点目以降はデバイスの前のデリミタを吸収
+                if (IsAscii && i > 0)
+                {
+                    if (!HasRecvData(idx, 1) || (rdat[idx] != 0x20 && rdat[idx] != 0x2C))
+                    {
+                        MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
+                        return;
+                    }
+                    idx++;
+                }
                 //デバイスコード情報
                 if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum))
                 {
@@ -615,7 +624,7 @@ namespace DummyPLC
             else
             {
                 //ビット単位
-                if (!F3Dev.CheckDeviceNumber(devidx, devnum+(len * 16)-1) || !F3Dev.GetMemoryIndex(dev, out getofs, out mask))
+                if (F3Dev.RemakeDevice(dev, (len * 16)-1) == "" || !F3Dev.GetMemoryIndex(dev, out getofs, out mask))
                 {
                     MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                     return;
@@ -781,7 +790,7 @@ namespace DummyPLC
             else
             {
                 //ビット単位
-                if (!F3Dev.CheckDeviceNumber(devidx, devnum+(len * 16)-1) || !F3Dev.GetMemoryIndex(dev, out putofs, out mask))
+                if (F3Dev.RemakeDevice(dev, (len * 16)-1) == "" || !F3Dev.GetMemoryIndex(dev, out putofs, out mask))
                 {
                     MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                     return;
@@ -877,7 +886,7 @@ namespace DummyPLC
                 // Bit devices (7 and below) need devnum+15 valid to supply a full 16 bits, while
                 // word devices need only their own number. Out-of-range gives 0x05 here, unlike
                 // the bit random commands.
-                if ((devidx <= 7 && !F3Dev.CheckDeviceNumber(devidx, devnum + 15)) || (devidx >= 8 && !F3Dev.CheckDeviceNumber(devidx, devnum)))
+                if ((devidx <= 7 && F3Dev.RemakeDevice(dev, 15) == "") || (devidx >= 8 && !F3Dev.CheckDeviceNumber(devidx, devnum)))
                 {
                     MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                     return;
@@ -1020,6 +1029,16 @@ namespace DummyPLC
             }
             for (i = 0; i < len; i++)
             {
+                //2点目以降はデバイスの前のデリミタを吸収
+                if (IsAscii && i > 0)
+                {
+                    if (!HasRecvData(idx, 1) || (rdat[idx] != 0x20 && rdat[idx] != 0x2C))
+                    {
+                        MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
+                        return;
+                    }
+                    idx++;
+                }
                 //デバイスコード情報
                 if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum))
                 {
@@ -1032,7 +1051,7 @@ namespace DummyPLC
                     MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                     return;
                 }
-                if ((devidx <= 7 && !F3Dev.CheckDeviceNumber(devidx, devnum + 15)) || (devidx >= 8 && !F3Dev.CheckDeviceNumber(devidx, devnum)))
+                if ((devidx <= 7 && F3Dev.RemakeDevice(dev, 15) == "") || (devidx >= 8 && !F3Dev.CheckDeviceNumber(devidx, devnum)))
                 {
                     MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                     return;
