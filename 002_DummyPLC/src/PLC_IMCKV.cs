@@ -845,7 +845,7 @@ namespace DummyPLC
                     }
                     else
                     {
-                        v = PLCMemory.ReadMemoryINT16(Index, offs);
+                        v = PLCMemory.ReadMemoryINT32(Index, offs);
                     }
                     CopyMemory(ref sdat, slen, v, 4);
                     slen += 4;
@@ -1115,6 +1115,7 @@ namespace DummyPLC
                     PLCMemory.WriteMemoryL(Index, offs, r & 0xFFFF);
                 }
             }
+            MakeHeaderData(ref rdat, (short)(IsAscii ? 4 : 2), 0, ref sdat, out slen);
         }
 
         /// <summary>
@@ -1353,13 +1354,13 @@ namespace DummyPLC
                             // = 205.
                             i = int.Parse(dvc);
                             i = ((i >> 4) * 100) + (i & 0xF);
-                            dev = "M" + i.ToString();
+                            dev = "MR" + i.ToString();
                             devidx = 2;
                             break;
                         case "L*": case "L ":
                             i = int.Parse(dvc);
                             i = ((i >> 4) * 100) + (i & 0xF);
-                            dev = "L" + i.ToString();
+                            dev = "LR" + i.ToString();
                             devidx = 3;
                             break;
                         case "SM":
