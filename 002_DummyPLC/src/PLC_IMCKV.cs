@@ -195,9 +195,9 @@ namespace DummyPLC
             {
                 if (IsBitDev(devidx))
                 {
-                    // Reading n words from a bit device covers n*16 bits. For example, n=2
-                    // starting at bit 5 needs bits up to 5+32-1=36 to exist.
-                    if (!KVDev.CheckDeviceNumber(devidx, devnum + (n * 16) - 1) ||
+                    // Reading n words from a bit device covers n*16 bits. RemakeDevice carries R,
+                    // MR, LR and CR every 16 bits, so n=2 from R105 needs R304 to exist.
+                    if (KVDev.RemakeDevice(devidx, devnum, -1, (n * 16) - 1) == "" ||
                         !KVDev.GetMemoryIndex(dev, out offs, out mask))
                     {
                         MakeHeaderErrorData((short)EndCode.WrongDevice, ref rdat, ref sdat, out slen);
@@ -313,7 +313,7 @@ namespace DummyPLC
             }
             else
             {
-                if (!KVDev.CheckDeviceNumber(devidx, devnum + n - 1) ||
+                if (KVDev.RemakeDevice(devidx, devnum, -1, n - 1) == "" ||
                     !KVDev.GetMemoryIndex(dev, out offs, out mask))
                 {
                     MakeHeaderErrorData((short)EndCode.WrongDevice, ref rdat, ref sdat, out slen);
@@ -521,7 +521,7 @@ namespace DummyPLC
                 if (IsBitDev(devidx))
                 {
                     // Same n*16-bit coverage check as the word-unit read of a bit device.
-                    if (!KVDev.CheckDeviceNumber(devidx, devnum + (n * 16) - 1) ||
+                    if (KVDev.RemakeDevice(devidx, devnum, -1, (n * 16) - 1) == "" ||
                         !KVDev.GetMemoryIndex(dev, out long offs, out int val2))
                     {
                         MakeHeaderErrorData((short)EndCode.WrongDevice, ref rdat, ref sdat, out slen);
@@ -573,7 +573,7 @@ namespace DummyPLC
             }
             else
             {
-                if (!KVDev.CheckDeviceNumber(devidx, devnum + n - 1) ||
+                if (KVDev.RemakeDevice(devidx, devnum, -1, n - 1) == "" ||
                     !KVDev.GetMemoryIndex(dev, out long offs, out int val2))
                 {
                     MakeHeaderErrorData((short)EndCode.WrongDevice, ref rdat, ref sdat, out slen);
@@ -658,9 +658,9 @@ namespace DummyPLC
                         MakeHeaderErrorData((short)EndCode.WrongRequest, ref rdat, ref sdat, out slen);
                     return;
                 }
-                // A word read of a bit device covers 16 bits, so the last bit, devnum+15, must
-                // exist. A word device needs only devnum itself.
-                bool valid_check = (IsBitDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum + 15)) ||
+                // A word read of a bit device covers 16 bits, so the bit 15 bits on must exist. A
+                // word device needs only devnum itself.
+                bool valid_check = (IsBitDev(devidx) && KVDev.RemakeDevice(devidx, devnum, -1, 15) != "") ||
                                    (IsWordDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum));
                 if (!valid_check)
                 {
@@ -682,8 +682,8 @@ namespace DummyPLC
                     return;
                 }
                 // A double word covers 32 bits of a bit device, or two consecutive word devices,
-                // so devnum+31 or devnum+1 must exist.
-                bool valid_check = (IsBitDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum + 31)) ||
+                // so the bit 31 bits on or devnum+1 must exist.
+                bool valid_check = (IsBitDev(devidx) && KVDev.RemakeDevice(devidx, devnum, -1, 31) != "") ||
                                    (IsWordDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum + 1));
                 if (!valid_check)
                 {
@@ -916,7 +916,7 @@ namespace DummyPLC
                             MakeHeaderErrorData((short)EndCode.WrongRequest, ref rdat, ref sdat, out slen);
                         return;
                     }
-                    bool valid_check = (IsBitDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum + 15)) ||
+                    bool valid_check = (IsBitDev(devidx) && KVDev.RemakeDevice(devidx, devnum, -1, 15) != "") ||
                                        (IsWordDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum));
                     if (!valid_check)
                     {
@@ -945,7 +945,7 @@ namespace DummyPLC
                             MakeHeaderErrorData((short)EndCode.WrongRequest, ref rdat, ref sdat, out slen);
                         return;
                     }
-                    bool valid_check = (IsBitDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum + 31)) ||
+                    bool valid_check = (IsBitDev(devidx) && KVDev.RemakeDevice(devidx, devnum, -1, 31) != "") ||
                                        (IsWordDev(devidx) && KVDev.CheckDeviceNumber(devidx, devnum + 1));
                     if (!valid_check)
                     {
