@@ -1148,8 +1148,8 @@ namespace DummyPLC
                     return false;
                 }
                 idx += 4;
-                // Only the "5400" form carries a 4-character serial. The reply echoes it, and _f4E
-                // records that it is present.
+                // Only the "5400" form carries a 4-character serial and a fixed "0000" after it.
+                // The reply echoes both, and _f4E records that they are present.
                 if (dat == "5400")
                 {
                     dat = "" + (char)rdat[idx] + (char)rdat[idx + 1] + (char)rdat[idx + 2] + (char)rdat[idx + 3];
@@ -1160,7 +1160,7 @@ namespace DummyPLC
                     }
                     _f4E = true;
                     serial = sa;
-                    idx += 4;
+                    idx += 8;
                 }
                 dat = "" + (char)rdat[idx] + (char)rdat[idx + 1];
                 if (!Int32.TryParse(dat, System.Globalization.NumberStyles.HexNumber, null, out iVal))
@@ -1255,13 +1255,13 @@ namespace DummyPLC
                     return false;
                 }
                 idx += 2;
-                // In binary mode, the request type was checked at the start; a second byte of 0x54
-                // marks the serial form.
-                if (rdat[idx] == 0x54)
+                // In binary mode, the request type was checked at the start; a first byte of 0x54
+                // marks the serial form, followed by the serial and a fixed 2-byte 0000.
+                if (rdat[idx - 2] == 0x54)
                 {
                     _f4E = true;
                     CopyMemory(out serial, rdat, idx);
-                    idx += 2;
+                    idx += 4;
                 }
                 iVal = rdat[idx];
                 if (iVal != 0)
@@ -1647,7 +1647,11 @@ namespace DummyPLC
                     sdat[slen + 1] = (byte)s[1];
                     sdat[slen + 2] = (byte)s[2];
                     sdat[slen + 3] = (byte)s[3];
-                    slen += 4;
+                    sdat[slen + 4] = (byte)'0';
+                    sdat[slen + 5] = (byte)'0';
+                    sdat[slen + 6] = (byte)'0';
+                    sdat[slen + 7] = (byte)'0';
+                    slen += 8;
                 }
                 sdat[slen] = (byte)'0';
                 sdat[slen + 1] = (byte)'0';
@@ -1705,7 +1709,9 @@ namespace DummyPLC
                     sdat[slen + 1] = (byte)0x00;
                     slen += 2;
                     CopyMemory(ref sdat, slen, serial, 2);
-                    slen += 2;
+                    sdat[slen + 2] = (byte)0x00;
+                    sdat[slen + 3] = (byte)0x00;
+                    slen += 4;
                 }
                 sdat[slen] = (byte)0x00;
                 slen += 1;
@@ -1772,8 +1778,12 @@ namespace DummyPLC
                     sdat[slen + 1] = rdat[i + 1];
                     sdat[slen + 2] = rdat[i + 2];
                     sdat[slen + 3] = rdat[i + 3];
-                    slen += 4;
-                    i += 4;
+                    sdat[slen + 4] = rdat[i + 4];
+                    sdat[slen + 5] = rdat[i + 5];
+                    sdat[slen + 6] = rdat[i + 6];
+                    sdat[slen + 7] = rdat[i + 7];
+                    slen += 8;
+                    i += 8;
                 }
                 // Remembers where the route fields start, so the same bytes can be copied again
                 // after the end code.
@@ -1855,10 +1865,13 @@ namespace DummyPLC
                     sdat[slen] = (byte)0xD4;
                     sdat[slen + 1] = (byte)0x00;
                     slen += 2;
+                    i += 2;
                     sdat[slen] = rdat[i];
                     sdat[slen + 1] = rdat[i + 1];
-                    slen += 2;
-                    i += 2;
+                    sdat[slen + 2] = rdat[i + 2];
+                    sdat[slen + 3] = rdat[i + 3];
+                    slen += 4;
+                    i += 4;
                 }
                 idx = i;
                 sdat[slen] = rdat[i];
@@ -1930,8 +1943,12 @@ namespace DummyPLC
                     sdat[slen + 1] = rdat[i + 1];
                     sdat[slen + 2] = rdat[i + 2];
                     sdat[slen + 3] = rdat[i + 3];
-                    slen += 4;
-                    i += 4;
+                    sdat[slen + 4] = rdat[i + 4];
+                    sdat[slen + 5] = rdat[i + 5];
+                    sdat[slen + 6] = rdat[i + 6];
+                    sdat[slen + 7] = rdat[i + 7];
+                    slen += 8;
+                    i += 8;
                 }
                 sdat[slen] = rdat[i];
                 sdat[slen + 1] = rdat[i + 1];
@@ -1982,8 +1999,10 @@ namespace DummyPLC
                     i += 2;
                     sdat[slen] = rdat[i];
                     sdat[slen + 1] = rdat[i + 1];
-                    slen += 2;
-                    i += 2;
+                    sdat[slen + 2] = rdat[i + 2];
+                    sdat[slen + 3] = rdat[i + 3];
+                    slen += 4;
+                    i += 4;
                 }
                 sdat[slen] = rdat[i];
                 slen += 1; i++;

@@ -121,6 +121,7 @@ namespace DummyPLC.Tests
             TestHelper.Send(plc, "50 00 00 FF FF 03 00 0E 00 10 00 01 14 00 00 64 00 00 A8 01 00 BB AA");
             Assert.Equal("D4 00 34 12 00 00 00 FF FF 03 00 04 00 00 00 BB AA", TestHelper.Send(plc, "54 00 34 12 00 00 00 FF FF 03 00 0C 00 10 00 01 04 00 00 64 00 00 A8 01 00"));
             Assert.Equal("D0 00 00 FF FF 03 00 07 00 00 4A 00 FF FF 03 00", TestHelper.Send(plc, "50 00 54 FF FF 03 00 0C 00 10 00 01 04 00 00 64 00 00 A8 01 00"));
+            Assert.Equal("D4 00 34 12 00 00 00 FF FF 03 00 07 00 00 4A 00 FF FF 03 00", TestHelper.Send(plc, "54 00 34 12 00 00 01 FF FF 03 00 0C 00 10 00 01 04 00 00 64 00 00 A8 01 00"));
             Assert.Equal("D4001234000000FF03FF000008" + "0000AABB", TestHelper.SendAscii(Asc(), "54001234000000FF03FF000018001004010000D*0001000001"));
         }
 
