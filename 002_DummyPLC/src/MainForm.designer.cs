@@ -49,7 +49,6 @@ namespace DummyPLC
             | System.Windows.Forms.AnchorStyles.Right)));
             this.lstLog.FormattingEnabled = true;
             this.lstLog.HorizontalScrollbar = true;
-            this.lstLog.ItemHeight = 12;
             this.lstLog.Location = new System.Drawing.Point(164, 8);
             this.lstLog.Name = "lstLog";
             this.lstLog.Size = new System.Drawing.Size(420, 244);

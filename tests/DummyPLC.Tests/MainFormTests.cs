@@ -100,8 +100,10 @@ namespace DummyPLC.Tests
         {
             int port = FreePort();
             using var form = Start(ComSetting.PRTCL_FINS, false, false, port);
-            using (var sock = Connect(port))
+            // 接続毎にノードアドレス交換をやり直せる
+            for (int i = 0; i < 2; i++)
             {
+                using var sock = Connect(port);
                 // 応答はコマンド1、クライアントとサーバのノード番号（127.0.0.1 なので共に1）
                 Assert.Equal("46 49 4E 53 00 00 00 10 00 00 00 01 00 00 00 00 00 00 00 01 00 00 00 01",
                              Exchange(sock, "46 49 4E 53 00 00 00 0C 00 00 00 00 00 00 00 00 00 00 00 00"));
