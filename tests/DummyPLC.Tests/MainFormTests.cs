@@ -64,6 +64,9 @@ namespace DummyPLC.Tests
         {
             int port = FreePort();
             using var form = Start(ComSetting.PRTCL_MC3E, false, false, port);
+            // 動作中にログ保存をオンにすると、以降のやり取りがポート毎のファイルに残る
+            ((ComSetting)form.Controls.Find("comSetting", true)[0]).IsLogging = true;
+            string log = Path.Combine(Application.StartupPath, $"DummyPLC_{port}.log");
             using (var sock = Connect(port))
             {
                 Assert.Equal("D0 00 00 FF FF 03 00 02 00 00 00", Exchange(sock, MC_WRITE));
@@ -71,6 +74,8 @@ namespace DummyPLC.Tests
             }
             TestHelper.Pump(200);
             Assert.Equal(2, ((ListBox)form.Controls.Find("lstLog", true)[0]).Items.Count);
+            Assert.Contains("R:" + MC_READ + " S:D0 00 00 FF FF 03 00 06 00 00 00 34 12 CD AB", File.ReadAllText(log));
+            File.Delete(log);
             form.Close();
         }
 
