@@ -307,9 +307,7 @@ public class IniFileAccess {
     /// <param name="def">取得失敗だった場合に返すデフォルト値</param>
     /// <returns></returns>
     public int GetValueInt(string sec, string key, int def) {
-        // If the file cannot be read, every getter returns def. Values added by SetValue are then
-        // unreachable until a read succeeds.
-        if (!_fRead) {
+        if (!_fReadTry && !_fRead) {
             if (!ReadFile()) {
                 return def;
             }
@@ -346,7 +344,7 @@ public class IniFileAccess {
     /// <param name="def">取得失敗だった場合に返すデフォルト値</param>
     /// <returns></returns>
     public uint GetValueInt(string sec, string key, uint def) {
-        if (!_fRead) {
+        if (!_fReadTry && !_fRead) {
             if (!ReadFile()) {
                 return def;
             }
@@ -381,7 +379,7 @@ public class IniFileAccess {
     /// <param name="def">取得失敗だった場合に返すデフォルト値</param>
     /// <returns></returns>
     public string GetValueString(string sec, string key, string def) {
-        if (!_fRead) {
+        if (!_fReadTry && !_fRead) {
             if (!ReadFile()) {
                 return def;
             }
@@ -535,7 +533,7 @@ public class IniFileAccess {
     /// <returns></returns>
     public string[] GetValueSection(string sec) {
 
-        if (!_fRead) {
+        if (!_fReadTry && !_fRead) {
             ReadFile();
         }
 
@@ -623,7 +621,7 @@ public class IniFileAccess {
     /// <returns></returns>
     public string[] GetSectionNames() {
 
-        if (!_fRead) {
+        if (!_fReadTry && !_fRead) {
             ReadFile();
         }
 
@@ -642,7 +640,7 @@ public class IniFileAccess {
     /// <returns></returns>
     public string[] GetKeyNames(string sec) {
 
-        if (!_fRead) {
+        if (!_fReadTry && !_fRead) {
             ReadFile();
         }
 

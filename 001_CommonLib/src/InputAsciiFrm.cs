@@ -143,6 +143,7 @@ namespace CommonLib
             // the yellow mark.
             if (IsInputOK())
             {
+                _DlgData.Result = this.txtInput.Text;
                 this.DialogResult = DialogResult.OK;
             }
         }

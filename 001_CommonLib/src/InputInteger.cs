@@ -63,7 +63,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)0;
+            _DlgData.Result = (object)Current;
 
             // None and OnlyDEC start in decimal; HEX1st and OnlyHEX start in hex. This must agree
             // with the radio selection made in InitializeControls.
