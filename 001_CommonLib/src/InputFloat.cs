@@ -299,6 +299,8 @@ namespace CommonLib {
             } else {
                 txtInput.MaxLength = 34;
             }
+            // 符号キーは最小値が負の場合のみ有効
+            btnSign.Enabled = Convert.ToDouble(_Info.Min) < 0;
 
             // 入力値
             _fInitComplete = true;
@@ -537,7 +539,6 @@ namespace CommonLib {
             lblMax.Text = "32767";
             lblMax.TextAlign = ContentAlignment.MiddleCenter;
             lblMax.Click += new EventHandler(LblMax_Click);
-            btnExp.Enabled = false;
             btnExp.Font = new Font("MS UI Gothic", 12F, FontStyle.Regular, GraphicsUnit.Point);
             btnExp.Location = new Point(136, 148);
             btnExp.Name = "btnExp";
@@ -694,7 +695,6 @@ namespace CommonLib {
             txtInput.Name = "txtInput";
             txtInput.Size = new Size(176, 23);
             txtInput.TabIndex = 0;
-            txtInput.Text = "0";
             txtInput.UMinimum = 0UL;
             txtInput.TextChanged += new EventHandler(TxtInput_TextChanged);
             txtInput.KeyDown += new KeyEventHandler(TxtInput_KeyDown);
@@ -895,8 +895,8 @@ namespace CommonLib {
         }
 
         void TxtInput_TextChanged(object sender, EventArgs e) {
-            // Changes made before initialization completes, such as the designer's default text,
-            // are not validated and leave the entry unconfirmed.
+            // Changes made before initialization completes are not validated and leave the entry
+            // unconfirmed.
             if (_fInitComplete) {
                 if (_Info.fSingle) {
                     try {

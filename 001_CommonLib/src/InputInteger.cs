@@ -1435,7 +1435,6 @@ namespace CommonLib
             this.txtInput.Name = "txtInput";
             this.txtInput.Size = new System.Drawing.Size(176, 23);
             this.txtInput.TabIndex = 0;
-            this.txtInput.Text = "0";
             this.txtInput.UMinimum = 0UL;
             this.txtInput.TextChanged += new System.EventHandler(this.TxtInput_TextChanged);
             this.txtInput.KeyDown += new System.Windows.Forms.KeyEventHandler(this.TxtInput_KeyDown);

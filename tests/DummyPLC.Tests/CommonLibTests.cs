@@ -179,10 +179,13 @@ namespace DummyPLC.Tests
         {
             using var dlg = new InputFloat("t", 1.5, -10.0, 10.0);
             Show(dlg);
+            var box = (TextBox)Find(dlg, "txtInput");
+            box.SelectionStart = box.Text.Length;
             ClickOn(Find(dlg, "btnSign"));
-            Assert.Equal("-1.5", Find(dlg, "txtInput").Text);
+            Assert.Equal("-1.5", box.Text);
+            box.SelectionStart = box.Text.Length;
             ClickOn(Find(dlg, "btnExp"));
-            Assert.Equal("-1.5E", Find(dlg, "txtInput").Text);
+            Assert.Equal("-1.5E", box.Text);
 
             using var pos = new InputFloat("t", 1.5, 0.0, 10.0);
             Assert.False(Find(pos, "btnSign").Enabled);
@@ -215,6 +218,8 @@ namespace DummyPLC.Tests
             dlg.StartPosition = FormStartPosition.Manual;
             dlg.Location = new Point(50, 50);
             dlg.Show();
+            TestHelper.Pump(200);
+            Xdotool("windowfocus --sync " + dlg.Handle.ToInt64());
             TestHelper.Pump(200);
         }
 
