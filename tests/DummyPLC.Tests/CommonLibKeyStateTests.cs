@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Windows.Forms;
 using CommonLib;
 using Xunit;
@@ -22,18 +21,12 @@ namespace DummyPLC.Tests
             box.SelectionStart = 1;
             TestHelper.Pump(300);
 
-            Xdotool("windowfocus --sync " + form.Handle.ToInt64());
+            TestHelper.Xdotool("windowfocus --sync " + form.Handle.ToInt64());
             TestHelper.Pump(200);
-            Xdotool("key ctrl+shift+Up");
+            TestHelper.Xdotool("key ctrl+shift+Up");
             TestHelper.Pump(500);
 
             Assert.Equal("6", box.Text);
-        }
-
-        private static void Xdotool(string args)
-        {
-            using var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false });
-            p!.WaitForExit();
         }
     }
 }

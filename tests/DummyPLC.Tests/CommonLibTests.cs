@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -219,7 +218,7 @@ namespace DummyPLC.Tests
             dlg.Location = new Point(50, 50);
             dlg.Show();
             TestHelper.Pump(200);
-            Xdotool("windowfocus --sync " + dlg.Handle.ToInt64());
+            TestHelper.Xdotool("windowfocus --sync " + dlg.Handle.ToInt64());
             TestHelper.Pump(200);
         }
 
@@ -246,14 +245,8 @@ namespace DummyPLC.Tests
         private static void ClickOn(Control c)
         {
             var p = c.PointToScreen(new Point(c.Width / 2, c.Height / 2));
-            Xdotool("mousemove --sync " + p.X + " " + p.Y + " click 1");
+            TestHelper.Xdotool("mousemove --sync " + p.X + " " + p.Y + " click 1");
             TestHelper.Pump(300);
-        }
-
-        private static void Xdotool(string args)
-        {
-            using var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false });
-            p!.WaitForExit();
         }
     }
 }

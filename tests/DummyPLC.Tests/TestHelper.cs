@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -85,6 +86,15 @@ namespace DummyPLC.Tests
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
+        }
+
+        /// <summary>
+        /// xdotool で実際のキー入力やクリックを送る
+        /// </summary>
+        public static void Xdotool(string args)
+        {
+            using var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false });
+            p!.WaitForExit();
         }
     }
 }
