@@ -360,15 +360,12 @@ namespace DummyPLC
             }
             if (idx < 0) idx = 0;
             if (idx >= MAX_TX) idx = MAX_TX - 1;
-            // A null value is turned into an empty string, so nothing is written and the slot
-            // keeps its old content.
             if (string.IsNullOrEmpty(val) == true) val = "";
 
-            // 128文字分を書き込む
-            var chs = val.ToCharArray();
+            // 128文字分を書き込む（短い文字列は残りを'\0'で埋めて前の内容を消す）
+            var chs = val.PadRight(TX_BLOCK / 2, '\0').ToCharArray();
             long len = chs.Length;
-            // Strings longer than 128 chars are cut to 128. Shorter ones overwrite only their own
-            // length.
+            // 128文字を超える文字列は128文字で切る
             if (len <= TX_BLOCK / 2)
             {
                 _MemAcc.WriteArray<char>(_OfsTX + idx * TX_BLOCK, chs, 0, (int)len);
@@ -857,9 +854,8 @@ namespace DummyPLC
             {
                 return;
             }
-            // Each element takes two slots, so the bound uses 8 bytes per element. With len 2, ofs
-            // may be at most 10,485,756 - 8.
-            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len - 1) * 2))
+            // 1要素で2スロットを使うので、最後の要素の2ワード目まで範囲内であること
+            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len * 2 - 1)))
             {
                 return;
             }
@@ -889,7 +885,7 @@ namespace DummyPLC
             {
                 return;
             }
-            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len - 1) * 2))
+            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len * 2 - 1)))
             {
                 return;
             }
@@ -967,7 +963,7 @@ namespace DummyPLC
             {
                 return;
             }
-            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len - 1) * 2))
+            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len * 2 - 1)))
             {
                 return;
             }
@@ -997,8 +993,8 @@ namespace DummyPLC
             {
                 return;
             }
-            // Each double takes four slots, 16 bytes, so the bound scales by 16 per extra element.
-            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len - 1) * 4))
+            // 1要素で4スロットを使うので、最後の要素の4ワード目まで範囲内であること
+            if (len < 1 || ofs < 0 || ofs > MAX_PLC_DEV_OFFSET - (4 * (len * 4 - 1)))
             {
                 return;
             }
