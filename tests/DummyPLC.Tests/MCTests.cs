@@ -142,13 +142,14 @@ namespace DummyPLC.Tests
         }
 
         /// <summary>
-        /// 障害3: ランダム書込の点数制限は ワード点*12 + ダブルワード点*14 ≦ 1920
+        /// 障害3: ランダム書込の点数制限は ワード点*12 + ダブルワード点*14 ≦ 1920、0点は C051 の異常応答
         /// </summary>
         [Fact]
         public void RandomWriteSizeLimit()
         {
             Assert.Equal(Ok, TestHelper.Send(Plc(), RandomWriteFrame(160, 0)));
             Assert.StartsWith("D0 00 00 FF FF 03 00 0B 00 51 C0", TestHelper.Send(Plc(), RandomWriteFrame(0, 138)));
+            Assert.StartsWith("D0 00 00 FF FF 03 00 0B 00 51 C0", TestHelper.Send(Plc(), RandomWriteFrame(0, 0)));
         }
 
         private static string RandomWriteFrame(int cnw, int cns)
