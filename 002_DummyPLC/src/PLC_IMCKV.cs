@@ -1481,7 +1481,7 @@ namespace DummyPLC
                         {
                             d4 -= 100000;
                             dev = "EM" + d4.ToString();
-                            devidx = 6;
+                            devidx = 7;
                         }
                         break;
                     case 0xAF:
