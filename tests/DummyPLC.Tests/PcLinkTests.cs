@@ -111,13 +111,14 @@ namespace DummyPLC.Tests
         }
 
         /// <summary>
-        /// 領域の1つ先のデバイス（D65537, L20001）と Y 領域を越えるブロックは範囲外
+        /// 領域の1つ先のデバイス（D65537, M16385, L20001）と Y 領域を越えるブロックは範囲外
         /// </summary>
         [Fact]
         public void DevicePastAreaEndIsRefused()
         {
             var plc = Plc(true);
             Assert.Equal("11ER05\r\n", TestHelper.SendAscii(plc, "01WWRD65537,01,0001\r\n"));
+            Assert.Equal("11ER05\r\n", TestHelper.SendAscii(plc, "01BWRM16385,001,1\r\n"));
             Assert.Equal("11ER03\r\n", TestHelper.SendAscii(plc, "01BRW01L20001,1\r\n"));
             Assert.Equal("11ER05\r\n", TestHelper.SendAscii(plc, "01BRDY71664,002\r\n"));
             Assert.Equal("11ER05\r\n", TestHelper.SendAscii(plc, "01WRR01Y71664\r\n"));
