@@ -375,9 +375,8 @@ namespace DummyPLC
                 numtbl.Add(devnum);
                 devname.Add(dev);
             }
-            // devname[0] is always there because len is at least 1. The desc text says word units
-            // even though this command reads bits.
-            desc = "ランダム読出: " + devname[0] + ", " + len.ToString() + "点(ワード単位)";
+            // devname[0] is always there because len is at least 1.
+            desc = "ランダム読出: " + devname[0] + ", " + len.ToString() + "点(ビット単位)";
             if (fErr)
             {
                 MakeHeaderErrorData(cmd, 0x02, ref sdat, out slen);
