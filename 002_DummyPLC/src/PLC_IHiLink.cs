@@ -156,7 +156,8 @@ namespace DummyPLC
 			{
 				// The count is parsed as a signed int, so a zero or negative count passes this
 				// step; with zero, the loops below emit no data and the reply is a bare CRLF.
-				if (CheckDataLInfo(recv[idx], out datlen) == false)
+				// 点数がない、数値でないなら返答エラー
+				if ((recv.Length <= idx) || (CheckDataLInfo(recv[idx], out datlen) == false))
 				{
 					MakeErrorResponse(1, ref sdat, out slen);
 					return;
@@ -933,7 +934,8 @@ namespace DummyPLC
 			}
 			else
 			{
-				if (CheckDataLInfo(recv[idx], out datlen) == false)
+				// 点数がない、数値でないなら返答エラー
+				if ((recv.Length <= idx) || (CheckDataLInfo(recv[idx], out datlen) == false))
 				{
 					MakeErrorResponse(1, ref sdat, out slen);
 					return;

@@ -82,6 +82,15 @@ namespace DummyPLC.Tests
             Assert.Equal("E4\r\n", Cmd(plc, "WR DM1000 1", true));
         }
 
+        // 点数のないブロック読出・書込は E1
+        [Fact]
+        public void BlockCommandWithoutCountIsE1()
+        {
+            var plc = Plc();
+            Assert.Equal("E1\r\n", Cmd(plc, "RDS DM0"));
+            Assert.Equal("E1\r\n", Cmd(plc, "WRS DM0"));
+        }
+
         // 1: 複数点の .D/.L はワードデバイスで1点2ワード進む
         [Fact]
         public void DoubleWordBlockStepsTwoWords()
