@@ -154,10 +154,8 @@ namespace DummyPLC
 			}
 			else
 			{
-				// The count is parsed as a signed int, so a zero or negative count passes this
-				// step; with zero, the loops below emit no data and the reply is a bare CRLF.
-				// 点数がない、数値でないなら返答エラー
-				if ((recv.Length <= idx) || (CheckDataLInfo(recv[idx], out datlen) == false))
+				// 点数がない、数値でない、1未満なら返答エラー
+				if ((recv.Length <= idx) || (CheckDataLInfo(recv[idx], out datlen) == false) || (datlen < 1))
 				{
 					MakeErrorResponse(1, ref sdat, out slen);
 					return;
@@ -934,8 +932,8 @@ namespace DummyPLC
 			}
 			else
 			{
-				// 点数がない、数値でないなら返答エラー
-				if ((recv.Length <= idx) || (CheckDataLInfo(recv[idx], out datlen) == false))
+				// 点数がない、数値でない、1未満なら返答エラー
+				if ((recv.Length <= idx) || (CheckDataLInfo(recv[idx], out datlen) == false) || (datlen < 1))
 				{
 					MakeErrorResponse(1, ref sdat, out slen);
 					return;
