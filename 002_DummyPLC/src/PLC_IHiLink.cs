@@ -590,10 +590,8 @@ namespace DummyPLC
 					break;
 					case SUF_U:
 					{
-						// Only devidx 0 to 4 pack bits into words here; devidx 5 (VB) falls
-						// through to the word branch even though the address-span calculation
-						// above treated it as a bit device.
-						if (devidx < 5)
+						// ビットデバイス(R, B, MR, LR, CR, VB)はアドレスのビットから16点をワードにする
+						if (devidx <= 5)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
@@ -655,7 +653,7 @@ namespace DummyPLC
 					break;
 					case SUF_S:
 					{
-						if (devidx < 5)
+						if (devidx <= 5)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
@@ -715,7 +713,7 @@ namespace DummyPLC
 					break;
 					case SUF_D:
 					{
-						if (devidx < 5)
+						if (devidx <= 5)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
@@ -776,7 +774,7 @@ namespace DummyPLC
 					break;
 					case SUF_L:
 					{
-						if (devidx < 5)
+						if (devidx <= 5)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
@@ -835,7 +833,7 @@ namespace DummyPLC
 					break;
 					case SUF_H:
 					{
-						if (devidx < 5)
+						if (devidx <= 5)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
@@ -1142,7 +1140,7 @@ namespace DummyPLC
 					case SUF_S:
 					case SUF_H:
 					{
-						if (devidx < 5)
+						if (devidx <= 5)
 						{
 							// indat is read once before the loop, and each slot is flushed only
 							// when the mask wraps, which avoids a rewrite for every bit.
@@ -1194,7 +1192,7 @@ namespace DummyPLC
 					case SUF_D:
 					case SUF_L:
 					{
-						if (devidx < 5)
+						if (devidx <= 5)
 						{
 							int indat = PLCMemory.ReadMemoryINT16(Index, index);
 							for (int i = 0; i < datlen; i++)

@@ -148,6 +148,17 @@ namespace DummyPLC.Tests
             Assert.Equal("1\r\n", Cmd(plc, "RD LR101"));
         }
 
+        // VB のワード単位は B と同じくアドレスのビットから16点
+        [Fact]
+        public void VbWordStartsAtItsBit()
+        {
+            var plc = Plc();
+            Assert.Equal("OK\r\n", Cmd(plc, "WR VB200.U 0"));
+            Assert.Equal("OK\r\n", Cmd(plc, "WR VB201.U 3"));
+            Assert.Equal("0 1 1 0\r\n", Cmd(plc, "RDS VB200 4"));
+            Assert.Equal("00003\r\n", Cmd(plc, "RD VB201.U"));
+        }
+
         // 7: 範囲の終わりの番号は範囲外、1スロット32bitの最後の番号までは読み書きできる
         [Fact]
         public void NumberAtAreaSizeIsRefused()
