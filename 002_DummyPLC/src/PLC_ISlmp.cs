@@ -1256,9 +1256,9 @@ namespace DummyPLC
                     return;
                 }
 
-                // The counts are weighted. With lnum 0 the largest accepted wnum is 78 (78*12 + 14
-                // = 950, while 79 gives 962).
-                int datanum = wnum * 12 + lnum + 14;
+                // The counts are weighted, 12 per word entry and 14 per double-word entry, up to
+                // 960. With lnum 0 the largest accepted wnum is 80, and no entry at all gives 0.
+                int datanum = wnum * 12 + lnum * 14;
                 if (datanum < 1 || wnum < 0 || lnum < 0 || datanum > 960) { // 点数が無茶
                     MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);
                     return;

@@ -93,6 +93,14 @@ namespace DummyPLC.Tests
             Assert.Equal("D00000FF03FF0000080000ABCD", TestHelper.SendAscii(asc, Asc("04010002D***000003010001")));
         }
 
+        // issue 15-29: ワードもダブルワードも 0 点のランダム書込みは点数異常 C051
+        [Fact]
+        public void RandomWriteWithNoEntriesIsRefused()
+        {
+            Assert.Equal("D0 00 00 FF FF 03 00 0B 00 51 C0 00 FF FF 03 00 02 14 02 00", TestHelper.Send(Plc(), Bin("02 14 02 00 00 00")));
+            Assert.Equal("D00000FF03FF000016C05100FF03FF0014020002", TestHelper.SendAscii(Plc(true), Asc("140200020000")));
+        }
+
         // issue 5-2: サブコマンド 0003 のビットランダム書込みは1点2バイト(4文字)
         [Fact]
         public void RandomBitWriteTakesTwoByteValues()
