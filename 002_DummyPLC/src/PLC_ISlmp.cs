@@ -358,10 +358,11 @@ namespace DummyPLC
                     MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                     for (i = 0; i < dnum / 4; i++) {
                         dv = (int)PLCMemory.ReadMemoryINT32L(Index, offs_dv);
-                        // 8 hex digits for the 32-bit value, then the status as 4 digits and 4
-                        // zero characters. That is 16 characters per device, or 4 per point, which
-                        // matches reslen = dnum*4 + 4.
+                        // 8 hex digits for the 32-bit value, low word first as in binary, then
+                        // the status as 4 digits and 4 zero characters. That is 16 characters per
+                        // device, or 4 per point, which matches reslen = dnum*4 + 4.
                         hex = dv.ToString("X8");
+                        hex = hex.Substring(4) + hex.Substring(0, 4);   // 下位ワードを先に送る
                         for (j = 0; j < hex.Length; j++) {
                             sdat[slen + j] = (byte)hex[j];
                         }

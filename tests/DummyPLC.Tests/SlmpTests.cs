@@ -135,6 +135,15 @@ namespace DummyPLC.Tests
                 TestHelper.SendAscii(Plc(true), Asc("04010002LTN*000000050004")));
         }
 
+        // LTN の Ascii 一括読出しもバイナリと同じく現在値の下位ワードが先
+        [Fact]
+        public void LtnAsciiReadSendsLowWordFirst()
+        {
+            Poke("LTN30", 0x12345678);
+            Assert.Equal("D00000FF03FF000014000056781234" + "00000000",
+                TestHelper.SendAscii(Plc(true), Asc("04010002LTN*000000300004")));
+        }
+
         // issue 5-5: LCN の一括書込みが応答を返さない
         [Fact]
         public void LcnBatchWriteReplies()
