@@ -36,10 +36,11 @@ public static class GZip {
         try {
             // The destination is created or truncated before the source is opened, so a missing
             // source leaves an empty or truncated output file.
-            FileStream fs = new(destpath, FileMode.Create, FileAccess.Write);
-            GZipStream gs = new(fs, CompressionMode.Compress);
+            // 途中で例外になっても各ストリームを閉じるよう using で宣言する
+            using FileStream fs = new(destpath, FileMode.Create, FileAccess.Write);
+            using GZipStream gs = new(fs, CompressionMode.Compress);
 
-            FileStream rfs = new(srcpath, FileMode.Open, FileAccess.Read);
+            using FileStream rfs = new(srcpath, FileMode.Open, FileAccess.Read);
             int len;
             byte[] buf = new byte[__rwsize];
             while ((len = rfs.Read(buf, 0, buf.Length)) > 0) {
@@ -50,15 +51,6 @@ public static class GZip {
             // closes fs. It must come before the file is considered complete.
             gs.Close();
             rfs.Close();
-
-            rfs.Dispose();
-            rfs = null;
-
-            fs.Dispose();
-            fs = null;
-
-            gs.Dispose();
-            gs = null;
         }
         catch {
             return false;
@@ -73,10 +65,11 @@ public static class GZip {
     /// <param name="destpath">解凍するファイル名</param>
     public static bool Extract(string srcpath, string destpath) {
         try {
-            FileStream fs = new(srcpath, FileMode.Open, FileAccess.Read);
-            GZipStream gs = new(fs, CompressionMode.Decompress);
+            // 途中で例外になっても各ストリームを閉じるよう using で宣言する
+            using FileStream fs = new(srcpath, FileMode.Open, FileAccess.Read);
+            using GZipStream gs = new(fs, CompressionMode.Decompress);
 
-            FileStream wfs = new(destpath, FileMode.Create, FileAccess.Write);
+            using FileStream wfs = new(destpath, FileMode.Create, FileAccess.Write);
             int len;
             byte[] buf = new byte[__rwsize];
             // Read returns 0 only at the end of the compressed stream, so partial buffers are
@@ -88,15 +81,6 @@ public static class GZip {
             gs.Close();
             wfs.Flush();
             wfs.Close();
-
-            wfs.Dispose();
-            wfs = null;
-
-            fs.Dispose();
-            fs = null;
-
-            gs.Dispose();
-            gs = null;
         }
         catch {
             return false;

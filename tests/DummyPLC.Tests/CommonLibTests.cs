@@ -51,6 +51,22 @@ namespace DummyPLC.Tests
         }
 
         /// <summary>
+        /// 不具合14,24：元ファイルが無い圧縮、gzip でないファイルの解凍に失敗しても、どのファイルも開いたままにならない
+        /// </summary>
+        [Fact]
+        public void GZipFailureLeavesNoFileOpen()
+        {
+            string gz = TempFile(), bad = TempFile(), dst = TempFile();
+            Assert.False(GZip.Compress(TempFile(), gz));
+            File.WriteAllText(gz, "x");
+
+            File.WriteAllText(bad, "not gzip data");
+            Assert.False(GZip.Extract(bad, dst));
+            File.WriteAllText(bad, "x");
+            File.WriteAllText(dst, "x");
+        }
+
+        /// <summary>
         /// 新しい INI ファイルに書いて、別のインスタンスで読む
         /// </summary>
         [Fact]
