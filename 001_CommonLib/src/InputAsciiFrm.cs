@@ -362,7 +362,12 @@ namespace CommonLib
                 // Turns the doubled label back into the single character before sending it.
                 sendStr = "&";
             }
-            SendKeys.Send(sendStr);
+            // SendKeys では + ^ % ~ ( ) { } がキー操作と解釈されるので、文字は入力欄へ直接入れる
+            // (キー入力と同じく最大文字数を超える分は入れない)
+            if (this.txtInput.TextLength - this.txtInput.SelectionLength < this.txtInput.MaxLength)
+            {
+                this.txtInput.SelectedText = sendStr;
+            }
         }
 
         //スペース

@@ -146,6 +146,23 @@ namespace DummyPLC.Tests
         }
 
         /// <summary>
+        /// 不具合15：InputAscii の記号ボタン（+ % ~ ( {）はその文字を入力し、キー操作にならない
+        /// </summary>
+        [Fact]
+        public void InputAsciiSymbolButtonsTypeTheSymbol()
+        {
+            using var dlg = new InputAscii("t", "", 10);
+            Show(dlg);
+            ClickOn(Find(dlg, "btnShiftL"));
+            foreach (var name in new[] { "btnChar41", "btnChar31", "btnChar37", "btnChar34", "btnChar40" })
+            {
+                ClickOn(Find(dlg, name));
+            }
+            Assert.Equal("+%~({", Find(dlg, "txtInput").Text);
+            Assert.Equal(DialogResult.None, dlg.DialogResult);
+        }
+
+        /// <summary>
         /// InputFloat の OK で入力値が Result に入る
         /// </summary>
         [Fact]
