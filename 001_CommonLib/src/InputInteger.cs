@@ -866,6 +866,10 @@ namespace CommonLib
             // because InitializeControls sets the radios and labels itself.
             if (_fInitComplete)
             {
+                // 切り替え前の有効な入力値を控える(テキストボックスの変換は64bit幅で負値を誤るため)
+                bool fOK = this._fInputOK;
+                object val = this._DlgData.Result;
+
                 if (this.rdoDec.Checked)
                 {
                     switch (_DlgData.InType)
@@ -900,6 +904,12 @@ namespace CommonLib
                             break;
                     }
                     ReViewIntegerData(true);
+                }
+
+                // 有効な入力値は型の幅のまま新しい基数で表示し直す(short の -5 は "FFFB")
+                if (fOK)
+                {
+                    this.txtInput.Text = ((IFormattable)val).ToString(this.rdoHex.Checked ? "X" : "D", null);
                 }
 
                 // The bound labels were just reformatted, so the A–F keys and MaxLength are

@@ -236,6 +236,25 @@ namespace DummyPLC.Tests
             Assert.Equal((short)0, (short)dlg.Result);
         }
 
+        /// <summary>
+        /// 不具合16：short の負値を入れて10進⇔16進を切り替えると、同じ値の表示になり OK でその値が返る
+        /// </summary>
+        [Fact]
+        public void InputIntegerRadixSwitchKeepsNegativeValue()
+        {
+            using var dlg = new InputInteger("t", (short)0, (short)-100, (short)100);
+            Show(dlg);
+            var box = Find(dlg, "txtInput");
+            box.Text = "-5";
+            ClickOn(Find(dlg, "rdoHex"));
+            Assert.Equal("FFFB", box.Text);
+            ClickOn(Find(dlg, "rdoDec"));
+            Assert.Equal("-5", box.Text);
+            ClickOn(Find(dlg, "rdoHex"));
+            Assert.Equal(DialogResult.OK, PressOk(dlg));
+            Assert.Equal((short)-5, dlg.Result);
+        }
+
         private class WheelBox : UpDownTextBox
         {
             public void Wheel(int delta) => OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta));
