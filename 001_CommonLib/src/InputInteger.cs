@@ -77,8 +77,8 @@ namespace CommonLib
             }
             // Signed types use the I* limits of the text box and unsigned types the U* limits.
             // Designer defaults for these are replaced here.
-            this.txtInput.IMinimum = Min;
-            this.txtInput.IMaximum = Max;
+            this.txtInput.IMinimum = (short)_DlgData.Min;
+            this.txtInput.IMaximum = (short)_DlgData.Max;
 
             this.Text = sTitle;
 
@@ -119,8 +119,8 @@ namespace CommonLib
             {
                 this.txtInput.DataType = UpDownTextBox.Type.UINTH;
             }
-            this.txtInput.UMinimum = Min;
-            this.txtInput.UMaximum = Max;
+            this.txtInput.UMinimum = (ushort)_DlgData.Min;
+            this.txtInput.UMaximum = (ushort)_DlgData.Max;
             this.Text = sTitle;
 
             InitializeControls(Limit);
@@ -158,8 +158,8 @@ namespace CommonLib
             {
                 this.txtInput.DataType = UpDownTextBox.Type.INTH;
             }
-            this.txtInput.IMinimum = Min;
-            this.txtInput.IMaximum = Max;
+            this.txtInput.IMinimum = (int)_DlgData.Min;
+            this.txtInput.IMaximum = (int)_DlgData.Max;
             this.Text = sTitle;
 
             InitializeControls(Limit);
@@ -197,8 +197,8 @@ namespace CommonLib
             {
                 this.txtInput.DataType = UpDownTextBox.Type.UINTH;
             }
-            this.txtInput.UMinimum = Min;
-            this.txtInput.UMaximum = Max;
+            this.txtInput.UMinimum = (uint)_DlgData.Min;
+            this.txtInput.UMaximum = (uint)_DlgData.Max;
             this.Text = sTitle;
 
             InitializeControls(Limit);
@@ -236,8 +236,8 @@ namespace CommonLib
             {
                 this.txtInput.DataType = UpDownTextBox.Type.INTH;
             }
-            this.txtInput.IMinimum = Min;
-            this.txtInput.IMaximum = Max;
+            this.txtInput.IMinimum = (long)_DlgData.Min;
+            this.txtInput.IMaximum = (long)_DlgData.Max;
             this.Text = sTitle;
 
             InitializeControls(Limit);
@@ -275,8 +275,8 @@ namespace CommonLib
             {
                 this.txtInput.DataType = UpDownTextBox.Type.UINTH;
             }
-            this.txtInput.UMinimum = Min;
-            this.txtInput.UMaximum = Max;
+            this.txtInput.UMinimum = (ulong)_DlgData.Min;
+            this.txtInput.UMaximum = (ulong)_DlgData.Max;
             this.Text = sTitle;
 
             InitializeControls(Limit);
