@@ -322,7 +322,7 @@ namespace CommonLib
         /// 入力の最小値(符号付整数)のプロパティ
         /// </summary>
         [Description("入力の最小値(符号付整数)を示します。")]
-        [DefaultValue(0)]
+        [DefaultValue(0L)]
         [Category("カスタム")]
         public long IMinimum
         {
@@ -334,7 +334,7 @@ namespace CommonLib
         /// 入力の最大値(符号付整数)のプロパティ
         /// </summary>
         [Description("入力の最小値(符号付整数)を示します。")]
-        [DefaultValue(32767)]
+        [DefaultValue(32767L)]
         [Category("カスタム")]
         public long IMaximum
         {
@@ -346,7 +346,7 @@ namespace CommonLib
         /// 入力の最小値(符号無整数)のプロパティ
         /// </summary>
         [Description("入力の最小値(符号無整数)を示します。")]
-        [DefaultValue(0u)]
+        [DefaultValue(typeof(ulong), "0")]
         [Category("カスタム")]
         public ulong UMinimum
         {
@@ -358,7 +358,7 @@ namespace CommonLib
         /// 入力の最大値(符号無整数)のプロパティ
         /// </summary>
         [Description("入力の最小値(符号無整数)を示します。")]
-        [DefaultValue(65535ul)]
+        [DefaultValue(typeof(ulong), "65535")]
         [Category("カスタム")]
         public ulong UMaximum
         {
