@@ -549,8 +549,12 @@ public class IniFileAccess {
         try {
             var dat = new List<string>();
             for (int i = 0; i < _key[secidx].Count; i++) {
-                // Comment entries come out as ";text=" because their value is empty.
-                dat.Add(_key[secidx][i] + "=" + _val[secidx][i]);
+                if (_key[secidx][i].StartsWith(';') || _key[secidx][i].StartsWith('#')) {
+                    dat.Add(_key[secidx][i]);   //コメントはそのまま
+                }
+                else {
+                    dat.Add(_key[secidx][i] + "=" + _val[secidx][i]);
+                }
             }
             return dat.ToArray();
         }
