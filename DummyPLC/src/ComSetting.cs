@@ -215,7 +215,7 @@ namespace DummyPLC
                 }
                 if(wk<MIN_MEM_INDEX)
                 {
-                    return 0;
+                    return MIN_MEM_INDEX;
                 }
                 if(wk>MAX_MEM_INDEX)
                 {
@@ -325,15 +325,13 @@ namespace DummyPLC
 
         private void cmbProtocol_SelectedIndexChanged(object sender,EventArgs e)
         {
-            // 2 and 3 are PRTCL_FINS and PRTCL_HI_LINK by item position, so they hold only while
-            // the items are added in constant order.
-            if(this.cmbProtocol.SelectedIndex==2)
+            if(this.cmbProtocol.SelectedIndex==PRTCL_FINS)
             {
                 //asciiにできない(FINS)
                 this.rdoAscii.Enabled=false;
                 this.rdoBinary.Enabled=true;
             }
-            else if(this.cmbProtocol.SelectedIndex==3)
+            else if(this.cmbProtocol.SelectedIndex==PRTCL_HI_LINK)
             {
                 //binaryにできない(上位リンク)
                 this.rdoAscii.Enabled=true;
