@@ -448,11 +448,11 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // INT32の互換性の為に、2WORD取得で対応する
-            short dAH = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx);
+            short dL = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx);
             // The second word is read from the next 4-byte slot, not from the next 2 bytes. This
             // matches how the two-word writers store it.
-            short dAL = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx + 4);
-            return DataConvert.Word2DoubleWord(dAH, dAL);
+            short dH = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx + 4);
+            return DataConvert.Word2DoubleWord(dL, dH);
         }
 
         /// <summary>
@@ -475,9 +475,9 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // UINT32の互換性の為に、2WORD取得で対応する
-            short dAH = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx);
-            short dAL = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx + 4);
-            return DataConvert.S2U(DataConvert.Word2DoubleWord(dAH, dAL));
+            short dL = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx);
+            short dH = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx + 4);
+            return DataConvert.S2U(DataConvert.Word2DoubleWord(dL, dH));
         }
 
         /// <summary>
@@ -548,9 +548,9 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // FLOATの互換性の為に、2WORD取得で対応する
-            short dAH = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx);
-            short dAL = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx + 4);
-            return DataConvert.Word2Single(dAH, dAL);
+            short dL = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx);
+            short dH = _MemAcc.ReadInt16(ofs + PLC_DEVICE_SIZE * idx + 4);
+            return DataConvert.Word2Single(dL, dH);
         }
 
         /// <summary>
@@ -578,11 +578,11 @@ namespace DummyPLC
             long O = ofs + PLC_DEVICE_SIZE * idx;
             // Words are read in slot order and passed to Word2Double in that same order. The
             // writer must use the matching sequence.
-            short dAAH = _MemAcc.ReadInt16(O); O += 4;
-            short dABH = _MemAcc.ReadInt16(O); O += 4;
-            short dACH = _MemAcc.ReadInt16(O); O += 4;
-            short dADH = _MemAcc.ReadInt16(O);
-            return DataConvert.Word2Double(dAAH, dABH, dACH, dADH);
+            short dLL = _MemAcc.ReadInt16(O); O += 4;
+            short dLH = _MemAcc.ReadInt16(O); O += 4;
+            short dHL = _MemAcc.ReadInt16(O); O += 4;
+            short dHH = _MemAcc.ReadInt16(O);
+            return DataConvert.Word2Double(dLL, dLH, dHL, dHH);
         }
 
         /// <summary>
@@ -652,11 +652,11 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // INT32の互換性の為に、2WORD出力で対応する
-            DataConvert.DoubleWord2Word(val, out short dI, out short dL);
+            DataConvert.DoubleWord2Word(val, out short dL, out short dH);
             // The word order must match ReadMemoryINT32: the first output goes at ofs and the
             // second at ofs+4.
-            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx, dI);
-            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx + 4, dL);
+            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx, dL);
+            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx + 4, dH);
         }
 
         /// <summary>
@@ -679,9 +679,9 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // UINT32の互換性の為に、2WORD出力で対応する
-            DataConvert.DoubleWord2Word(val, out short dI, out short dL);
-            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx, dI);
-            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx + 4, dL);
+            DataConvert.DoubleWord2Word(val, out short dL, out short dH);
+            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx, dL);
+            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx + 4, dH);
         }
 
         /// <summary>
@@ -750,9 +750,9 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // FLOATの互換性の為に、2WORD出力で対応する
-            DataConvert.Single2Word(val, out short dA, out short dAL);
-            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx, dA);
-            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx + 4, dAL);
+            DataConvert.Single2Word(val, out short dL, out short dH);
+            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx, dL);
+            _MemAcc.Write(ofs + PLC_DEVICE_SIZE * idx + 4, dH);
         }
 
         /// <summary>
@@ -775,14 +775,14 @@ namespace DummyPLC
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
             // DOUBLEの互換性の為に、4WORD出力で対応する
-            DataConvert.Double2Word(val, out short dAA, out short dAB, out short dAC, out short dAD);
+            DataConvert.Double2Word(val, out short dLL, out short dLH, out short dHL, out short dHH);
             // Four words are written into four consecutive slots, 4 bytes apart, in the order
             // ReadMemoryDOUBLE reads them.
             long O = ofs + PLC_DEVICE_SIZE * idx;
-            _MemAcc.Write(O, dAA); O += 4;
-            _MemAcc.Write(O, dAB); O += 4;
-            _MemAcc.Write(O, dAC); O += 4;
-            _MemAcc.Write(O, dAD);
+            _MemAcc.Write(O, dLL); O += 4;
+            _MemAcc.Write(O, dLH); O += 4;
+            _MemAcc.Write(O, dHL); O += 4;
+            _MemAcc.Write(O, dHH);
         }
 
         /// <summary>
@@ -866,9 +866,9 @@ namespace DummyPLC
             var O = ofs + PLC_DEVICE_SIZE * idx;
             for (int i = 0; i < len; i++)
             {
-                DataConvert.DoubleWord2Word(val[i], out short dI, out short dL);
-                _MemAcc.Write(O, dI); O += 4;
+                DataConvert.DoubleWord2Word(val[i], out short dL, out short dH);
                 _MemAcc.Write(O, dL); O += 4;
+                _MemAcc.Write(O, dH); O += 4;
             }
         }
 
@@ -896,9 +896,9 @@ namespace DummyPLC
             var O = ofs + PLC_DEVICE_SIZE * idx;
             for (int i = 0; i < len; i++)
             {
-                DataConvert.DoubleWord2Word(val[i], out short dI, out short dL);
-                _MemAcc.Write(O, dI); O += 4;
+                DataConvert.DoubleWord2Word(val[i], out short dL, out short dH);
                 _MemAcc.Write(O, dL); O += 4;
+                _MemAcc.Write(O, dH); O += 4;
             }
         }
 
@@ -974,9 +974,9 @@ namespace DummyPLC
             var O = ofs + PLC_DEVICE_SIZE * idx;
             for (int i = 0; i < len; i++)
             {
-                DataConvert.Single2Word(val[i], out short dA, out short dAL);
-                _MemAcc.Write(O, dA); O += 4;
-                _MemAcc.Write(O, dAL); O += 4;
+                DataConvert.Single2Word(val[i], out short dL, out short dH);
+                _MemAcc.Write(O, dL); O += 4;
+                _MemAcc.Write(O, dH); O += 4;
             }
         }
 
@@ -1005,11 +1005,11 @@ namespace DummyPLC
             var O = ofs + PLC_DEVICE_SIZE * idx;
             for (int i = 0; i < len; i++)
             {
-                DataConvert.Double2Word(val[i], out short dAA, out short dAB, out short dAC, out short dAD);
-                _MemAcc.Write(O, dAA); O += 4;
-                _MemAcc.Write(O, dAB); O += 4;
-                _MemAcc.Write(O, dAC); O += 4;
-                _MemAcc.Write(O, dAD); O += 4;
+                DataConvert.Double2Word(val[i], out short dLL, out short dLH, out short dHL, out short dHH);
+                _MemAcc.Write(O, dLL); O += 4;
+                _MemAcc.Write(O, dLH); O += 4;
+                _MemAcc.Write(O, dHL); O += 4;
+                _MemAcc.Write(O, dHH); O += 4;
             }
         }
 
