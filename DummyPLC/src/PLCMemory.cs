@@ -364,11 +364,11 @@ namespace DummyPLC
 
             // 128文字分を書き込む（短い文字列は残りを'\0'で埋めて前の内容を消す）
             var chs = val.PadRight(TX_BLOCK / 2, '\0').ToCharArray();
-            long len = chs.Length;
+            int len = chs.Length;
             // 128文字を超える文字列は128文字で切る
             if (len <= TX_BLOCK / 2)
             {
-                _MemAcc.WriteArray<char>(_OfsTX + idx * TX_BLOCK, chs, 0, (int)len);
+                _MemAcc.WriteArray<char>(_OfsTX + idx * TX_BLOCK, chs, 0, len);
             }
             else
             {
@@ -1026,9 +1026,9 @@ namespace DummyPLC
             if (idx < 0) idx = 0;
             if (idx >= MAX_PLC) idx = MAX_PLC - 1;
 
-            // This is the same base as PLC_DEVICE_SIZE * idx. Only this controller's device memory
-            // is zeroed; the shared vendor, ID, numeric and text regions are left as they are.
-            long O = PLC_DEVICE * idx * 4;
+            // Only this controller's device memory is zeroed; the shared vendor, ID, numeric and
+            // text regions are left as they are.
+            long O = PLC_DEVICE_SIZE * idx;
             for (int i = 0; i < PLC_DEVICE; i++)
             {   // 4バイトずつ設定
                 _MemAcc.Write(O, 0);
