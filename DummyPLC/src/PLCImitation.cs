@@ -150,7 +150,7 @@ namespace DummyPLC
         {
             // BitConverter gives bytes in host order, little-endian on Windows. Length 1 copies
             // only the low byte.
-            byte[] binary = System.BitConverter.GetBytes(Source);
+            byte[] binary = BitConverter.GetBytes(Source);
 
             Destination[DestIdx] = binary[0];
             if (Length < 2)
@@ -168,12 +168,12 @@ namespace DummyPLC
         /// <param name="SrcIndex">コピー元のインデックス</param>
         protected virtual void CopyMemory(out short Destination, byte[] Source, int SrcIndex)
         {
-            Destination = System.BitConverter.ToInt16(Source, SrcIndex);
+            Destination = BitConverter.ToInt16(Source, SrcIndex);
         }
 
         protected virtual void CopyMemory(ref byte[] Destination, int DestIdx, int Source, int Length = 4)
         {
-            byte[] binary = System.BitConverter.GetBytes(Source);
+            byte[] binary = BitConverter.GetBytes(Source);
 
             // Length picks how many low-order bytes are copied, 1 to 4. Anything from 4 up copies
             // all four, and the destination must have room for them.
