@@ -341,7 +341,7 @@ namespace DummyPLC {
 					// Only D, B, F, R, Z and W reach this line. Their bit must be in 0..15, one
 					// bit of a 16-bit word.
 					BitNum = int.Parse(Dev[1]);
-					if (BitNum < 0 | BitNum > 15) return false;
+					if (BitNum < 0 || BitNum > 15) return false;
 				} else {
 					BitNum = -1;
 				}
