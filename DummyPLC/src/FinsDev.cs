@@ -163,7 +163,7 @@ namespace DummyPLC
             // I/O: [<CIO>|<IO>]
                 dif = new DeviceInformation()
             {
-                Index = 0,
+                Index = DEV_BIT_IO,
                 MemSize = DEV_SIZE_IO,
                 Name = "CIO",
                 ComName = "",
@@ -179,7 +179,7 @@ namespace DummyPLC
             // W: [W]
             dif = new DeviceInformation()
             {
-                Index = 1,
+                Index = DEV_BIT_W,
                 MemSize = DEV_SIZE_W,
                 Name = "W",
                 ComName = "W",
@@ -195,7 +195,7 @@ namespace DummyPLC
             // H: [H]
             dif = new DeviceInformation()
             {
-                Index = 2,
+                Index = DEV_BIT_H,
                 MemSize = DEV_SIZE_H,
                 Name = "H",
                 ComName = "H",
@@ -211,7 +211,7 @@ namespace DummyPLC
             // A: [A]
             dif = new DeviceInformation()
             {
-                Index = 3,
+                Index = DEV_BIT_A,
                 MemSize = DEV_SIZE_A,
                 Name = "A",
                 ComName = "A",
@@ -227,7 +227,7 @@ namespace DummyPLC
             // T: [T<TIMER>|TS<STATE>]
             dif = new DeviceInformation()
             {
-                Index = 4,
+                Index = DEV_BIT_T,
                 MemSize = DEV_SIZE_T,
                 Name = "T",
                 ComName = "T",
@@ -259,7 +259,7 @@ namespace DummyPLC
             // C: [C<CNT>|CS<STATE>]
             dif = new DeviceInformation()
             {
-                Index = 5,
+                Index = DEV_BIT_C,
                 MemSize = DEV_SIZE_C,
                 Name = "C",
                 ComName = "C",
@@ -291,7 +291,7 @@ namespace DummyPLC
             // D: [D]
             dif = new DeviceInformation()
             {
-                Index = 6,
+                Index = DEV_BIT_D,
                 MemSize = DEV_SIZE_D,
                 Name = "D",
                 ComName = "D",
@@ -307,7 +307,7 @@ namespace DummyPLC
             // E: [E]
             dif = new DeviceInformation()
             {
-                Index = 7,
+                Index = DEV_BIT_E,
                 MemSize = DEV_SIZE_E0,
                 Name = "E",
                 ComName = "E",
@@ -326,7 +326,7 @@ namespace DummyPLC
                 string nm = "E" + i.ToString("X");
                 dif = new DeviceInformation()
                 {
-                    Index = 8 + i,
+                    Index = DEV_BIT_E0 + i,
                     MemSize = DEV_SIZE_E0,
                     Name = nm,
                     ComName = nm + "_",
@@ -529,7 +529,7 @@ namespace DummyPLC
                 }
                 else if (MIN_BIT_DEV <= DevTyp && DevTyp <= MAX_BIT_DEV)
                 {
-                    if (0 > BitNum || BitNum > DEV_BIT_E7) return false;
+                    if (0 > BitNum || BitNum > 15) return false;
                 }
                 else if (MIN_WORD_DEV <= DevTyp && DevTyp <= MAX_WORD_DEV)
                 {
@@ -765,7 +765,7 @@ namespace DummyPLC
                 else if (DevTyp == DEV_WORD_T) return "TN" + num.ToString();
                 else return "CN" + num.ToString();
             }
-            else if (DevTyp < 100)
+            else if (DevTyp < MIN_WORD_DEV)
             {
                 int num = (BitNum + Offset) / 16;
                 int bit = (BitNum + Offset) % 16;
