@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing.Drawing2D;
 using System.Net;
 using static DummyPLC.PLCImitation;
 
@@ -71,7 +70,7 @@ namespace DummyPLC
                     byte[] l = LocalIP.Address.GetAddressBytes();
                     byte[] r = RemoteIP.Address.GetAddressBytes();
 
-                    MakeTCPNodeAddressData((int)r[3], (int)l[3], ref sdat, out slen);
+                    MakeTCPNodeAddressData(r[3], l[3], ref sdat, out slen);
 
                     _fNodeDone = true;
                 }
@@ -180,7 +179,7 @@ namespace DummyPLC
                 mask >>= 1;
                 sh++;
             }
-            int dlen = (devidx == 4 || devidx == 5) ? cnt - 1 : (sh - 1 + cnt - 1) / 16;
+            int dlen = (devidx == FinsDev.DEV_BIT_T || devidx == FinsDev.DEV_BIT_C) ? cnt - 1 : (sh - 1 + cnt - 1) / 16;
             if (!FinsDev.CheckDeviceNumber(devidx, devnum + dlen))
             {
                 MakeHeaderData(ref rdat, 2, 0x1102, ref sdat, out slen);
@@ -188,10 +187,10 @@ namespace DummyPLC
             }
 
             MakeHeaderData(ref rdat, rlen2, 0, ref sdat, out slen);
-            int ilD = PLCMemory.ReadMemoryINT16(Index, offset);
+            int regdata = PLCMemory.ReadMemoryINT16(Index, offset);
             for (i = 0; i < cnt; i++)
             {
-                if ((ilD & imask) != 0)
+                if ((regdata & imask) != 0)
                 {
                     sdat[slen] = 0x01;
                 }
@@ -206,7 +205,7 @@ namespace DummyPLC
                 {
                     imask = 0x0001;
                     offset += 0x0004;
-                    ilD = PLCMemory.ReadMemoryINT16(Index, offset);
+                    regdata = PLCMemory.ReadMemoryINT16(Index, offset);
                 }
             }
         }
@@ -276,7 +275,7 @@ namespace DummyPLC
 
             if (fErr)
             {
-                MakeHeaderData(ref rdat, 2, (short)0x2604, ref sdat, out slen);
+                MakeHeaderData(ref rdat, 2, 0x2604, ref sdat, out slen);
                 return;
             }
 
@@ -307,7 +306,7 @@ namespace DummyPLC
                     mask >>= 1;
                     sh++;
                 }
-                int dlen = (devidx == 4 || devidx == 5) ? cnt - 1 : (sh - 1 + cnt - 1) / 16;
+                int dlen = (devidx == FinsDev.DEV_BIT_T || devidx == FinsDev.DEV_BIT_C) ? cnt - 1 : (sh - 1 + cnt - 1) / 16;
                 if (!FinsDev.CheckDeviceNumber(devidx, devnum + dlen))
                 {
                     MakeHeaderData(ref rdat, 2, 0x1102, ref sdat, out slen);
@@ -316,17 +315,17 @@ namespace DummyPLC
 
                 for (i = 0; i < cnt; i++)
                 {
-                    int ilD = PLCMemory.ReadMemoryINT16(Index, offset);
+                    int regdata = PLCMemory.ReadMemoryINT16(Index, offset);
                     if (wdat[i] != 0)
                     {
-                        ilD |= imask;
+                        regdata |= imask;
                     }
                     else
                     {
-                        ilD &= ~imask;
+                        regdata &= ~imask;
                     }
 
-                    PLCMemory.WriteMemoryL(Index, offset, ilD & 0x0000ffff);
+                    PLCMemory.WriteMemoryL(Index, offset, regdata & 0x0000ffff);
 
                     imask <<= 1;
                     if (imask >= 0x10000)
@@ -564,32 +563,32 @@ namespace DummyPLC
 
             int bnum = l & 0x00ff;
             int dnum = (l >> 8) & 0x0000ffff;
-            int cmd = (l >> 24) & 0xff;
+            int area = (l >> 24) & 0xff;
             if (bnum < 0 || bnum > 15)
             {
                 return false;
             }
 
-            switch (cmd)
+            switch (area)
             {
                 case 0x30:
                     dev = dnum.ToString() + "." + bnum.ToString();
-                    devidx = 0;
+                    devidx = FinsDev.DEV_BIT_IO;
                     sz1 = 1;
                     break;
                 case 0x31: ///<<< W
                     dev = "W" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 1;
+                    devidx = FinsDev.DEV_BIT_W;
                     sz1 = 1;
                     break;
                 case 0x32: ///<<< H
                     dev = "H" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 2;
+                    devidx = FinsDev.DEV_BIT_H;
                     sz1 = 1;
                     break;
                 case 0x33: ///<<< A
                     dev = "A" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 3;
+                    devidx = FinsDev.DEV_BIT_A;
                     sz1 = 1;
                     break;
                 case 0x09:
@@ -600,25 +599,25 @@ namespace DummyPLC
                     if ((dnum & 0x8000) == 0)
                     {
                         dev = "T" + dnum.ToString();
-                        devidx = 4;
+                        devidx = FinsDev.DEV_BIT_T;
                         sz1 = 1;
                     }
                     else
                     {
                         dnum &= 0x7fff;
                         dev = "C" + dnum.ToString();
-                        devidx = 5;
+                        devidx = FinsDev.DEV_BIT_C;
                         sz1 = 1;
                     }
                     break;
                 case 0x02: ///<<< DM
                     dev = "D" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 6;
+                    devidx = FinsDev.DEV_BIT_D;
                     sz1 = 1;
                     break;
                 case 0x0A: ///<<< EM
                     dev = "E" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 7;
+                    devidx = FinsDev.DEV_BIT_E;
                     sz1 = 1;
                     break;
                 case 0x20:
@@ -637,9 +636,9 @@ namespace DummyPLC
                 case 0x2D:
                 case 0x2E:
                 case 0x2F:
-                    int num = (cmd - 0x20);
+                    int num = (area - 0x20);
                     dev = "E" + num.ToString("X") + "_" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 8 + num;
+                    devidx = FinsDev.DEV_BIT_E0 + num;
                     sz1 = 1;
                     break;
                 case 0xe0:
@@ -651,9 +650,9 @@ namespace DummyPLC
                 case 0xe6:
                 case 0xe7:
                 case 0xe8:
-                    num = (cmd - 0xe0);
+                    num = (area - 0xe0);
                     dev = "E" + (num + 0x10).ToString("X") + "_" + dnum.ToString() + "." + bnum.ToString();
-                    devidx = 24 + num;
+                    devidx = FinsDev.DEV_BIT_E10 + num;
                     sz1 = 1;
                     break;
                 case 0xb0: ///<<< CIO
@@ -662,7 +661,7 @@ namespace DummyPLC
                         return false;
                     }
                     dev = dnum.ToString();
-                    devidx = 100;
+                    devidx = FinsDev.DEV_WORD_IO;
                     sz1 = 2;
                     break;
                 case 0xb1: ///<<< W
@@ -671,7 +670,7 @@ namespace DummyPLC
                         return false;
                     }
                     dev = "W" + dnum.ToString();
-                    devidx = 101;
+                    devidx = FinsDev.DEV_WORD_W;
                     sz1 = 2;
                     break;
                 case 0xb2: ///<<< H
@@ -680,7 +679,7 @@ namespace DummyPLC
                         return false;
                     }
                     dev = "H" + dnum.ToString();
-                    devidx = 102;
+                    devidx = FinsDev.DEV_WORD_H;
                     sz1 = 2;
                     break;
                 case 0xb3: ///<<< A
@@ -689,7 +688,7 @@ namespace DummyPLC
                         return false;
                     }
                     dev = "A" + dnum.ToString();
-                    devidx = 103;
+                    devidx = FinsDev.DEV_WORD_A;
                     sz1 = 2;
                     break;
                 case 0x89:
@@ -700,14 +699,14 @@ namespace DummyPLC
                     if ((dnum & 0x8000) == 0)
                     {
                         dev = "TN" + dnum.ToString();
-                        devidx = 104;
+                        devidx = FinsDev.DEV_WORD_T;
                         sz1 = 2;
                     }
                     else
                     {
                         dnum &= 0x7fff;
                         dev = "CN" + dnum.ToString();
-                        devidx = 105;
+                        devidx = FinsDev.DEV_WORD_C;
                         sz1 = 2;
                     }
                     break;
@@ -717,7 +716,7 @@ namespace DummyPLC
                         return false;
                     }
                     dev = "D" + dnum.ToString();
-                    devidx = 106;
+                    devidx = FinsDev.DEV_WORD_D;
                     sz1 = 2;
                     break;
                 case 0x98: ///<<< EM
@@ -726,7 +725,7 @@ namespace DummyPLC
                         return false;
                     }
                     dev = "E" + dnum.ToString();
-                    devidx = 107;
+                    devidx = FinsDev.DEV_WORD_E;
                     sz1 = 2;
                     break;
                 case 0xa0:
@@ -749,9 +748,9 @@ namespace DummyPLC
                     {
                         return false;
                     }
-                    num = (cmd - 0xA0);
+                    num = (area - 0xA0);
                     dev = "E" + num.ToString("X") + "_" + dnum.ToString();
-                    devidx = 108 + num;
+                    devidx = FinsDev.DEV_WORD_E0 + num;
                     sz1 = 2;
                     break;
                 case 0x50:
@@ -783,9 +782,9 @@ namespace DummyPLC
                     {
                         return false;
                     }
-                    num = (cmd - 0x50);
+                    num = (area - 0x50);
                     dev = "E" + num.ToString("X") + "_" + dnum.ToString();
-                    devidx = 108 + num;
+                    devidx = FinsDev.DEV_WORD_E0 + num;
                     sz1 = 2;
                     break;
                 default:
@@ -992,7 +991,7 @@ namespace DummyPLC
             if (SeparateDevice(Device, out int t, out int n, out int m))
             {
                 int t2 = t;
-                if (t2 >= 100 && t2 != 104 && t2 != 105)
+                if (t2 >= 100 && t2 != FinsDev.DEV_WORD_T && t2 != FinsDev.DEV_WORD_C)
                 {
                     t2 -= 100;
                 }
@@ -1017,11 +1016,11 @@ namespace DummyPLC
             if (SeparateDevice(Device, out int t, out int n, out int m))
             {
                 int t2 = t;
-                if (t2 == 4 || t2 == 5)
+                if (t2 == FinsDev.DEV_BIT_T || t2 == FinsDev.DEV_BIT_C)
                 {
                     n &= ~0x000f;
                 }
-                else if (t2 >= 100 && t2 != 104 && t2 != 105)
+                else if (t2 >= 100 && t2 != FinsDev.DEV_WORD_T && t2 != FinsDev.DEV_WORD_C)
                 {
                     t2 -= 100;
                 }
