@@ -121,7 +121,7 @@ namespace DummyPLC
                 return;
             }
             //ファイルレジスタを読み出した場合
-            if (devidx >= 8)
+            if (devidx >= F3Dev.DEV_IDX_D)
             {
                 MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                 return;
@@ -145,7 +145,6 @@ namespace DummyPLC
                 MakeHeaderErrorData(cmd, 0x02, ref sdat, out slen);
                 return;
             }
-            short tmpnum = len;
             // Check the last bit, len-1 devices on, so the whole run must exist, not just the
             // starting device. Example: a start of 100 with len 16 checks device 115.
             if (F3Dev.RemakeDevice(dev, len-1) == "" || !F3Dev.GetMemoryIndex(dev, out offset, out mask))
@@ -154,7 +153,7 @@ namespace DummyPLC
                 return;
             }
             //データ作成
-            MakeHeaderData(ref rdat, tmpnum, ref sdat, out slen);
+            MakeHeaderData(ref rdat, len, ref sdat, out slen);
             if (IsAscii)
             {
                 //ASCII形式
@@ -237,7 +236,7 @@ namespace DummyPLC
                 return;
             }
             //Xまたはファイルレジスタの場合はエラー
-            if (devidx == 0 || devidx >= 8)
+            if (devidx == F3Dev.DEV_IDX_X || devidx >= F3Dev.DEV_IDX_D)
             {
                 MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                 return;
@@ -361,7 +360,7 @@ namespace DummyPLC
                     return;
                 }
                 //F3ではファイルレジスタを読み出した場合はエラー
-                if (devidx >= 8)
+                if (devidx >= F3Dev.DEV_IDX_D)
                 {
                     MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                     return;
@@ -477,7 +476,7 @@ namespace DummyPLC
                     return;
                 }
                 //Xまたはファイルレジスタを書き込んだ場合はエラー
-                if (devidx == 0 || devidx >= 8)
+                if (devidx == F3Dev.DEV_IDX_X || devidx >= F3Dev.DEV_IDX_D)
                 {
                     MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                     return;
@@ -575,7 +574,7 @@ namespace DummyPLC
             retlen = (short)(len * 2);
             // Word devices only need the range devnum..devnum+len-1. Bit devices need 16 bits per
             // word, checked further down.
-            if (devidx >= 8)
+            if (devidx >= F3Dev.DEV_IDX_D)
             {
                 //ワード単位
                 if (!F3Dev.CheckDeviceNumber(devidx, devnum+len-1) || !F3Dev.GetMemoryIndex(dev, out getofs, out mask))
@@ -732,7 +731,7 @@ namespace DummyPLC
                 return;
             }
             //Xを書き込んだ場合はエラー
-            if (devidx == 0)
+            if (devidx == F3Dev.DEV_IDX_X)
             {
                 MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                 return;
@@ -775,7 +774,7 @@ namespace DummyPLC
                 MakeHeaderErrorData(cmd, 0x02, ref sdat, out slen);
                 return;
             }
-            if (devidx >= 8)
+            if (devidx >= F3Dev.DEV_IDX_D)
             {
                 //ワード単位
                 if (!F3Dev.CheckDeviceNumber(devidx, devnum+len-1) || !F3Dev.GetMemoryIndex(dev, out putofs, out mask))
@@ -784,7 +783,7 @@ namespace DummyPLC
                     return;
                 }
                 // A direct write of len words starting at putofs.
-                PLCMemory.WriteMemory(Index, putofs, vals.ToArray(), (int)len);
+                PLCMemory.WriteMemory(Index, putofs, vals.ToArray(), len);
             }
             else
             {
@@ -885,7 +884,7 @@ namespace DummyPLC
                 // Bit devices (7 and below) need devnum+15 valid to supply a full 16 bits, while
                 // word devices need only their own number. Out-of-range gives 0x05 here, unlike
                 // the bit random commands.
-                if ((devidx <= 7 && F3Dev.RemakeDevice(dev, 15) == "") || (devidx >= 8 && !F3Dev.CheckDeviceNumber(devidx, devnum)))
+                if ((devidx <= F3Dev.DEV_IDX_L && F3Dev.RemakeDevice(dev, 15) == "") || (devidx >= F3Dev.DEV_IDX_D && !F3Dev.CheckDeviceNumber(devidx, devnum)))
                 {
                     MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                     return;
@@ -908,7 +907,7 @@ namespace DummyPLC
                 for (i = 0; i < len; i++)
                 {
                     F3Dev.GetMemoryIndex(devname[i], out getofs, out mask);
-                    if (devtbl[i] <= 7)
+                    if (devtbl[i] <= F3Dev.DEV_IDX_L)
                     {
                         regdata = 0;
                         int dt2 = PLCMemory.ReadMemoryINT16(Index, getofs);
@@ -959,7 +958,7 @@ namespace DummyPLC
                 for (i = 0; i < len; i++)
                 {
                     F3Dev.GetMemoryIndex(devname[i], out getofs, out mask);
-                    if (devtbl[i] <= 7)
+                    if (devtbl[i] <= F3Dev.DEV_IDX_L)
                     {
                         regdata = 0;
                         int dt2 = PLCMemory.ReadMemoryINT16(Index, getofs);
@@ -1012,7 +1011,7 @@ namespace DummyPLC
             List<string> devname = new List<string>();
             List<short> vals = new List<short>();
             short len;
-            long getofs;
+            long putofs;
             int mask;
 
             //長さ情報
@@ -1045,12 +1044,12 @@ namespace DummyPLC
                     return;
                 }
                 //Xを書き込んだ場合はエラー
-                if (devidx == 0)
+                if (devidx == F3Dev.DEV_IDX_X)
                 {
                     MakeHeaderErrorData(cmd, 0x08, ref sdat, out slen);
                     return;
                 }
-                if ((devidx <= 7 && F3Dev.RemakeDevice(dev, 15) == "") || (devidx >= 8 && !F3Dev.CheckDeviceNumber(devidx, devnum)))
+                if ((devidx <= F3Dev.DEV_IDX_L && F3Dev.RemakeDevice(dev, 15) == "") || (devidx >= F3Dev.DEV_IDX_D && !F3Dev.CheckDeviceNumber(devidx, devnum)))
                 {
                     MakeHeaderErrorData(cmd, 0x05, ref sdat, out slen);
                     return;
@@ -1076,11 +1075,11 @@ namespace DummyPLC
             for (i = 0; i < len; i++)
             {
                 int regdata;
-                F3Dev.GetMemoryIndex(devname[i], out getofs, out mask);
-                if (devtbl[i] <= 7)
+                F3Dev.GetMemoryIndex(devname[i], out putofs, out mask);
+                if (devtbl[i] <= F3Dev.DEV_IDX_L)
                 {
                     //ビット単位
-                    regdata = PLCMemory.ReadMemoryINT16(Index, getofs);
+                    regdata = PLCMemory.ReadMemoryINT16(Index, putofs);
                     int dt2 = vals[i];
                     int m = 0x00000001;
                     for (j = 0; j < 16; j++)
@@ -1098,22 +1097,22 @@ namespace DummyPLC
                         {
                             // Store the finished word before moving to the next slot, and read
                             // that next slot so the bits outside the written range are kept.
-                            PLCMemory.WriteMemoryL(Index, getofs, regdata & 0xffff);
+                            PLCMemory.WriteMemoryL(Index, putofs, regdata & 0xffff);
                             mask = 1;
-                            getofs += 4;
-                            regdata = PLCMemory.ReadMemoryINT16(Index, getofs);
+                            putofs += 4;
+                            regdata = PLCMemory.ReadMemoryINT16(Index, putofs);
                         }
                         m <<= 1;
                     }
                     if (mask != 1)
                     {
-                        PLCMemory.WriteMemoryL(Index, getofs, regdata & 0xffff);
+                        PLCMemory.WriteMemoryL(Index, putofs, regdata & 0xffff);
                     }
                 }
                 else
                 {
                     //ワード単位
-                    PLCMemory.WriteMemory(Index, getofs, vals[i]);
+                    PLCMemory.WriteMemory(Index, putofs, vals[i]);
                 }
             }
             //データ作成
@@ -1294,52 +1293,52 @@ namespace DummyPLC
                         case "X":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "X" + temp.ToString();
-                            devidx = 0;
+                            devidx = F3Dev.DEV_IDX_X;
                             break;
                         case "Y":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "Y" + temp.ToString();
-                            devidx = 1;
+                            devidx = F3Dev.DEV_IDX_Y;
                             break;
                         case "I":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "I" + temp.ToString();
-                            devidx = 2;
+                            devidx = F3Dev.DEV_IDX_I;
                             break;
                         case "E":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "E" + temp.ToString();
-                            devidx = 3;
+                            devidx = F3Dev.DEV_IDX_E;
                             break;
                         case "M":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "M" + temp.ToString();
-                            devidx = 4;
+                            devidx = F3Dev.DEV_IDX_M;
                             break;
                         case "T":
                             if (str.StartsWith("TU"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "TU" + temp.ToString();
-                                devidx = 5;
+                                devidx = F3Dev.DEV_IDX_TU;
                             }
                             else if (str.StartsWith("TS"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "TS" + temp.ToString();
-                                devidx = 15;
+                                devidx = F3Dev.DEV_IDX_TS;
                             }
                             else if (str.StartsWith("TP"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "TP" + temp.ToString();
-                                devidx = 16;
+                                devidx = F3Dev.DEV_IDX_TP;
                             }
                             else if (str.StartsWith("TI"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "TI" + temp.ToString();
-                                devidx = 17;
+                                devidx = F3Dev.DEV_IDX_TI;
                             }
                             else
                             {
@@ -1351,25 +1350,25 @@ namespace DummyPLC
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "CU" + temp.ToString();
-                                devidx = 6;
+                                devidx = F3Dev.DEV_IDX_CU;
                             }
                             else if (str.StartsWith("CS"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "CS" + temp.ToString();
-                                devidx = 18;
+                                devidx = F3Dev.DEV_IDX_CS;
                             }
                             else if (str.StartsWith("CP"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "CP" + temp.ToString();
-                                devidx = 19;
+                                devidx = F3Dev.DEV_IDX_CP;
                             }
                             else if (str.StartsWith("CI"))
                             {
                                 temp = int.Parse(str.Substring(2, str.Length - 2));
                                 dev = "CI" + temp.ToString();
-                                devidx = 20;
+                                devidx = F3Dev.DEV_IDX_CI;
                             }
                             else
                             {
@@ -1379,42 +1378,42 @@ namespace DummyPLC
                         case "L":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "L" + temp.ToString();
-                            devidx = 7;
+                            devidx = F3Dev.DEV_IDX_L;
                             break;
                         case "D":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "D" + temp.ToString();
-                            devidx = 8;
+                            devidx = F3Dev.DEV_IDX_D;
                             break;
                         case "B":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "B" + temp.ToString();
-                            devidx = 9;
+                            devidx = F3Dev.DEV_IDX_B;
                             break;
                         case "F":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "F" + temp.ToString();
-                            devidx = 10;
+                            devidx = F3Dev.DEV_IDX_F;
                             break;
                         case "R":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "R" + temp.ToString();
-                            devidx = 11;
+                            devidx = F3Dev.DEV_IDX_R;
                             break;
                         case "V":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "V" + temp.ToString();
-                            devidx = 12;
+                            devidx = F3Dev.DEV_IDX_V;
                             break;
                         case "Z":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "Z" + temp.ToString();
-                            devidx = 13;
+                            devidx = F3Dev.DEV_IDX_Z;
                             break;
                         case "W":
                             temp = int.Parse(str.Substring(1, str.Length - 1));
                             dev = "W" + temp.ToString();
-                            devidx = 14;
+                            devidx = F3Dev.DEV_IDX_W;
                             break;
                         default:
                             return false;
@@ -1443,87 +1442,87 @@ namespace DummyPLC
                 {
                     case 0x18:
                         dev = "X" + temp.ToString();
-                        devidx = 0;
+                        devidx = F3Dev.DEV_IDX_X;
                         break;
                     case 0x19:
                         dev = "Y" + temp.ToString();
-                        devidx = 1;
+                        devidx = F3Dev.DEV_IDX_Y;
                         break;
                     case 0x09:
                         dev = "I" + temp.ToString();
-                        devidx = 2;
+                        devidx = F3Dev.DEV_IDX_I;
                         break;
                     case 0x05:
                         dev = "E" + temp.ToString();
-                        devidx = 3;
+                        devidx = F3Dev.DEV_IDX_E;
                         break;
                     case 0x0D:
                         dev = "M" + temp.ToString();
-                        devidx = 4;
+                        devidx = F3Dev.DEV_IDX_M;
                         break;
                     case 0x14:
                         dev = "TU" + temp.ToString();
-                        devidx = 5;
+                        devidx = F3Dev.DEV_IDX_TU;
                         break;
                     case 0x03:
                         dev = "CU" + temp.ToString();
-                        devidx = 6;
+                        devidx = F3Dev.DEV_IDX_CU;
                         break;
                     case 0x0C:
                         dev = "L" + temp.ToString();
-                        devidx = 7;
+                        devidx = F3Dev.DEV_IDX_L;
                         break;
                     case 0x04:
                         dev = "D" + temp.ToString();
-                        devidx = 8;
+                        devidx = F3Dev.DEV_IDX_D;
                         break;
                     case 0x02:
                         dev = "B" + temp.ToString();
-                        devidx = 9;
+                        devidx = F3Dev.DEV_IDX_B;
                         break;
                     case 0x06:
                         dev = "F" + temp.ToString();
-                        devidx = 10;
+                        devidx = F3Dev.DEV_IDX_F;
                         break;
                     case 0x12:
                         dev = "R" + temp.ToString();
-                        devidx = 11;
+                        devidx = F3Dev.DEV_IDX_R;
                         break;
                     case 0x16:
                         dev = "V" + temp.ToString();
-                        devidx = 12;
+                        devidx = F3Dev.DEV_IDX_V;
                         break;
                     case 0x1A:
                         dev = "Z" + temp.ToString();
-                        devidx = 13;
+                        devidx = F3Dev.DEV_IDX_Z;
                         break;
                     case 0x17:
                         dev = "W" + temp.ToString();
-                        devidx = 14;
+                        devidx = F3Dev.DEV_IDX_W;
                         break;
                     case 0x20:
                         dev = "TS" + temp.ToString();
-                        devidx = 15;
+                        devidx = F3Dev.DEV_IDX_TS;
                         break;
                     case 0x21:
                         dev = "TP" + temp.ToString();
-                        devidx = 16;
+                        devidx = F3Dev.DEV_IDX_TP;
                         break;
                     case 0x25:
                         dev = "TI" + temp.ToString();
-                        devidx = 17;
+                        devidx = F3Dev.DEV_IDX_TI;
                         break;
                     case 0x30:
                         dev = "CS" + temp.ToString();
-                        devidx = 18;
+                        devidx = F3Dev.DEV_IDX_CS;
                         break;
                     case 0x31:
                         dev = "CP" + temp.ToString();
-                        devidx = 19;
+                        devidx = F3Dev.DEV_IDX_CP;
                         break;
                     case 0x35:
                         dev = "CI" + temp.ToString();
-                        devidx = 20;
+                        devidx = F3Dev.DEV_IDX_CI;
                         break;
                     default:
                         return false;
@@ -1539,7 +1538,7 @@ namespace DummyPLC
             // X/Y numbers are laid out as digits: x up to 7, then a 2-digit y from 1 to 16, then a
             // 2-digit z from 1 to 64. Example: 10203 gives x=1, y=2, z=3. Numbers below 201 cannot
             // pass, since y would be 0 or z would be out of range.
-            if (devidx == 0 || devidx == 1)
+            if (devidx == F3Dev.DEV_IDX_X || devidx == F3Dev.DEV_IDX_Y)
             {
                 if (temp < 201)
                 {
@@ -1561,7 +1560,7 @@ namespace DummyPLC
                     return false;
                 }
             }
-            else if (devidx == 7 || devidx == 14)
+            else if (devidx == F3Dev.DEV_IDX_L || devidx == F3Dev.DEV_IDX_W)
             {
                 int x = temp / 10000;
                 int y = temp % 10000;
@@ -1604,7 +1603,7 @@ namespace DummyPLC
                 }
                 // short.TryParse accepts a leading sign or surrounding spaces, so " 5" or "-1"
                 // parses; the callers' 1..N checks catch values that are too small.
-                return short.TryParse((string)str, out dat);
+                return short.TryParse(str, out dat);
             }
             if (!HasRecvData(idx, 2))
             {
@@ -1792,7 +1791,7 @@ namespace DummyPLC
                 {
                     if (info.Index == devidx)
                     {
-                        if (devidx <= 7)
+                        if (devidx <= F3Dev.DEV_IDX_L)
                         {
                             Offset = Offset * 16;
                         }
@@ -1812,30 +1811,30 @@ namespace DummyPLC
                 {
                     if (info.Index == devidx)
                     {
-                        if (devidx <= 7)
+                        if (devidx <= F3Dev.DEV_IDX_L)
                         {
                             // For X/Y only the last two-digit field is aligned. Example: 10220 has
                             // a last field of 20, so it becomes 10217.
-                            if (devidx == 0 || devidx == 1)
+                            if (devidx == F3Dev.DEV_IDX_X || devidx == F3Dev.DEV_IDX_Y)
                             {
                                 //X / Yの場合
-                                int b = num / 10000;
-                                int m = (num % 10000) / 100;
-                                int f = num % 100;
-                                f--;
-                                f &= ~(16 - 1);
-                                f++;
-                                num = b * 10000 + m * 100 + f;
+                                int dec = num / 10000;
+                                int sta = (num % 10000) / 100;
+                                int cnt = num % 100;
+                                cnt--;
+                                cnt &= ~(16 - 1);
+                                cnt++;
+                                num = dec * 10000 + sta * 100 + cnt;
                             }
-                            else if (devidx == 7)
+                            else if (devidx == F3Dev.DEV_IDX_L)
                             {
                                 //Lの場合
-                                int b = num / 10000;
-                                int w = (num % 10000);
-                                w--;
-                                w &= ~(16 - 1);
-                                w++;
-                                num = b * 10000 + w;
+                                int dec = num / 10000;
+                                int cnt = (num % 10000);
+                                cnt--;
+                                cnt &= ~(16 - 1);
+                                cnt++;
+                                num = dec * 10000 + cnt;
                             }
                             else
                             {
