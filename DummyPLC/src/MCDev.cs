@@ -57,9 +57,7 @@ public class MCDev
     public const int DEV_SIZE_RSV = 44888;
     /// <summary>
     /// Device kind numbers. These are also the indexes into the offset list and into the array from
-    /// GetAvailableDeviceInfo, so they must stay dense and in this order. SeparateDevice and
-    /// GetMemoryIndex use several of them as bare numbers, which would also have to change if any
-    /// value moved.
+    /// GetAvailableDeviceInfo, so they must stay dense and in this order.
     /// </summary>
     public const int DEV_IDX_SM = 0;
     public const int DEV_IDX_SD = 1;
@@ -921,42 +919,42 @@ public class MCDev
             // example, "DX" must be tested before "D", "SM" before "S" and "ZR" before "Z". A lone
             // letter with no digits, such as "D" or "T", makes Substring or int.Parse throw, and
             // the catch turns that into false.
-            switch (sp[0].Substring(0, 1) ?? "")
+            switch (sp[0].Substring(0, 1))
             {
                 case "X":
-                    DevTyp = 2;
+                    DevTyp = DEV_IDX_X;
                     // X uses NumberStyles.HexNumber, which accepts only hex digits with no sign,
                     // so "X1F" gives 31.
                     DevNum = int.Parse(sp[0][1..], System.Globalization.NumberStyles.HexNumber);
                     break;
 
                 case "Y":
-                    DevTyp = 3;
+                    DevTyp = DEV_IDX_Y;
                     DevNum = int.Parse(sp[0][1..], System.Globalization.NumberStyles.HexNumber);
                     break;
 
                 case "M":
-                    DevTyp = 4;
+                    DevTyp = DEV_IDX_M;
                     DevNum = int.Parse(sp[0][1..]);
                     break;
 
                 case "F":
-                    DevTyp = 6;
+                    DevTyp = DEV_IDX_F;
                     DevNum = int.Parse(sp[0][1..]);
                     break;
 
                 case "V":
-                    DevTyp = 7;
+                    DevTyp = DEV_IDX_V;
                     DevNum = int.Parse(sp[0][1..]);
                     break;
 
                 case "B":
-                    DevTyp = 8;
+                    DevTyp = DEV_IDX_B;
                     DevNum = int.Parse(sp[0][1..], System.Globalization.NumberStyles.HexNumber);
                     break;
 
                 case "W":
-                    DevTyp = MCDev.DEV_IDX_W;
+                    DevTyp = DEV_IDX_W;
                     DevNum = int.Parse(sp[0][1..], System.Globalization.NumberStyles.HexNumber);
                     break;
 
@@ -965,14 +963,14 @@ public class MCDev
                 case "R":
                     // RD
                     // R
-                    if ((sp[0].Substring(1, 1) ?? "") == "D")
+                    if (sp[0].Substring(1, 1) == "D")
                     {
-                        DevTyp = MCDev.DEV_IDX_RD;
+                        DevTyp = DEV_IDX_RD;
                         DevNum = int.Parse(sp[0][2..]);
                     }
                     else
                     {
-                        DevTyp = MCDev.DEV_IDX_R;
+                        DevTyp = DEV_IDX_R;
                         DevNum = int.Parse(sp[0][1..]);
                     }
 
@@ -982,18 +980,18 @@ public class MCDev
                     // DX
                     // DY
                     // D
-                    switch (sp[0].Substring(1, 1) ?? "")
+                    switch (sp[0].Substring(1, 1))
                     {
                         case "X":
-                            DevTyp = MCDev.DEV_IDX_DX;
+                            DevTyp = DEV_IDX_DX;
                             DevNum = int.Parse(sp[0][2..], System.Globalization.NumberStyles.HexNumber);
                             break;
                         case "Y":
-                            DevTyp = MCDev.DEV_IDX_DY;
+                            DevTyp = DEV_IDX_DY;
                             DevNum = int.Parse(sp[0][2..], System.Globalization.NumberStyles.HexNumber);
                             break;
                         default:
-                            DevTyp = 9;
+                            DevTyp = DEV_IDX_D;
                             DevNum = int.Parse(sp[0][1..]);
                             break;
                     }
@@ -1004,24 +1002,24 @@ public class MCDev
                     // TS
                     // TC
                     // TN
-                    switch (sp[0].Substring(1, 1) ?? "")
+                    switch (sp[0].Substring(1, 1))
                     {
                         case "S":
-                            DevTyp = MCDev.DEV_IDX_TS;
+                            DevTyp = DEV_IDX_TS;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         case "C":
-                            DevTyp = MCDev.DEV_IDX_TC;
+                            DevTyp = DEV_IDX_TC;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         case "N":
-                            DevTyp = MCDev.DEV_IDX_TN;
+                            DevTyp = DEV_IDX_TN;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         default:
                             // A bare "T" followed by digits is taken as a timer contact, the same
                             // as TS.
-                            DevTyp = MCDev.DEV_IDX_TS;
+                            DevTyp = DEV_IDX_TS;
                             DevNum = int.Parse(sp[0][1..]);
                             break;
                     }
@@ -1034,51 +1032,51 @@ public class MCDev
                     // LC
                     // LZ
                     // L
-                    switch (sp[0].Substring(1, 1) ?? "")
+                    switch (sp[0].Substring(1, 1))
                     {
                         // "LT" with no S, C or N after it is taken as LTS, and its number starts
                         // right after "LT".
                         case "T":
-                            switch (sp[0].Substring(2, 1) ?? "")
+                            switch (sp[0].Substring(2, 1))
                             {
                                 case "S":       // LTS
-                                    DevTyp = MCDev.DEV_IDX_LTS;
+                                    DevTyp = DEV_IDX_LTS;
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 case "C":       // LTC
-                                    DevTyp = MCDev.DEV_IDX_LTC;
+                                    DevTyp = DEV_IDX_LTC;
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 case "N":       // LTN
-                                    DevTyp = MCDev.DEV_IDX_LTN;
+                                    DevTyp = DEV_IDX_LTN;
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 default:        // LTS
-                                    DevTyp = MCDev.DEV_IDX_LTS;
+                                    DevTyp = DEV_IDX_LTS;
                                     DevNum = int.Parse(sp[0][2..]);
                                     break;
                             }
                             break;
 
                         case "S":       // LST
-                            if ((sp[0].Substring(2, 1) ?? "") == "T")
+                            if (sp[0].Substring(2, 1) == "T")
                             {
-                                switch (sp[0].Substring(3, 1) ?? "")
+                                switch (sp[0].Substring(3, 1))
                                 {
                                     case "S":       // LSTS
-                                        DevTyp = MCDev.DEV_IDX_LSTS;
+                                        DevTyp = DEV_IDX_LSTS;
                                         DevNum = int.Parse(sp[0][4..]);
                                         break;
                                     case "C":       // LSTC
-                                        DevTyp = MCDev.DEV_IDX_LSTC;
+                                        DevTyp = DEV_IDX_LSTC;
                                         DevNum = int.Parse(sp[0][4..]);
                                         break;
                                     case "N":       // LSTN
-                                        DevTyp = MCDev.DEV_IDX_LSTN;
+                                        DevTyp = DEV_IDX_LSTN;
                                         DevNum = int.Parse(sp[0][4..]);
                                         break;
                                     default:        // LSTS
-                                        DevTyp = MCDev.DEV_IDX_LSTS;
+                                        DevTyp = DEV_IDX_LSTS;
                                         DevNum = int.Parse(sp[0][3..]);
                                         break;
                                 }
@@ -1091,22 +1089,22 @@ public class MCDev
 
                         // "LC" with no S, C or N after it is taken as LCS.
                         case "C":       // LC
-                            switch (sp[0].Substring(2, 1) ?? "")
+                            switch (sp[0].Substring(2, 1))
                             {
                                 case "S":       // LCS
-                                    DevTyp = MCDev.DEV_IDX_LCS;
+                                    DevTyp = DEV_IDX_LCS;
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 case "C":       // LCC
-                                    DevTyp = MCDev.DEV_IDX_LCC;
+                                    DevTyp = DEV_IDX_LCC;
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 case "N":       // LCN
-                                    DevTyp = MCDev.DEV_IDX_LCN;
+                                    DevTyp = DEV_IDX_LCN;
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 default:        // LCS
-                                    DevTyp = MCDev.DEV_IDX_LCS;
+                                    DevTyp = DEV_IDX_LCS;
                                     DevNum = int.Parse(sp[0][2..]);
                                     break;
                             }
@@ -1115,12 +1113,12 @@ public class MCDev
                         // The L branch must test LZ before falling through to the plain latch
                         // relay L.
                         case "Z":
-                            DevTyp = MCDev.DEV_IDX_LZ;
+                            DevTyp = DEV_IDX_LZ;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
 
                         default:
-                            DevTyp = 5;
+                            DevTyp = DEV_IDX_L;
                             DevNum = int.Parse(sp[0][1..]);
                             break;
                     }
@@ -1137,15 +1135,15 @@ public class MCDev
                     // SW
                     // ST  SS, SC
                     // S
-                    switch (sp[0].Substring(1, 1) ?? "")
+                    switch (sp[0].Substring(1, 1))
                     {
                         case "M":
-                            DevTyp = 0;
+                            DevTyp = DEV_IDX_SM;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
 
                         case "D":
-                            DevTyp = 1;
+                            DevTyp = DEV_IDX_SD;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
 
@@ -1178,7 +1176,7 @@ public class MCDev
                         // "STC" and "STN". A bare "ST" followed by digits means SS, and its number
                         // starts after "ST".
                         case "T":
-                            switch (sp[0].Substring(2, 1) ?? "")
+                            switch (sp[0].Substring(2, 1))
                             {
                                 case "S":       //SS
                                     DevTyp = DEV_IDX_SS;
@@ -1193,14 +1191,14 @@ public class MCDev
                                     DevNum = int.Parse(sp[0][3..]);
                                     break;
                                 default:        //SS
-                                    DevTyp = MCDev.DEV_IDX_SS;
+                                    DevTyp = DEV_IDX_SS;
                                     DevNum = int.Parse(sp[0][2..]);
                                     break;
                             }
                             break;
 
                         default:
-                            DevTyp = MCDev.DEV_IDX_S;
+                            DevTyp = DEV_IDX_S;
                             DevNum = int.Parse(sp[0][1..]);
                             break;
                     }
@@ -1210,24 +1208,24 @@ public class MCDev
                     // CS
                     // CC
                     // CN
-                    switch (sp[0].Substring(1, 1) ?? "")
+                    switch (sp[0].Substring(1, 1))
                     {
                         case "S":
-                            DevTyp = MCDev.DEV_IDX_CS;
+                            DevTyp = DEV_IDX_CS;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         case "C":
-                            DevTyp = MCDev.DEV_IDX_CC;
+                            DevTyp = DEV_IDX_CC;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         case "N":
-                            DevTyp = MCDev.DEV_IDX_CN;
+                            DevTyp = DEV_IDX_CN;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         // A bare "C" followed by digits is taken as a counter contact, the same as
                         // CS.
                         default:
-                            DevTyp = MCDev.DEV_IDX_CS;
+                            DevTyp = DEV_IDX_CS;
                             DevNum = int.Parse(sp[0][1..]);
                             break;
                     }
@@ -1236,19 +1234,19 @@ public class MCDev
                 case "Z":
                     // ZR
                     // Z
-                    switch (sp[0].Substring(1, 1) ?? "")
+                    switch (sp[0].Substring(1, 1))
                     {
                         case "R":
-                            DevTyp = MCDev.DEV_IDX_ZR;
+                            DevTyp = DEV_IDX_ZR;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         // "ZZ" is accepted as a second spelling of the index register Z.
                         case "Z":
-                            DevTyp = MCDev.DEV_IDX_Z;
+                            DevTyp = DEV_IDX_Z;
                             DevNum = int.Parse(sp[0][2..]);
                             break;
                         default:
-                            DevTyp = MCDev.DEV_IDX_Z;
+                            DevTyp = DEV_IDX_Z;
                             DevNum = int.Parse(sp[0][1..]);
                             break;
                     }
@@ -1264,7 +1262,7 @@ public class MCDev
             {
                 return false;
             }
-            if (DevTyp < MCDev.MIN_DEV || MCDev.MAX_DEV < DevTyp)
+            if (DevTyp < MIN_DEV || MAX_DEV < DevTyp)
             {
                 return false;
             }
@@ -1708,7 +1706,7 @@ public class MCDev
     /// </summary>
     public static string RemakeDevice(string Device, int Offset = 0)
     {
-        if (!MCDev.SeparateDevice(Device, out int DevTyp, out int DevNum, out int BitNum))
+        if (!SeparateDevice(Device, out int DevTyp, out int DevNum, out int BitNum))
         {
             return "";
         }
@@ -1733,7 +1731,7 @@ public class MCDev
             {
                 return "";
             }
-            if (!MCDev.CheckDeviceNumber(DevTyp, Adr))
+            if (!CheckDeviceNumber(DevTyp, Adr))
             {
                 return "";
             }
@@ -1883,7 +1881,7 @@ public class MCDev
             {
                 return "";
             }
-            if (!MCDev.CheckDeviceNumber(DevTyp, Adr))
+            if (!CheckDeviceNumber(DevTyp, Adr))
             {
                 return "";
             }
@@ -1930,13 +1928,13 @@ public class MCDev
         Offset = -1;
         Mask = 0;
 
-        if (!MCDev.SeparateDevice(Device, out int DevTyp, out int DevNum, out int BitNum))
+        if (!SeparateDevice(Device, out int DevTyp, out int DevNum, out int BitNum))
         {
             return false;
         }
 
         // デバイス番号のチェック
-        if (!MCDev.CheckDeviceNumber(DevTyp, DevNum))
+        if (!CheckDeviceNumber(DevTyp, DevNum))
         {
             return false;
         }
@@ -1944,7 +1942,7 @@ public class MCDev
         // The offset list is created on first call and then reused.
         if (_Ofs == null)
         {
-            _Ofs = MCDev.GetMemoryOffset();
+            _Ofs = GetMemoryOffset();
         }
 
         // These cases are the bit devices (relays, contacts and coils). Sixteen of them share one
@@ -1953,29 +1951,29 @@ public class MCDev
         switch (DevTyp)
         {
             case DEV_IDX_SM:
-            case 2:
-            case 3:
-            case 4:
-            case 5:
-            case 6:
-            case 7:
-            case 8:
-            case 11:
-            case 12:
-            case 14:
-            case 15:
-            case 17:
-            case 18:
-            case 20:
-            case 22:
-            case 23:
-            case 24:
-            case 28:
-            case 29:
-            case 31:
-            case 32:
-            case 34:
-            case 35:
+            case DEV_IDX_X:
+            case DEV_IDX_Y:
+            case DEV_IDX_M:
+            case DEV_IDX_L:
+            case DEV_IDX_F:
+            case DEV_IDX_V:
+            case DEV_IDX_B:
+            case DEV_IDX_TS:
+            case DEV_IDX_TC:
+            case DEV_IDX_SS:
+            case DEV_IDX_SC:
+            case DEV_IDX_CS:
+            case DEV_IDX_CC:
+            case DEV_IDX_SB:
+            case DEV_IDX_S:
+            case DEV_IDX_DX:
+            case DEV_IDX_DY:
+            case DEV_IDX_LTS:
+            case DEV_IDX_LTC:
+            case DEV_IDX_LSTS:
+            case DEV_IDX_LSTC:
+            case DEV_IDX_LCS:
+            case DEV_IDX_LCC:
                 Offset = (_Ofs[DevTyp] + (DevNum >> 4) * 4);
                 Mask = 1 << (DevNum & 15);
                 break;
