@@ -5,7 +5,7 @@ namespace DummyPLC
     /// <summary>
     /// 疑似 PLC クラス (三菱MCプロトコル ASCII,バイナリ形式)
     /// </summary>
-    public class PLC_ISlmp : DummyPLC.PLCImitation
+    public class PLC_ISlmp : PLCImitation
     {
         #region コンストラクタ, 初期化メソッド
 
@@ -79,7 +79,7 @@ namespace DummyPLC
             // Only subcommands 2 and 3 get past here. The handlers' fBit tests also name 1, but
             // with this filter 3 is the only bit-unit value they see and 2 the only word-unit one.
             if (subcmd != 2 && subcmd != 3) {
-                MakeHeaderErrorData((short)(-16295), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16295, ref rdat, ref sdat, out slen);
                 return sdat;
             }
 
@@ -102,7 +102,7 @@ namespace DummyPLC
 
             // Unknown commands get the same end code as unsupported subcommands.
             default:
-                MakeHeaderErrorData((short)(-16295), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16295, ref rdat, ref sdat, out slen);
                 break;
             }
 
@@ -277,13 +277,13 @@ namespace DummyPLC
             int devidx, devnum;
 
             if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum)) {
-                MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                 return;
             }
 
             short dnum;
             if (!CheckData2Info(ref rdat, ref idx, out dnum)) {
-                MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -294,7 +294,7 @@ namespace DummyPLC
                     (!fBit && (dnum > 960)) ||           // No of device points wrong (word)
                     ((fBit && IsAscii && dnum > 3584)) ||   // No of device points wrong (bit ascii)
                     ((fBit && !IsAscii && dnum > 7168))) {    // No of device points wrong (bit binary)
-                MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -306,7 +306,7 @@ namespace DummyPLC
                 (devidx == 30 && dnum % 4 != 0) ||
                 (devidx == 33 && dnum % 4 != 0) ||
                 (devidx == 36 && dnum % 2 != 0)) {
-                MakeHeaderErrorData((short)(-16292), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16292, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -316,7 +316,7 @@ namespace DummyPLC
                 // Bit-unit access to a word device is refused. The check comes after desc is
                 // built, so the log line still names the request.
                 if (IsWordDev(devidx)) {
-                    MakeHeaderErrorData((short)(-16292), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16292, ref rdat, ref sdat, out slen);
                     return;
                 }
             }
@@ -327,7 +327,7 @@ namespace DummyPLC
             // fErr forces an error reply after parsing and format checks, but before range checks
             // and any memory access.
             if (fErr) {
-                MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -349,7 +349,7 @@ namespace DummyPLC
                     || !MCDev.GetMemoryIndex(dev, out offs_dv, out dmyMask)
                     || !MCDev.GetMemoryIndex((devidx == 30 ? "LTC" : "LSTC") + devnum.ToString(), out offs_tc, out mask_tc)
                     || !MCDev.GetMemoryIndex((devidx == 30 ? "LTS" : "LSTS") + devnum.ToString(), out offs_ts, out mask_ts)) {
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
@@ -357,7 +357,7 @@ namespace DummyPLC
                     reslen = (short)(dnum * 4 + 4);
                     MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                     for (i = 0; i < dnum / 4; i++) {
-                        dv = (int)PLCMemory.ReadMemoryINT32L(Index, offs_dv);
+                        dv = PLCMemory.ReadMemoryINT32L(Index, offs_dv);
                         // 8 hex digits for the 32-bit value, low word first as in binary, then
                         // the status as 4 digits and 4 zero characters. That is 16 characters per
                         // device, or 4 per point, which matches reslen = dnum*4 + 4.
@@ -368,16 +368,16 @@ namespace DummyPLC
                         }
                         slen += 8;
                         offs_dv += 4;
-                        tsv = (int)PLCMemory.ReadMemoryINT16(Index, offs_tc) & mask_tc;
-                        tcv = (int)PLCMemory.ReadMemoryINT16(Index, offs_ts) & mask_ts;
+                        tcv = PLCMemory.ReadMemoryINT16(Index, offs_tc) & mask_tc;
+                        tsv = PLCMemory.ReadMemoryINT16(Index, offs_ts) & mask_ts;
 
                         // Status bit 0 comes from the flag read at offs_tc, and bit 1 from the one
                         // at offs_ts.
                         dv = 0;
-                        if (tsv != 0) {
+                        if (tcv != 0) {
                             dv |= 1;
                         }
-                        if (tcv != 0) {
+                        if (tsv != 0) {
                             dv |= 2;
                         }
                         hex = dv.ToString("X4") + "0000";
@@ -403,17 +403,17 @@ namespace DummyPLC
                 reslen = (short)(dnum * 2 + 2);
                 MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                 for (i = 0; i < dnum / 4; i++) {
-                    i4v = (int)PLCMemory.ReadMemoryINT32L(Index, offs_dv);
+                    i4v = PLCMemory.ReadMemoryINT32L(Index, offs_dv);
                     CopyMemory(ref sdat, slen, i4v, 4);
                     slen += 4;
                     offs_dv += 4;
-                    tsv = (int)PLCMemory.ReadMemoryINT16(Index, offs_tc) & mask_tc;
-                    tcv = (int)PLCMemory.ReadMemoryINT16(Index, offs_ts) & mask_ts;
+                    tcv = PLCMemory.ReadMemoryINT16(Index, offs_tc) & mask_tc;
+                    tsv = PLCMemory.ReadMemoryINT16(Index, offs_ts) & mask_ts;
                     i4v = 0;
-                    if (tsv != 0) {
+                    if (tcv != 0) {
                         i4v |= 1;
                     }
-                    if (tcv != 0) {
+                    if (tsv != 0) {
                         i4v |= 2;
                     }
                     CopyMemory(ref sdat, slen, i4v, 4);
@@ -441,7 +441,7 @@ namespace DummyPLC
                 // read. LCN10 with 6 points reads LCN10 to LCN12.
                 if (!MCDev.CheckDeviceNumber(devidx, devnum + dnum / 2 - 1) ||
                     !MCDev.GetMemoryIndex(dev, out offset, out mask)) {
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
@@ -450,7 +450,7 @@ namespace DummyPLC
                     MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                     for (i = 0; i < dnum / 2; i++) {
                         // mask is reused here to hold the 32-bit value.
-                        mask = (int)PLCMemory.ReadMemoryINT32L(Index, offset);
+                        mask = PLCMemory.ReadMemoryINT32L(Index, offset);
                         hex = mask.ToString("X8");
                         hex = hex.Substring(4) + hex.Substring(0, 4);   // 下位ワードを先に送る
                         for (j = 0; j < hex.Length; j++) {
@@ -465,7 +465,7 @@ namespace DummyPLC
                 reslen = (short)(dnum * 2 + 2);
                 MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                 for (i = 0; i < dnum / 2; i++) {
-                    i4v = ((int)PLCMemory.ReadMemoryINT32L(Index, offset));
+                    i4v = PLCMemory.ReadMemoryINT32L(Index, offset);
                     CopyMemory(ref sdat, slen, i4v, 4);
                     slen += 4;
                     offset += 4;
@@ -482,7 +482,7 @@ namespace DummyPLC
                     // devnum + dnum*16 - 1. M100 with 2 words reaches M131.
                     if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum * 16) - 1) ||
                         !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                        MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -560,7 +560,7 @@ namespace DummyPLC
                     // previous one in emulated memory.
                     if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum) - 1) ||
                         !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                        MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -571,7 +571,7 @@ namespace DummyPLC
                         MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                         for (i = 0; i < dnum; i++) {
                             // msk is reused to hold the word value.
-                            msk = (int)PLCMemory.ReadMemoryINT16(Index, ofs);
+                            msk = PLCMemory.ReadMemoryINT16(Index, ofs);
                             // Whether the value prints with leading zeros or with an FFFF prefix,
                             // the last four characters are its 16-bit pattern, e.g. -2 ends in
                             // "FFFE".
@@ -588,7 +588,7 @@ namespace DummyPLC
                     reslen = (short)(dnum * 2 + 2);
                     MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
                     for (i = 0; i < dnum; i++) {
-                        msk = (int)PLCMemory.ReadMemoryINT16(Index, ofs);
+                        msk = PLCMemory.ReadMemoryINT16(Index, ofs);
                         CopyMemory(ref sdat, slen, msk, 2);
                         slen += 2;
                         ofs += 4;
@@ -600,18 +600,18 @@ namespace DummyPLC
             // Bit unit: one device per point, so the last device is devnum + dnum - 1.
             if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum) - 1) ||
                 !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                 return;
             }
 
-            int unitCnt;
+            int rdata;
             // One '1' or '0' character per point, so reslen is dnum plus the 4 endcode characters.
             if (IsAscii) {
                 reslen = (short)(dnum + 4);
                 MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
-                unitCnt = PLCMemory.ReadMemoryINT16(Index, ofs);
+                rdata = PLCMemory.ReadMemoryINT16(Index, ofs);
                 for (i = 0; i < dnum; i++) {
-                    if ((unitCnt & msk) != 0) {
+                    if ((rdata & msk) != 0) {
                         sdat[slen] = 0x31;
                     }
                     else {
@@ -623,7 +623,7 @@ namespace DummyPLC
                     if (msk >= 65536) {
                         msk = 1;
                         ofs += 4;
-                        unitCnt = PLCMemory.ReadMemoryINT16(Index, ofs);
+                        rdata = PLCMemory.ReadMemoryINT16(Index, ofs);
                     }
                 }
                 return;
@@ -633,12 +633,12 @@ namespace DummyPLC
             // in the low (0x01). 5 points need 3 data bytes, so reslen = 3 + 2 = 5.
             reslen = (short)((dnum + 1) / 2 + 2);
             MakeHeaderData(ref rdat, reslen, 0, ref sdat, out slen);
-            unitCnt = PLCMemory.ReadMemoryINT16(Index, ofs);
+            rdata = PLCMemory.ReadMemoryINT16(Index, ofs);
             for (i = 0; i < dnum; i++) {
                 // An even i starts a fresh byte by overwriting it. An odd i completes the byte and
                 // moves on.
                 if (i % 2 == 0) {
-                    if ((unitCnt & msk) != 0) {
+                    if ((rdata & msk) != 0) {
                         sdat[slen] = 0x10;
                     }
                     else {
@@ -646,7 +646,7 @@ namespace DummyPLC
                     }
                 }
                 else {
-                    if ((unitCnt & msk) != 0) {
+                    if ((rdata & msk) != 0) {
                         sdat[slen] |= 0x01;
                     }
                     slen++;
@@ -656,7 +656,7 @@ namespace DummyPLC
                 if (msk >= 65536) {
                     msk = 1;
                     ofs += 4;
-                    unitCnt = PLCMemory.ReadMemoryINT16(Index, ofs);
+                    rdata = PLCMemory.ReadMemoryINT16(Index, ofs);
                 }
             }
             // An odd count leaves a half-filled last byte that the loop did not count, so it is
@@ -696,13 +696,13 @@ namespace DummyPLC
             int devidx, devnum;
 
             if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum)) {
-                MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // Device name unavailable
+                MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // Device name unavailable
                 return;
             }
 
             short dnum;
             if (!CheckData2Info(ref rdat, ref idx, out dnum)) {
-                MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);   // data acquisition failed
+                MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);   // data acquisition failed
                 return;
             }
 
@@ -712,7 +712,7 @@ namespace DummyPLC
                     (!fBit && (dnum > 960)) ||           // No of device points wrong (word)
                     ((fBit && IsAscii && dnum > 3584)) ||   // No of device points wrong (bit ascii)
                     ((fBit && !IsAscii && dnum > 7168))) {    // No of device points wrong (bit binary)
-                MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                 return;
             }
 
@@ -721,7 +721,7 @@ namespace DummyPLC
             if (devidx == 28 || devidx == 29 || devidx == 30 || devidx == 31 ||
                 devidx == 32 || devidx == 33 || devidx == 37 ||
                 (devidx == 36 && dnum % 2 != 0)) {
-                MakeHeaderErrorData((short)(-16292), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16292, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -733,7 +733,7 @@ namespace DummyPLC
                     short sv;
 
                     if (!CheckData2Info(ref rdat, ref idx, out sv)) {
-                        MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);   // data acquisition failed
+                        MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);   // data acquisition failed
                         return;
                     }
 
@@ -746,7 +746,7 @@ namespace DummyPLC
                     // ASCII bit data has one character per point, and only '0' or '1' is accepted.
                     for (i = 0; i < dnum; i++) {
                         if (!HasData(rdat, idx, 1) || (rdat[idx] != 0x30 && rdat[idx] != 0x31)) {
-                            MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);   // data acquisition failed
+                            MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);   // data acquisition failed
                             return;
                         }
 
@@ -766,7 +766,7 @@ namespace DummyPLC
                         // 0xEE rejects any bit other than 0x10 and 0x01. idx advances only after
                         // the second point of a byte.
                         if (!HasData(rdat, idx, 1) || (rdat[idx] & 0xEE) != 0) {
-                            MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);   // data acquisition failed
+                            MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);   // data acquisition failed
                             return;
                         }
 
@@ -796,7 +796,7 @@ namespace DummyPLC
             if (fBit) {
                 desc += "(ビット単位)";
                 if (IsWordDev(devidx)) {
-                    MakeHeaderErrorData((short)(-16292), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16292, ref rdat, ref sdat, out slen);
                     return;
                 }
             }
@@ -807,7 +807,7 @@ namespace DummyPLC
             // A forced error is sent after all data has been read, and before any write, so memory
             // stays unchanged.
             if (fErr) {
-                MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -818,7 +818,7 @@ namespace DummyPLC
                 int i4v;
                 if (!MCDev.CheckDeviceNumber(devidx, devnum + dnum / 2 - 1)
                     || !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
@@ -845,7 +845,7 @@ namespace DummyPLC
                     // ビットデバイスをワードで指定時
                     if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum * 16) - 1)
                         || !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                        MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -856,7 +856,7 @@ namespace DummyPLC
                     // Read-modify-write: each memory word holds 16 bit devices, so bits outside
                     // the written range keep their values. The word is written back when msk
                     // wraps, and again after a point that stops mid-word.
-                    outData = (int)PLCMemory.ReadMemoryINT16(Index, ofs);
+                    outData = PLCMemory.ReadMemoryINT16(Index, ofs);
                     for (i = 0; i < dnum; i++) {
                         data = dv[i];
                         work = 1;
@@ -873,7 +873,7 @@ namespace DummyPLC
                                 PLCMemory.WriteMemoryL(Index, ofs, outData & 0xFFFF);
                                 msk = 1;
                                 ofs += 4;
-                                outData = (int)PLCMemory.ReadMemoryINT16(Index, ofs);
+                                outData = PLCMemory.ReadMemoryINT16(Index, ofs);
                             }
                             work <<= 1;
                         }
@@ -888,7 +888,7 @@ namespace DummyPLC
                 else {
                     if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum) - 1)
                         || !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                        MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -901,13 +901,13 @@ namespace DummyPLC
                 int outData;
                 if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum) - 1)
                     || !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
                 // Each point updates a single bit and writes its memory word back every time.
                 for (i = 0; i < dnum; i++) {
-                    outData = (int)PLCMemory.ReadMemoryINT16(Index, ofs);
+                    outData = PLCMemory.ReadMemoryINT16(Index, ofs);
                     if (dv[i] != 0) {
                         outData |= msk;
                     }
@@ -955,12 +955,12 @@ namespace DummyPLC
             short wnum, lnum;
 
             if (!CheckData1Info(ref rdat, ref idx, out wnum)) {
-                MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);
                 return;
             }
 
             if (!CheckData1Info(ref rdat, ref idx, out lnum)) {
-                MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -968,7 +968,7 @@ namespace DummyPLC
             // Up to 96 entries in total. Both counts come from CheckData1Info, so each is 0 to 255
             // before this check.
             if (datanum < 1 || wnum < 0 || lnum < 0 || datanum > 96) {  // 点数が無茶
-                MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -984,7 +984,7 @@ namespace DummyPLC
             for (i = 0; i < wnum; i++) {
                 // ワード単位デバイス
                 if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum)) {
-                    MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                     return;
                 }
 
@@ -992,7 +992,7 @@ namespace DummyPLC
                 // The last of these must exist.
                 if (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 15) ||
                     IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum)) {
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
@@ -1002,7 +1002,7 @@ namespace DummyPLC
                     devidx == 36 || devidx == 37 ||
                     (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 15) ||
                     (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum)))) {
-                    MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                     return;
                 }
 
@@ -1014,14 +1014,14 @@ namespace DummyPLC
             for (i = 0; i < lnum; i++) {
                 // ロング(ダブルワード)単位デバイス
                 if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum)) {
-                    MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                     return;
                 }
 
                 // A double-word entry covers 32 bit devices or 2 words.
                 if (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 31) ||
                     IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 1)) {
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
@@ -1031,7 +1031,7 @@ namespace DummyPLC
                     devidx == 32 || devidx == 34 || devidx == 35 ||
                     (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 31) ||
                     (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 1)))) {
-                    MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                     return;
                 }
 
@@ -1053,7 +1053,7 @@ namespace DummyPLC
             }
 
             if (fErr) {
-                MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                 return;
             }
 
@@ -1248,12 +1248,12 @@ namespace DummyPLC
             if (!fBit) {
                 short wnum, lnum;
                 if (!CheckData1Info(ref rdat, ref idx, out wnum)) {
-                    MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);
                     return;
                 }
 
                 if (!CheckData1Info(ref rdat, ref idx, out lnum)) {
-                    MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);
                     return;
                 }
 
@@ -1261,7 +1261,7 @@ namespace DummyPLC
                 // 960. With lnum 0 the largest accepted wnum is 80, and no entry at all gives 0.
                 int datanum = wnum * 12 + lnum * 14;
                 if (datanum < 1 || wnum < 0 || lnum < 0 || datanum > 960) { // 点数が無茶
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);
                     return;
                 }
 
@@ -1278,13 +1278,13 @@ namespace DummyPLC
 
                 for (i = 0; i < wnum; i++) {
                     if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum)) {
-                        MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // Device name unavailable
+                        MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // Device name unavailable
                         return;
                     }
 
                     if (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 15) ||
                         IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum)) {
-                        MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -1293,7 +1293,7 @@ namespace DummyPLC
                         devidx == 36 || devidx == 37 ||
                         (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 15) ||
                         (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum)))) {
-                        MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -1301,7 +1301,7 @@ namespace DummyPLC
                     // are followed by a 32-bit value.
                     short sv;
                     if (!CheckData2Info(ref rdat, ref idx, out sv)) {
-                        MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);
+                        MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);
                         return;
                     }
 
@@ -1313,13 +1313,13 @@ namespace DummyPLC
 
                 for (i = 0; i < lnum; i++) {
                     if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devnum)) {
-                        MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // Device name unavailable
+                        MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // Device name unavailable
                         return;
                     }
 
                     if (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 31) ||
                         IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 1)) {
-                        MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -1327,13 +1327,13 @@ namespace DummyPLC
                         devidx == 32 || devidx == 34 || devidx == 35 ||
                         (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 31) ||
                         (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 1)))) {
-                        MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
                     int lv;
                     if (!CheckData4Info(ref rdat, ref idx, out lv)) {
-                        MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);    // data acquisition failed
+                        MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);    // data acquisition failed
                         return;
                     }
 
@@ -1354,7 +1354,7 @@ namespace DummyPLC
                 }
 
                 if (fErr) {
-                    MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                     return;
                 }
 
@@ -1442,13 +1442,13 @@ namespace DummyPLC
                 // ビット
                 short bnum;
                 if (!CheckData1Info(ref rdat, ref idx, out bnum)) {
-                    MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);    // data acquisition failed
+                    MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);    // data acquisition failed
                     return;
                 }
 
                 // 1 to 94 bit entries.
                 if (bnum < 1 || bnum > 94) {    // 点数が無茶
-                    MakeHeaderErrorData((short)(-16303), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                    MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
 
@@ -1461,14 +1461,14 @@ namespace DummyPLC
                     string dev;
                     int devidx, devno;
                     if (!CheckDeviceInfo(ref rdat, ref idx, out dev, out devidx, out devno)) {
-                        MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // Device name unavailable
+                        MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // Device name unavailable
                         return;
                     }
 
                     // Only bit devices are accepted, and the addressed device itself must exist.
                     if (!IsBitDev(devidx) ||
                         !MCDev.CheckDeviceNumber(devidx, devno)) {
-                        MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
+                        MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                         return;
                     }
 
@@ -1476,7 +1476,7 @@ namespace DummyPLC
                     // Each bit entry carries a two-unit value (4 characters or 2 bytes). Any
                     // nonzero value sets the bit.
                     if (!CheckData2Info(ref rdat, ref idx, out sv)) {
-                        MakeHeaderErrorData((short)(-16203), ref rdat, ref sdat, out slen);    // data acquisition failed
+                        MakeHeaderErrorData(-16203, ref rdat, ref sdat, out slen);    // data acquisition failed
                         return;
                     }
 
@@ -1489,7 +1489,7 @@ namespace DummyPLC
                 desc = "ランダム書込: " + devname[0] + ", " + bnum.ToString() + "点(ビット)";
 
                 if (fErr) {
-                    MakeHeaderErrorData((short)(-16293), ref rdat, ref sdat, out slen);
+                    MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
                     return;
                 }
 
