@@ -693,10 +693,10 @@ namespace DummyPLC
                             DevNum = int.Parse(aDev[0][1..]);
                             // Without the second letter, the number is split into a word part
                             // (16 bits per word) and a low nibble. The low nibble comes from masking
-                            // with DEV_IDX_TS (15), and the result is rebuilt as d * 100 + n. For
+                            // with 15, and the result is rebuilt as d * 100 + n. For
                             // example, M20 gives d = 1 and n = 4, so DevNum = 104.
                             int d = (DevNum >> 4);
-                            int n = (DevNum & DEV_IDX_TS);
+                            int n = (DevNum & 15);
                             DevNum = d * 100 + n;
                         }
                         break;
@@ -711,7 +711,7 @@ namespace DummyPLC
                             DevTyp = DEV_IDX_LR;
                             DevNum = int.Parse(aDev[0][1..]);
                             int d = (DevNum >> 4);
-                            int n = (DevNum & DEV_IDX_TS);
+                            int n = (DevNum & 15);
                             DevNum = d * 100 + n;
                         }
                         break;
@@ -955,7 +955,7 @@ namespace DummyPLC
                             if (DevTyp == DEV_IDX_R || DevTyp == DEV_IDX_MR || DevTyp == DEV_IDX_LR || DevTyp == DEV_IDX_CR)
                             {
                                 int Ofs = DevNum % 100;
-                                if (Ofs < 0 || Ofs > DEV_IDX_TS)       // bit のオフセットは NNN00 - NNN15
+                                if (Ofs < 0 || Ofs > 15)       // bit のオフセットは NNN00 - NNN15
                                 {
                                     return false;
                                 }
@@ -967,7 +967,7 @@ namespace DummyPLC
                     {
                         // The bit suffix is decimal and must be 0 to 15.
                         BitNum = int.Parse(aDev[1]);
-                        if (BitNum < 0 || BitNum > DEV_IDX_TS)
+                        if (BitNum < 0 || BitNum > 15)
                         {
                             return false;
                         }
@@ -1326,22 +1326,22 @@ namespace DummyPLC
                     int Ofs = DevNum % 100;
                     // A relay number whose last two digits exceed 15 is rejected before the offset
                     // is applied.
-                    if (Ofs < 0 || Ofs > DEV_IDX_TS)
+                    if (Ofs < 0 || Ofs > 15)
                     {
                         return "";
                     }
                     Ofs += Offset;
-                    // The loops step by 16, using DEV_IDX_C as the count and DEV_IDX_TS as the top
-                    // bit (15). This keeps Ofs in the range 0 to 15 for any Offset size.
-                    while (Ofs > DEV_IDX_TS)
+                    // The loops step by 16, with 15 as the top bit. This keeps Ofs in the range
+                    // 0 to 15 for any Offset size.
+                    while (Ofs > 15)
                     {
                         DevCnt++;
-                        Ofs -= DEV_IDX_C;
+                        Ofs -= 16;
                     }
                     while (Ofs < 0)
                     {
                         DevCnt--;
-                        Ofs += DEV_IDX_C;
+                        Ofs += 16;
                     }
                     DevNum = DevCnt * 100 + Ofs;
                 }
@@ -1427,15 +1427,15 @@ namespace DummyPLC
             }
             else
             {
-                // A bit address is normalised to 16 bits per word, with DEV_IDX_C (16) as the
+                // A bit address is normalised to 16 bits per word, with 16 as the
                 // divisor. A negative remainder borrows one word. For example, DM10.2 with Offset
                 // -5 gives -3 / 16 = 0 and -3 % 16 = -3, which becomes word 9, bit 13.
-                int DevCnt = (BitNum + Offset) / DEV_IDX_C;
-                int Ofs = (BitNum + Offset) % DEV_IDX_C;
+                int DevCnt = (BitNum + Offset) / 16;
+                int Ofs = (BitNum + Offset) % 16;
                 if (Ofs < 0)
                 {
                     DevCnt--;
-                    Ofs += DEV_IDX_C;
+                    Ofs += 16;
                 }
                 DevCnt += DevNum;
                 if (DevCnt < 0)
@@ -1518,11 +1518,11 @@ namespace DummyPLC
                 case DEV_IDX_C:
                 case DEV_IDX_CTH:
                 case DEV_IDX_CTC:
-                    // B, VB, T, C, CTH and CTC pack 16 points per 4-byte slot, and DEV_IDX_TS (15)
-                    // is used as the low-nibble mask. For example, B1F gives slot 1, so the offset
+                    // B, VB, T, C, CTH and CTC pack 16 points per 4-byte slot, and 15 is used as
+                    // the low-nibble mask. For example, B1F gives slot 1, so the offset
                     // is the base plus 4, and the mask is 1 << 15.
                     Offset = _Ofs[DevTyp] + ((DevNum >> 4) * 4);
-                    Mask = 1 << (DevNum & DEV_IDX_TS);
+                    Mask = 1 << (DevNum & 15);
                     break;
                 default:
                     // Word devices take 4 bytes per number. With no bit, the mask is all 32 bits;
