@@ -522,7 +522,7 @@ namespace DummyPLC
                 {
                     // Same n*16-bit coverage check as the word-unit read of a bit device.
                     if (KVDev.RemakeDevice(devidx, devnum, -1, (n * 16) - 1) == "" ||
-                        !KVDev.GetMemoryIndex(dev, out long offs, out int val2))
+                        !KVDev.GetMemoryIndex(dev, out long offs, out int mask))
                     {
                         MakeHeaderErrorData((short)EndCode.WrongDevice, ref rdat, ref sdat, out slen);
                         return;
@@ -537,16 +537,16 @@ namespace DummyPLC
                         for (j = 0; j < 16; j++)
                         {
                             if ((b & m) != 0)
-                                t |= val2;
+                                t |= mask;
                             else
-                                t &= ~val2;
-                            val2 <<= 1;
+                                t &= ~mask;
+                            mask <<= 1;
                             // The finished word is stored before the walk moves to the next one,
                             // because t holds only one word at a time.
-                            if (val2 >= 0x10000)
+                            if (mask >= 0x10000)
                             {
                                 PLCMemory.WriteMemoryL(Index, offs, t & 0xFFFF);
-                                val2 = 0x0001;
+                                mask = 0x0001;
                                 offs += 4;
                                 t = PLCMemory.ReadMemoryINT16(Index, offs);
                             }
@@ -555,7 +555,7 @@ namespace DummyPLC
                         // A mask that has not wrapped back to bit 0 means the current word holds
                         // unsaved changes. When the mask is exactly 1, the wrap branch has already
                         // stored it.
-                        if (val2 != 1)
+                        if (mask != 1)
                             PLCMemory.WriteMemoryL(Index, offs, t & 0xFFFF);
                     }
                 }
@@ -574,7 +574,7 @@ namespace DummyPLC
             else
             {
                 if (KVDev.RemakeDevice(devidx, devnum, -1, n - 1) == "" ||
-                    !KVDev.GetMemoryIndex(dev, out long offs, out int val2))
+                    !KVDev.GetMemoryIndex(dev, out long offs, out int mask))
                 {
                     MakeHeaderErrorData((short)EndCode.WrongDevice, ref rdat, ref sdat, out slen);
                     return;
@@ -585,13 +585,13 @@ namespace DummyPLC
                 for (i = 0; i < n; i++)
                 {
                     int t = PLCMemory.ReadMemoryINT16(Index, offs);
-                    if (val[i] != 0) t |= val2;
-                    else t &= ~val2;
+                    if (val[i] != 0) t |= mask;
+                    else t &= ~mask;
                     PLCMemory.WriteMemoryL(Index, offs, t & 0xFFFF);
-                    val2 <<= 1;
-                    if (val2 >= 0x10000)
+                    mask <<= 1;
+                    if (mask >= 0x10000)
                     {
-                        val2 = 0x0001;
+                        mask = 0x0001;
                         offs += 4;
                     }
                 }
@@ -619,11 +619,11 @@ namespace DummyPLC
             int v;
             string dev;
             int devidx, devnum;
-            List<int> devno1 = new();
-            List<int> devno2 = new();
+            List<int> devidx1 = new();
+            List<int> devnum1 = new();
             List<string> dev1 = new();
-            List<int> devidxs = new();
-            List<int> devnums = new();
+            List<int> devidx2 = new();
+            List<int> devnum2 = new();
             List<string> dev2 = new();
             long offs;
             int mask;
@@ -667,8 +667,8 @@ namespace DummyPLC
                     MakeHeaderErrorData((short)EndCode.CannotProcess, ref rdat, ref sdat, out slen);
                     return;
                 }
-                devno1.Add(devidx);
-                devno2.Add(devnum);
+                devidx1.Add(devidx);
+                devnum1.Add(devnum);
                 dev1.Add(dev);
             }
             for (i = 0; i < n2; i++)
@@ -690,8 +690,8 @@ namespace DummyPLC
                     MakeHeaderErrorData((short)EndCode.CannotProcess, ref rdat, ref sdat, out slen);
                     return;
                 }
-                devidxs.Add(devidx);
-                devnums.Add(devnum);
+                devidx2.Add(devidx);
+                devnum2.Add(devnum);
                 dev2.Add(dev);
             }
             // desc names only the first device of each group. It indexes [0] only for a group
@@ -723,7 +723,7 @@ namespace DummyPLC
                     // index and number were kept during validation.
                     KVDev.GetMemoryIndex(dev1[i], out long offs1, out int mask1);
                     string tmp2;
-                    if (IsBitDev(devno1[i]))
+                    if (IsBitDev(devidx1[i]))
                     {
                         int b = 0;
                         int m = 1;
@@ -756,7 +756,7 @@ namespace DummyPLC
                 for (i = 0; i < n2; i++)
                 {
                     KVDev.GetMemoryIndex(dev2[i], out long offs2, out int mask2);
-                    if (IsBitDev(devidxs[i]))
+                    if (IsBitDev(devidx2[i]))
                     {
                         int b = 0;
                         int m = 1;
@@ -796,7 +796,7 @@ namespace DummyPLC
                 for (i = 0; i < n1; i++)
                 {
                     KVDev.GetMemoryIndex(dev1[i], out offs, out mask);
-                    if (IsBitDev(devno1[i]))
+                    if (IsBitDev(devidx1[i]))
                     {
                         int r = PLCMemory.ReadMemoryINT16(Index, offs);
                         v = 0;
@@ -824,14 +824,14 @@ namespace DummyPLC
                 for (i = 0; i < n2; i++)
                 {
                     KVDev.GetMemoryIndex(dev2[i], out offs, out mask);
-                    if (IsBitDev(devidxs[i]))
+                    if (IsBitDev(devidx2[i]))
                     {
                         int r = PLCMemory.ReadMemoryINT16(Index, offs);
-                        int val2 = 0;
+                        v = 0;
                         int m = 1;
                         for (j = 0; j < 32; j++)
                         {
-                            if ((r & mask) != 0) val2 |= m;
+                            if ((r & mask) != 0) v |= m;
                             mask <<= 1;
                             if (mask >= 0x10000)
                             {
@@ -841,7 +841,6 @@ namespace DummyPLC
                             }
                             m <<= 1;
                         }
-                        v = val2;
                     }
                     else
                     {
@@ -863,12 +862,12 @@ namespace DummyPLC
             bool fB;
             short n1, n2;
             int i;
-            List<int> devno1;
-            List<int> devno2;
+            List<int> devidx1;
+            List<int> devnum1;
             List<short> val1;
             List<string> dev1;
-            List<int> devno3;
-            List<int> devno4;
+            List<int> devidx2;
+            List<int> devnum2;
             List<int> val2;
             List<string> dev2;
             string dev;
@@ -898,12 +897,12 @@ namespace DummyPLC
                     MakeHeaderErrorData((short)EndCode.WrongData, ref rdat, ref sdat, out slen);
                     return;
                 }
-                devno1 = new List<int>();
-                devno2 = new List<int>();
+                devidx1 = new List<int>();
+                devnum1 = new List<int>();
                 val1 = new List<short>();
                 dev1 = new List<string>();
-                devno3 = new List<int>();
-                devno4 = new List<int>();
+                devidx2 = new List<int>();
+                devnum2 = new List<int>();
                 val2 = new List<int>();
                 dev2 = new List<string>();
                 for (i = 0; i < n1; i++)
@@ -930,8 +929,8 @@ namespace DummyPLC
                         MakeHeaderErrorData((short)EndCode.WrongDeviceCode, ref rdat, ref sdat, out slen);
                         return;
                     }
-                    devno1.Add(devidx);
-                    devno2.Add(devnum);
+                    devidx1.Add(devidx);
+                    devnum1.Add(devnum);
                     dev1.Add(dev);
                     val1.Add(valx);
                 }
@@ -957,8 +956,8 @@ namespace DummyPLC
                         MakeHeaderErrorData((short)EndCode.WrongDeviceCode, ref rdat, ref sdat, out slen);
                         return;
                     }
-                    devno3.Add(devidx);
-                    devno4.Add(devnum);
+                    devidx2.Add(devidx);
+                    devnum2.Add(devnum);
                     dev2.Add(dev);
                     val2.Add(valy);
                 }
@@ -983,7 +982,7 @@ namespace DummyPLC
                 for (i = 0; i < n1; i++)
                 {
                     KVDev.GetMemoryIndex(dev1[i], out offs, out mask);
-                    if (IsBitDev(devno1[i]))
+                    if (IsBitDev(devidx1[i]))
                     {
                         // A word written to a bit device spreads its 16 bits over stored words
                         // with read-modify-write, saving each word before moving on.
@@ -1019,7 +1018,7 @@ namespace DummyPLC
                 for (i = 0; i < n2; i++)
                 {
                     KVDev.GetMemoryIndex(dev2[i], out offs, out mask);
-                    if (IsBitDev(devno3[i]))
+                    if (IsBitDev(devidx2[i]))
                     {
                         int r = PLCMemory.ReadMemoryINT16(Index, offs);
                         n = val2[i];
@@ -1063,8 +1062,8 @@ namespace DummyPLC
                     MakeHeaderErrorData((short)EndCode.WrongData, ref rdat, ref sdat, out slen);
                     return;
                 }
-                List<int> devnumb1 = new();
-                List<int> devnumb2 = new();
+                List<int> devidxs = new();
+                List<int> devnums = new();
                 List<short> vals = new();
                 List<string> devs = new();
                 for (i = 0; i < n1b; i++)
@@ -1091,8 +1090,8 @@ namespace DummyPLC
                         MakeHeaderErrorData((short)EndCode.WrongDeviceCode, ref rdat, ref sdat, out slen);
                         return;
                     }
-                    devnumb1.Add(devidx);
-                    devnumb2.Add(devnum);
+                    devidxs.Add(devidx);
+                    devnums.Add(devnum);
                     devs.Add(dev);
                     vals.Add(valx);
                 }
@@ -1226,7 +1225,7 @@ namespace DummyPLC
                 idx += 4;
                 dat = "" + (char)rdat[idx] + (char)rdat[idx + 1] + (char)rdat[idx + 2] + (char)rdat[idx + 3];
                 // This field is parsed only to check that it is hex. Its value is not used.
-                if (!Int32.TryParse(dat, System.Globalization.NumberStyles.HexNumber, null, out int tt))
+                if (!Int32.TryParse(dat, System.Globalization.NumberStyles.HexNumber, null, out _))
                 {
                     endcode = (short)EndCode.WrongDeviceCode;
                     return false;
@@ -1341,12 +1340,12 @@ namespace DummyPLC
                             // word*100 + bit. For example, 0x123 becomes 18*100+3 = 1803.
                             i = ((i >> 4) * 100) + (i & 0xF);
                             dev = "R" + i.ToString();
-                            devidx = 0;
+                            devidx = KVDev.DEV_IDX_R;
                             break;
                         case "B*": case "B ":
                             i = int.Parse(dvc, System.Globalization.NumberStyles.HexNumber);
                             dev = "B" + i.ToString("X");
-                            devidx = 1;
+                            devidx = KVDev.DEV_IDX_B;
                             break;
                         case "M*": case "M ":
                             // This code's number is parsed as decimal but then split the same way
@@ -1355,19 +1354,19 @@ namespace DummyPLC
                             i = int.Parse(dvc);
                             i = ((i >> 4) * 100) + (i & 0xF);
                             dev = "MR" + i.ToString();
-                            devidx = 2;
+                            devidx = KVDev.DEV_IDX_MR;
                             break;
                         case "L*": case "L ":
                             i = int.Parse(dvc);
                             i = ((i >> 4) * 100) + (i & 0xF);
                             dev = "LR" + i.ToString();
-                            devidx = 3;
+                            devidx = KVDev.DEV_IDX_LR;
                             break;
                         case "SM":
                             i = int.Parse(dvc);
                             i = ((i >> 4) * 100) + (i & 0xF);
                             dev = "CR" + i.ToString();
-                            devidx = 4;
+                            devidx = KVDev.DEV_IDX_CR;
                             break;
                         case "D*": case "D ":
                             // A number of 100000 or more addresses the second bank, and 100000 is
@@ -1376,54 +1375,54 @@ namespace DummyPLC
                             if (i < 100000)
                             {
                                 dev = "DM" + i.ToString();
-                                devidx = 6;
+                                devidx = KVDev.DEV_IDX_DM;
                             }
                             else
                             {
                                 i -= 100000;
                                 dev = "EM" + i.ToString();
-                                devidx = 7;
+                                devidx = KVDev.DEV_IDX_EM;
                             }
                             break;
                         case "R*": case "R ":
                             i = int.Parse(dvc);
                             dev = "FM" + i.ToString();
-                            devidx = 8;
+                            devidx = KVDev.DEV_IDX_FM;
                             break;
                         case "ZR":
                             i = int.Parse(dvc, System.Globalization.NumberStyles.HexNumber);
                             dev = "ZF" + i.ToString();
-                            devidx = 9;
+                            devidx = KVDev.DEV_IDX_ZF;
                             break;
                         case "W*": case "W ":
                             i = int.Parse(dvc, System.Globalization.NumberStyles.HexNumber);
                             dev = "W" + i.ToString("X");
-                            devidx = 10;
+                            devidx = KVDev.DEV_IDX_W;
                             break;
                         case "TS":
                             i = int.Parse(dvc);
                             dev = "T" + i.ToString();
-                            devidx = 13;
+                            devidx = KVDev.DEV_IDX_T;
                             break;
                         case "TN":
                             i = int.Parse(dvc);
                             dev = "TC" + i.ToString();
-                            devidx = 14;
+                            devidx = KVDev.DEV_IDX_TC;
                             break;
                         case "CS":
                             i = int.Parse(dvc);
                             dev = "C" + i.ToString();
-                            devidx = 16;
+                            devidx = KVDev.DEV_IDX_C;
                             break;
                         case "CN":
                             i = int.Parse(dvc);
                             dev = "CC" + i.ToString();
-                            devidx = 17;
+                            devidx = KVDev.DEV_IDX_CC;
                             break;
                         case "SD":
                             i = int.Parse(dvc);
                             dev = "CM" + i.ToString();
-                            devidx = 26;
+                            devidx = KVDev.DEV_IDX_CM;
                             break;
                         default:
                             return false;
@@ -1450,71 +1449,71 @@ namespace DummyPLC
                     case 0x9C: case 0x9D:
                         d4 = ((d4 >> 4) * 100) + (d4 & 0xF);
                         dev = "R" + d4.ToString();
-                        devidx = 0;
+                        devidx = KVDev.DEV_IDX_R;
                         break;
                     case 0xA0:
                         dev = "B" + d4.ToString("X");
-                        devidx = 1;
+                        devidx = KVDev.DEV_IDX_B;
                         break;
                     case 0x90:
                         d4 = ((d4 >> 4) * 100) + (d4 & 0xF);
                         dev = "MR" + d4.ToString();
-                        devidx = 2;
+                        devidx = KVDev.DEV_IDX_MR;
                         break;
                     case 0x92:
                         d4 = ((d4 >> 4) * 100) + (d4 & 0xF);
                         dev = "LR" + d4.ToString();
-                        devidx = 3;
+                        devidx = KVDev.DEV_IDX_LR;
                         break;
                     case 0x91:
                         d4 = ((d4 >> 4) * 100) + (d4 & 0xF);
                         dev = "CR" + d4.ToString();
-                        devidx = 4;
+                        devidx = KVDev.DEV_IDX_CR;
                         break;
                     case 0xA8:
                         if (d4 < 100000)
                         {
                             dev = "DM" + d4.ToString();
-                            devidx = 6;
+                            devidx = KVDev.DEV_IDX_DM;
                         }
                         else
                         {
                             d4 -= 100000;
                             dev = "EM" + d4.ToString();
-                            devidx = 7;
+                            devidx = KVDev.DEV_IDX_EM;
                         }
                         break;
                     case 0xAF:
                         dev = "FM" + d4.ToString();
-                        devidx = 8;
+                        devidx = KVDev.DEV_IDX_FM;
                         break;
                     case 0xB0:
                         dev = "ZF" + d4.ToString();
-                        devidx = 9;
+                        devidx = KVDev.DEV_IDX_ZF;
                         break;
                     case 0xB4:
                         dev = "W" + d4.ToString("X");
-                        devidx = 10;
+                        devidx = KVDev.DEV_IDX_W;
                         break;
                     case 0xC1:
                         dev = "T" + d4.ToString();
-                        devidx = 13;
+                        devidx = KVDev.DEV_IDX_T;
                         break;
                     case 0xC2:
                         dev = "TC" + d4.ToString();
-                        devidx = 14;
+                        devidx = KVDev.DEV_IDX_TC;
                         break;
                     case 0xC4:
                         dev = "C" + d4.ToString();
-                        devidx = 16;
+                        devidx = KVDev.DEV_IDX_C;
                         break;
                     case 0xC5:
                         dev = "CC" + d4.ToString();
-                        devidx = 17;
+                        devidx = KVDev.DEV_IDX_CC;
                         break;
                     case 0xA9:
                         dev = "CM" + d4.ToString();
-                        devidx = 26;
+                        devidx = KVDev.DEV_IDX_CM;
                         break;
                     default:
                         return false;
@@ -1530,8 +1529,8 @@ namespace DummyPLC
         /// </summary>
         private static bool IsBitDev(int typ)
         {
-            if ((typ == 0) || (typ == 1) || (typ == 2) || (typ == 3) || (typ == 4) ||
-                (typ == 13) || (typ == 16)) return true;
+            if ((typ == KVDev.DEV_IDX_R) || (typ == KVDev.DEV_IDX_B) || (typ == KVDev.DEV_IDX_MR) || (typ == KVDev.DEV_IDX_LR) || (typ == KVDev.DEV_IDX_CR) ||
+                (typ == KVDev.DEV_IDX_T) || (typ == KVDev.DEV_IDX_C)) return true;
             return false;
         }
 
@@ -1541,8 +1540,8 @@ namespace DummyPLC
         /// </summary>
         private static bool IsWordDev(int typ)
         {
-            if ((typ == 6) || (typ == 7) || (typ == 8) || (typ == 9) ||
-                (typ == 10) || (typ == 14) || (typ == 17) || (typ == 26))
+            if ((typ == KVDev.DEV_IDX_DM) || (typ == KVDev.DEV_IDX_EM) || (typ == KVDev.DEV_IDX_FM) || (typ == KVDev.DEV_IDX_ZF) ||
+                (typ == KVDev.DEV_IDX_W) || (typ == KVDev.DEV_IDX_TC) || (typ == KVDev.DEV_IDX_CC) || (typ == KVDev.DEV_IDX_CM))
             {
                 return true;
             }
@@ -2075,7 +2074,7 @@ namespace DummyPLC
         }
 
         /// <summary>
-        /// Rounds a device down to the start of its word. Types 0, 2, 3 and 4 are numbered word*100
+        /// Rounds a device down to the start of its word. R, MR, LR and CR are numbered word*100
         /// + bit, so they round down to a multiple of 100; for example, 1803 becomes 1800. Other
         /// bit devices clear the low hex digit. Word devices drop any bit suffix.
         /// </summary>
@@ -2089,7 +2088,7 @@ namespace DummyPLC
                     {
                         if (IsBitDev(dt))
                         {
-                            if (dt == 0 || dt == 2 || dt == 3 || dt == 4)
+                            if (dt == KVDev.DEV_IDX_R || dt == KVDev.DEV_IDX_MR || dt == KVDev.DEV_IDX_LR || dt == KVDev.DEV_IDX_CR)
                                 dn = dn / 100 * 100;
                             else
                                 dn &= ~0xF;
