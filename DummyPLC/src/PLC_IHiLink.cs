@@ -177,7 +177,7 @@ namespace DummyPLC
 			{	// ビット単位
 				// devidx 0 to 5 are the bit relays (R, B, MR, LR, CR, VB); a bit-suffixed read of
 				// any higher type is refused with E1.
-				if (devidx > 5)
+				if (devidx > KVDev.DEV_IDX_VB)
 				{	// データレジスでビット単位アクセスは返答エラー
 					MakeErrorResponse(1, ref sdat, out slen);
 					return;
@@ -191,7 +191,7 @@ namespace DummyPLC
 			else if ((suffix == SUF_D) || (suffix == SUF_L))
 			{	// 32bitデータ
 				desc += "(ダブルワード単位)";
-				if (devidx <= 5)
+				if (devidx <= KVDev.DEV_IDX_VB)
 				{
 					// A doubleword read on a bit relay spans 32 bits for each point; for example,
 					// 2 points starting at R000 reach offset 63.
@@ -201,13 +201,13 @@ namespace DummyPLC
 				{
 					// A doubleword read on a word device takes two words per point, so 3 points
 					// from DM10 end at DM15. Z～CTC*(1スロットに32bit)は1点1スロット
-					lastDevice = KVDev.RemakeDevice(dev, datlen * (((devidx >= 12) && (devidx <= 24)) ? 1 : 2) - 1);
+					lastDevice = KVDev.RemakeDevice(dev, datlen * (((devidx >= KVDev.DEV_IDX_Z) && (devidx <= KVDev.DEV_IDX_CTCS)) ? 1 : 2) - 1);
 				}
 			}
 			else
 			{	// 16bitデータ
 				desc += "(ワード単位)";
-				if (devidx <= 5)
+				if (devidx <= KVDev.DEV_IDX_VB)
 				{
 					lastDevice = KVDev.RemakeDevice(dev, datlen * 16 - 1);
 				}
@@ -239,15 +239,15 @@ namespace DummyPLC
 			}
 
 			// 取得する
-			if (devidx == 13)
+			if (devidx == KVDev.DEV_IDX_T)
 			{   // T
-				// indexR and bitnum2 locate the contact bit, while the TC and TS words for the
+				// indexR and mask locate the contact bit, while the TC and TS words for the
 				// same number are read in parallel; all three advance by one memory slot (4 bytes)
 				// per step.
-				KVDev.GetMemoryIndex(dev, out long indexR, out bitnum2);
+				KVDev.GetMemoryIndex(dev, out long indexR, out int mask);
 				KVDev.GetMemoryIndex(("TC" + devnum.ToString()), out long indexC, out _);
 				KVDev.GetMemoryIndex(("TS" + devnum.ToString()), out long indexS, out _);
-				int mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+				int indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 				for (int i = 0; i < datlen; i++)
 				{
 					// 区切り
@@ -257,7 +257,7 @@ namespace DummyPLC
 						slen++;
 					}
 					// ビット値
-					if ((mask & bitnum2) != 0)
+					if ((indat & mask) != 0)
 					{
 						sdat[slen] = 0x30 + 1;      // "1"
 					}
@@ -267,14 +267,14 @@ namespace DummyPLC
 					}
 					slen++;
 					// 次のビットマスク
-					bitnum2 <<= 1;
+					mask <<= 1;
 					// One memory slot holds 16 bits, so when the mask passes bit 15 it wraps to
 					// bit 0 of the next 4-byte slot.
-					if (bitnum2 >= 0x10000)
+					if (mask >= 0x10000)
 					{
-						bitnum2 = 1;
+						mask = 1;
 						indexR += 4 * 1;
-						mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+						indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 					}
 					// データ値
 					string str, strC, strT;
@@ -322,12 +322,12 @@ namespace DummyPLC
 					indexS += 4 * 1;
 				}
 			}
-			else if (devidx == 16)
+			else if (devidx == KVDev.DEV_IDX_C)
 			{   // C
-				KVDev.GetMemoryIndex(dev, out long indexR, out bitnum2);
+				KVDev.GetMemoryIndex(dev, out long indexR, out int mask);
 				KVDev.GetMemoryIndex(("CC" + devnum.ToString()), out long indexC, out _);
 				KVDev.GetMemoryIndex(("CS" + devnum.ToString()), out long indexS, out _);
-				int mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+				int indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 				for (int i = 0; i < datlen; i++)
 				{
 					// 区切り
@@ -337,7 +337,7 @@ namespace DummyPLC
 						slen++;
 					}
 					// ビット値
-					if ((mask & bitnum2) != 0)
+					if ((indat & mask) != 0)
 					{
 						sdat[slen] = 0x30 + 1;      // "1"
 					}
@@ -347,12 +347,12 @@ namespace DummyPLC
 					}
 					slen++;
 					// 次のビットマスク
-					bitnum2 <<= 1;
-					if (bitnum2 >= 0x10000)
+					mask <<= 1;
+					if (mask >= 0x10000)
 					{
-						bitnum2 = 1;
+						mask = 1;
 						indexR += 4 * 1;
-						mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+						indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 					}
 					// データ値
 					string str, strC, strS;
@@ -397,12 +397,12 @@ namespace DummyPLC
 					indexS += 4 * 1;
 				}
 			}
-			else if (devidx == 19)
+			else if (devidx == KVDev.DEV_IDX_CTH)
 			{   // CTH
-				KVDev.GetMemoryIndex(dev, out long indexR, out bitnum2);
+				KVDev.GetMemoryIndex(dev, out long indexR, out int mask);
 				KVDev.GetMemoryIndex(("CTHC" + devnum.ToString()), out long indexC, out _);
 				KVDev.GetMemoryIndex(("CTHS" + devnum.ToString()), out long indexS, out _);
-				int mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+				int indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 				for (int i = 0; i < datlen; i++)
 				{
 					// 区切り
@@ -412,7 +412,7 @@ namespace DummyPLC
 						slen++;
 					}
 					// ビット値
-					if ((mask & bitnum2) != 0)
+					if ((indat & mask) != 0)
 					{
 						sdat[slen] = 0x30 + 1;      // "1"
 					}
@@ -422,12 +422,12 @@ namespace DummyPLC
 					}
 					slen++;
 					// 次のビットマスク
-					bitnum2 <<= 1;
-					if (bitnum2 >= 0x10000)
+					mask <<= 1;
+					if (mask >= 0x10000)
 					{
-						bitnum2 = 1;
+						mask = 1;
 						indexR += 4 * 1;
-						mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+						indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 					}
 					// データ値
 					string str, strC, strT;
@@ -472,12 +472,12 @@ namespace DummyPLC
 					indexS += 4 * 1;
 				}
 			}
-			else if (devidx == 22)
+			else if (devidx == KVDev.DEV_IDX_CTC)
 			{   // CTC
-				KVDev.GetMemoryIndex(dev, out long indexR, out bitnum2);
+				KVDev.GetMemoryIndex(dev, out long indexR, out int mask);
 				KVDev.GetMemoryIndex(("CTCC" + devnum.ToString()), out long indexC, out _);
 				KVDev.GetMemoryIndex(("CTCS" + devnum.ToString()), out long indexS, out _);
-				int mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+				int indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 				for (int i = 0; i < datlen; i++)
 				{
 					// 区切り
@@ -487,7 +487,7 @@ namespace DummyPLC
 						slen++;
 					}
 					// ビット値
-					if ((mask & bitnum2) != 0)
+					if ((indat & mask) != 0)
 					{
 						sdat[slen] = 0x30 + 1;      // "1"
 					}
@@ -497,12 +497,12 @@ namespace DummyPLC
 					}
 					slen++;
 					// 次のビットマスク
-					bitnum2 <<= 1;
-					if (bitnum2 >= 0x10000)
+					mask <<= 1;
+					if (mask >= 0x10000)
 					{
-						bitnum2 = 1;
+						mask = 1;
 						indexR += 4 * 1;
-						mask = PLCMemory.ReadMemoryINT16(Index, indexR);
+						indat = PLCMemory.ReadMemoryINT16(Index, indexR);
 					}
 					// データ値
 					string str, strC, strS;
@@ -550,15 +550,15 @@ namespace DummyPLC
 			}
 			else
 			{
-				KVDev.GetMemoryIndex(dev, out long index, out int bitnum);
+				KVDev.GetMemoryIndex(dev, out long index, out int mask);
 				// 1スロットに32bitを持つデバイス(Z, TC, TS, CC, CS, CTH*, CTC*)
-				bool f32L = (devidx == 12) || (devidx == 14) || (devidx == 15) || (devidx == 17) || (devidx == 18)
-					|| (devidx == 20) || (devidx == 21) || (devidx == 23) || (devidx == 24);
+				bool f32L = (devidx == KVDev.DEV_IDX_Z) || (devidx == KVDev.DEV_IDX_TC) || (devidx == KVDev.DEV_IDX_TS) || (devidx == KVDev.DEV_IDX_CC) || (devidx == KVDev.DEV_IDX_CS)
+					|| (devidx == KVDev.DEV_IDX_CTHC) || (devidx == KVDev.DEV_IDX_CTHS) || (devidx == KVDev.DEV_IDX_CTCC) || (devidx == KVDev.DEV_IDX_CTCS);
 				switch (suffix)
 				{
 					case SUF_B:
 					{
-						int mask = PLCMemory.ReadMemoryINT16(Index, index);
+						int indat = PLCMemory.ReadMemoryINT16(Index, index);
 						for (int i = 0; i < datlen; i++)
 						{
 							// 区切り
@@ -568,7 +568,7 @@ namespace DummyPLC
 								slen++;
 							}
 							// ビット値
-							if ((mask & bitnum) != 0)
+							if ((indat & mask) != 0)
 							{
 								sdat[slen] = 0x30 + 1;      // "1"
 							}
@@ -578,12 +578,12 @@ namespace DummyPLC
 							}
 							slen++;
 							// 次のビットマスク
-							bitnum <<= 1;
-							if (bitnum >= 0x10000)
+							mask <<= 1;
+							if (mask >= 0x10000)
 							{
-								bitnum = 1;
+								mask = 1;
 								index += 4 * 1;
-								mask = PLCMemory.ReadMemoryINT16(Index, index);
+								indat = PLCMemory.ReadMemoryINT16(Index, index);
 							}
 						}
 					}
@@ -591,7 +591,7 @@ namespace DummyPLC
 					case SUF_U:
 					{
 						// ビットデバイス(R, B, MR, LR, CR, VB)はアドレスのビットから16点をワードにする
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
@@ -599,20 +599,20 @@ namespace DummyPLC
 								// single word, beginning at the bit given by the device address,
 								// which need not be word-aligned.
 								int bit = 0;
-								int mask = PLCMemory.ReadMemoryINT16(Index, index);
+								int indat = PLCMemory.ReadMemoryINT16(Index, index);
 								int bitflag = 1;
 								for (int j = 0; j < 16; j++)
 								{
-									if ((mask & bitnum) != 0)
+									if ((indat & mask) != 0)
 									{
 										bit |= bitflag;
 									}
-									bitnum <<= 1;
-									if (bitnum >= 0x10000)
+									mask <<= 1;
+									if (mask >= 0x10000)
 									{
-										bitnum = 1;
+										mask = 1;
 										index += 4 * 1;
-										mask = PLCMemory.ReadMemoryINT16(Index, index);
+										indat = PLCMemory.ReadMemoryINT16(Index, index);
 									}
 									bitflag <<= 1;
 								}
@@ -653,25 +653,25 @@ namespace DummyPLC
 					break;
 					case SUF_S:
 					{
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
 								int bit = 0;
-								int mask = PLCMemory.ReadMemoryINT16(Index, index);
+								int indat = PLCMemory.ReadMemoryINT16(Index, index);
 								int bitflag = 1;
 								for (int j = 0; j < 16; j++)
 								{
-									if ((mask & bitnum) != 0)
+									if ((indat & mask) != 0)
 									{
 										bit |= bitflag;
 									}
-									bitnum <<= 1;
-									if (bitnum >= 0x10000)
+									mask <<= 1;
+									if (mask >= 0x10000)
 									{
-										bitnum = 1;
+										mask = 1;
 										index += 4 * 1;
-										mask = PLCMemory.ReadMemoryINT16(Index, index);
+										indat = PLCMemory.ReadMemoryINT16(Index, index);
 									}
 									bitflag <<= 1;
 								}
@@ -713,27 +713,27 @@ namespace DummyPLC
 					break;
 					case SUF_D:
 					{
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
 								int dword = 0;
-								int mask = PLCMemory.ReadMemoryINT16(Index,index);
+								int indat = PLCMemory.ReadMemoryINT16(Index,index);
 								int bitflag = 1;
 								// Thirty-two consecutive bits become one doubleword, which may
 								// span up to three memory slots when the start bit is not 0.
 								for (int j = 0; j < 32; j++)
 								{
-									if ((mask & bitnum) != 0)
+									if ((indat & mask) != 0)
 									{
 										dword |= bitflag;
 									}
-									bitnum <<= 1;
-									if (bitnum >= 0x10000)
+									mask <<= 1;
+									if (mask >= 0x10000)
 									{
-										bitnum = 1;
+										mask = 1;
 										index += 4 * 1;
-										mask = PLCMemory.ReadMemoryINT16(Index, index);
+										indat = PLCMemory.ReadMemoryINT16(Index, index);
 									}
 									bitflag <<= 1;
 								}
@@ -774,25 +774,25 @@ namespace DummyPLC
 					break;
 					case SUF_L:
 					{
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
 								int dword = 0;
-								int mask = PLCMemory.ReadMemoryINT16(Index,index);
+								int indat = PLCMemory.ReadMemoryINT16(Index,index);
 								int bitflag = 1;
 								for (int j = 0; j < 32; j++)
 								{
-									if ((mask & bitnum) != 0)
+									if ((indat & mask) != 0)
 									{
 										dword |= bitflag;
 									}
-									bitnum <<= 1;
-									if (bitnum >= 0x10000)
+									mask <<= 1;
+									if (mask >= 0x10000)
 									{
-										bitnum = 1;
+										mask = 1;
 										index += 4 * 1;
-										mask = PLCMemory.ReadMemoryINT16(Index, index);
+										indat = PLCMemory.ReadMemoryINT16(Index, index);
 									}
 									bitflag <<= 1;
 								}
@@ -833,25 +833,25 @@ namespace DummyPLC
 					break;
 					case SUF_H:
 					{
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							for (int i = 0; i < datlen; i++)
 							{
 								int bit = 0;
-								int mask = PLCMemory.ReadMemoryINT16(Index,index);
+								int indat = PLCMemory.ReadMemoryINT16(Index,index);
 								int bitflag = 1;
 								for (int j = 0; j < 16; j++)
 								{
-									if ((mask & bitnum) != 0)
+									if ((indat & mask) != 0)
 									{
 										bit |= bitflag;
 									}
-									bitnum <<= 1;
-									if (bitnum >= 0x10000)
+									mask <<= 1;
+									if (mask >= 0x10000)
 									{
-										bitnum = 1;
+										mask = 1;
 										index += 4 * 1;
-										mask = PLCMemory.ReadMemoryINT16(Index, index);
+										indat = PLCMemory.ReadMemoryINT16(Index, index);
 									}
 									bitflag <<= 1;
 								}
@@ -951,7 +951,7 @@ namespace DummyPLC
 			string lastDevice;
 			if (suffix == SUF_B)
 			{	// ビット単位
-				if (devidx > 5)
+				if (devidx > KVDev.DEV_IDX_VB)
 				{	// データレジスでビット単位アクセスは返答エラー
 					MakeErrorResponse(1, ref sdat, out slen);
 					return;
@@ -962,19 +962,19 @@ namespace DummyPLC
 			else if ((suffix == SUF_D) || (suffix == SUF_L))
 			{	// 32bitデータ
 				desc += "(ダブルワード単位)";
-				if (devidx <= 5)
+				if (devidx <= KVDev.DEV_IDX_VB)
 				{
 					lastDevice = KVDev.RemakeDevice(dev, datlen * 32 - 1);
 				}
 				else
 				{
-					lastDevice = KVDev.RemakeDevice(dev, datlen * (((devidx >= 12) && (devidx <= 24)) ? 1 : 2) - 1);
+					lastDevice = KVDev.RemakeDevice(dev, datlen * (((devidx >= KVDev.DEV_IDX_Z) && (devidx <= KVDev.DEV_IDX_CTCS)) ? 1 : 2) - 1);
 				}
 			}
 			else
 			{	// 16bitデータ
 				desc += "(ワード単位)";
-				if (devidx <= 5)
+				if (devidx <= KVDev.DEV_IDX_VB)
 				{
 					lastDevice = KVDev.RemakeDevice(dev, datlen * 16 - 1);
 				}
@@ -1087,25 +1087,25 @@ namespace DummyPLC
 			}
 
 			// 変更する
-			if (devidx == 13)
+			if (devidx == KVDev.DEV_IDX_T)
 			{   // T
 				dev = "TC" + devnum.ToString();
-				devidx = 14;
+				devidx = KVDev.DEV_IDX_TC;
 			}
-			else if (devidx == 16)
+			else if (devidx == KVDev.DEV_IDX_C)
 			{   // C
 				dev = "CC" + devnum.ToString();
-				devidx = 17;
+				devidx = KVDev.DEV_IDX_CC;
 			}
-			else if (devidx == 19)
+			else if (devidx == KVDev.DEV_IDX_CTH)
 			{   // CTH
 				dev = "CTHC" + devnum.ToString();
-				devidx = 20;
+				devidx = KVDev.DEV_IDX_CTHC;
 			}
-			else if (devidx == 22)
+			else if (devidx == KVDev.DEV_IDX_CTC)
 			{   // CTC
 				dev = "CTCS" + devnum.ToString();
-				devidx = 24;
+				devidx = KVDev.DEV_IDX_CTCS;
 			}
 			KVDev.GetMemoryIndex(dev, out long index, out int mask);
 			{
@@ -1140,7 +1140,7 @@ namespace DummyPLC
 					case SUF_S:
 					case SUF_H:
 					{
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							// indat is read once before the loop, and each slot is flushed only
 							// when the mask wraps, which avoids a rewrite for every bit.
@@ -1192,7 +1192,7 @@ namespace DummyPLC
 					case SUF_D:
 					case SUF_L:
 					{
-						if (devidx <= 5)
+						if (devidx <= KVDev.DEV_IDX_VB)
 						{
 							int indat = PLCMemory.ReadMemoryINT16(Index, index);
 							for (int i = 0; i < datlen; i++)
@@ -1231,12 +1231,12 @@ namespace DummyPLC
 							// These device types hold 32-bit values in a single slot and so go
 							// through WriteMemoryL, while other word devices use WriteMemory for
 							// each point.
-							if (((devidx == 14) || (devidx == 15))
-							|| ((devidx == 17) || (devidx == 18))
-							|| ((devidx == 20) || (devidx == 21))
-							|| ((devidx == 23) || (devidx == 24))
-							|| (devidx == 12))
-							{	// Z, TC, TS, CC, CS, CTF*, CTC*
+							if (((devidx == KVDev.DEV_IDX_TC) || (devidx == KVDev.DEV_IDX_TS))
+							|| ((devidx == KVDev.DEV_IDX_CC) || (devidx == KVDev.DEV_IDX_CS))
+							|| ((devidx == KVDev.DEV_IDX_CTHC) || (devidx == KVDev.DEV_IDX_CTHS))
+							|| ((devidx == KVDev.DEV_IDX_CTCC) || (devidx == KVDev.DEV_IDX_CTCS))
+							|| (devidx == KVDev.DEV_IDX_Z))
+							{	// Z, TC, TS, CC, CS, CTH*, CTC*
 								for (int i = 0; i < datlen; i++)
 								{
 									PLCMemory.WriteMemoryL(Index, index, vals[i]);
@@ -1292,7 +1292,7 @@ namespace DummyPLC
 
 			try
 			{
-				string typ;
+				string bit;
 				string num;
 				// Dispatch uses the first character, and longer prefixes are tested before shorter
 				// ones, so that "CTH" is not taken as "C" followed by a number.
@@ -1302,14 +1302,14 @@ namespace DummyPLC
 						num = elmt[0];
 						devnum = int.Parse(num.Substring(1, num.Length - 1));
 						dev = ("R" + devnum.ToString());
-						devidx = 0;
+						devidx = KVDev.DEV_IDX_R;
 						suffix = SUF_B;
 						break;
 					case "B":
 						num = elmt[0];
 						devnum = int.Parse(num.Substring(1, num.Length - 1), System.Globalization.NumberStyles.HexNumber);
 						dev = ("B" + devnum.ToString("X"));
-						devidx = 1;
+						devidx = KVDev.DEV_IDX_B;
 						suffix = SUF_B;
 						break;
 					case "M":
@@ -1318,7 +1318,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("MR" + devnum.ToString());
-							devidx = 2;
+							devidx = KVDev.DEV_IDX_MR;
 							suffix = SUF_B;
 						}
 						else
@@ -1330,7 +1330,7 @@ namespace DummyPLC
 							// example, M17 gives ((17>>4)*100)+(17&15) = 101.
 							devnum = ((devnum >> 4) * 100) + (devnum & 15);
 							dev = ("MR" + devnum.ToString());
-							devidx = 2;
+							devidx = KVDev.DEV_IDX_MR;
 							suffix = SUF_B;
 						}
 						break;
@@ -1340,7 +1340,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("LR" + devnum.ToString());
-							devidx = 3;
+							devidx = KVDev.DEV_IDX_LR;
 							suffix = SUF_B;
 						}
 						else
@@ -1349,7 +1349,7 @@ namespace DummyPLC
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							devnum = ((devnum >> 4) * 100) + (devnum & 15);
 							dev = ("LR" + devnum.ToString());
-							devidx = 3;
+							devidx = KVDev.DEV_IDX_LR;
 							suffix = SUF_B;
 						}
 						break;
@@ -1359,7 +1359,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("CR" + devnum.ToString());
-							devidx = 4;
+							devidx = KVDev.DEV_IDX_CR;
 							suffix = SUF_B;
 						}
 						else if (elmt[0].StartsWith("CM"))
@@ -1367,7 +1367,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("CM" + devnum.ToString());
-							devidx = 26;
+							devidx = KVDev.DEV_IDX_CM;
 							suffix = SUF_U;
 						}
 						else if (elmt[0].StartsWith("CC"))
@@ -1375,7 +1375,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("CC" + devnum.ToString());
-							devidx = 17;
+							devidx = KVDev.DEV_IDX_CC;
 							suffix = SUF_D;
 						}
 						else if (elmt[0].StartsWith("CS"))
@@ -1383,7 +1383,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("CS" + devnum.ToString());
-							devidx = 18;
+							devidx = KVDev.DEV_IDX_CS;
 							suffix = SUF_D;
 						}
 						else if (elmt[0].StartsWith("CTH"))
@@ -1391,7 +1391,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(3, num.Length - 3));
 							dev = ("CTH" + devnum.ToString());
-							devidx = 19;
+							devidx = KVDev.DEV_IDX_CTH;
 							suffix = SUF_D;
 						}
 						else if (elmt[0].StartsWith("CTC"))
@@ -1399,7 +1399,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(3, num.Length - 3));
 							dev = ("CTC" + devnum.ToString());
-							devidx = 22;
+							devidx = KVDev.DEV_IDX_CTC;
 							suffix = SUF_D;
 						}
 						else
@@ -1407,7 +1407,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("C" + devnum.ToString());
-							devidx = 16;
+							devidx = KVDev.DEV_IDX_C;
 							suffix = SUF_D;
 						}
 						break;
@@ -1417,7 +1417,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2), System.Globalization.NumberStyles.HexNumber);
 							dev = ("VB" + devnum.ToString("X"));
-							devidx = 5;
+							devidx = KVDev.DEV_IDX_VB;
 							suffix = SUF_B;
 						}
 						else if (elmt[0].StartsWith("VM"))
@@ -1425,7 +1425,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("VM" + devnum.ToString());
-							devidx = 27;
+							devidx = KVDev.DEV_IDX_VM;
 							suffix = SUF_U;
 						}
 						else
@@ -1439,7 +1439,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("DM" + devnum.ToString());
-							devidx = 6;
+							devidx = KVDev.DEV_IDX_DM;
 							suffix = SUF_U;
 						}
 						else
@@ -1447,7 +1447,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("DM" + devnum.ToString());
-							devidx = 6;
+							devidx = KVDev.DEV_IDX_DM;
 							suffix = SUF_U;
 						}
 						break;
@@ -1457,7 +1457,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("EM" + devnum.ToString());
-							devidx = 7;
+							devidx = KVDev.DEV_IDX_EM;
 							suffix = SUF_U;
 						}
 						else
@@ -1465,7 +1465,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("EM" + devnum.ToString());
-							devidx = 7;
+							devidx = KVDev.DEV_IDX_EM;
 							suffix = SUF_U;
 						}
 						break;
@@ -1475,7 +1475,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("FM" + devnum.ToString());
-							devidx = 8;
+							devidx = KVDev.DEV_IDX_FM;
 							suffix = SUF_U;
 						}
 						else
@@ -1483,7 +1483,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("FM" + devnum.ToString());
-							devidx = 8;
+							devidx = KVDev.DEV_IDX_FM;
 							suffix = SUF_U;
 						}
 						break;
@@ -1493,7 +1493,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("ZF" + devnum.ToString());
-							devidx = 9;
+							devidx = KVDev.DEV_IDX_ZF;
 							suffix = SUF_U;
 						}
 						else
@@ -1501,7 +1501,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("Z" + devnum.ToString());
-							devidx = 12;
+							devidx = KVDev.DEV_IDX_Z;
 							suffix = SUF_U;
 							// A Z index register numbered below 1 is refused.
 							if (devnum < 1) return false;
@@ -1511,7 +1511,7 @@ namespace DummyPLC
 						num = elmt[0];
 						devnum = int.Parse(num.Substring(1, num.Length - 1), System.Globalization.NumberStyles.HexNumber);
 						dev = ("W" + devnum.ToString("X"));
-						devidx = 10;
+						devidx = KVDev.DEV_IDX_W;
 						suffix = SUF_U;
 						break;
 					case "T":
@@ -1520,7 +1520,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("TM" + devnum.ToString());
-							devidx = 11;
+							devidx = KVDev.DEV_IDX_TM;
 							suffix = SUF_U;
 						}
 						else if (elmt[0].StartsWith("TC"))
@@ -1528,7 +1528,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("TC" + devnum.ToString());
-							devidx = 14;
+							devidx = KVDev.DEV_IDX_TC;
 							suffix = SUF_D;
 						}
 						else if (elmt[0].StartsWith("TS"))
@@ -1536,7 +1536,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("TS" + devnum.ToString());
-							devidx = 15;
+							devidx = KVDev.DEV_IDX_TS;
 							suffix = SUF_D;
 						}
 						else
@@ -1544,7 +1544,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(1, num.Length - 1));
 							dev = ("T" + devnum.ToString());
-							devidx = 13;
+							devidx = KVDev.DEV_IDX_T;
 							suffix = SUF_D;
 						}
 						break;
@@ -1554,7 +1554,7 @@ namespace DummyPLC
 							num = elmt[0];
 							devnum = int.Parse(num.Substring(2, num.Length - 2));
 							dev = ("AT" + devnum.ToString());
-							devidx = 25;
+							devidx = KVDev.DEV_IDX_AT;
 							suffix = SUF_D;
 						}
 						else
@@ -1565,24 +1565,24 @@ namespace DummyPLC
 					case "X":
 					case "Y":
 					{
-						string b;
+						string word;
 						if (elmt[0].Length > 2)
 						{
 							num = elmt[0];
-							b = num.Substring(1, num.Length - 1 - 1);
+							word = num.Substring(1, num.Length - 1 - 1);
 						}
 						else
 						{
-							b = "0";
+							word = "0";
 						}
 						num = elmt[0];
-						typ = num.Substring(num.Length - 1, 1);
+						bit = num.Substring(num.Length - 1, 1);
 						// For X and Y, the last character is the bit number in hex and the
 						// characters before it are the word number; for example, X12A gives
 						// 12*100+10 = 1210, and a single digit such as X5 has word number 0.
-						devnum = (int.Parse(b) * 100) + int.Parse(typ, System.Globalization.NumberStyles.HexNumber);
+						devnum = (int.Parse(word) * 100) + int.Parse(bit, System.Globalization.NumberStyles.HexNumber);
 						dev = ("R" + devnum.ToString());
-						devidx = 0;
+						devidx = KVDev.DEV_IDX_R;
 						suffix = SUF_B;
 					}
 					break;
@@ -1591,13 +1591,13 @@ namespace DummyPLC
 						// is the same as R1000.
 						devnum = int.Parse(elmt[0]);
 						dev = ("R" + devnum.ToString());
-						devidx = 0;
+						devidx = KVDev.DEV_IDX_R;
 						suffix = SUF_B;
 						break;
 				}
 
 				// ビットアドレスの扱いが利用できるデバイス
-				if ((devidx == 0) || (devidx == 2) || (devidx == 3) || (devidx == 4))
+				if ((devidx == KVDev.DEV_IDX_R) || (devidx == KVDev.DEV_IDX_MR) || (devidx == KVDev.DEV_IDX_LR) || (devidx == KVDev.DEV_IDX_CR))
 				{
 					// Relay-style numbers use the last two decimal digits for the bit, which must
 					// lie between 00 and 15; for example, R116 is refused.
@@ -1641,12 +1641,12 @@ namespace DummyPLC
 			{	// ダブルワードアクセス
 				rt = typ switch
 				{
-					11 => 256,// TM
-					12 => 12,// Z
-					13 or 14 or 15 or 16 or 17 or 18 => 120,// T,TC,TS,C,CC,CS
-					19 or 20 or 21 => 4, // CTH*
-					22 or 23 or 24 => 8, // CTC*,CTF*
-					25 => 8, // AT
+					KVDev.DEV_IDX_TM => 256,
+					KVDev.DEV_IDX_Z => 12,
+					KVDev.DEV_IDX_T or KVDev.DEV_IDX_TC or KVDev.DEV_IDX_TS or KVDev.DEV_IDX_C or KVDev.DEV_IDX_CC or KVDev.DEV_IDX_CS => 120,
+					KVDev.DEV_IDX_CTH or KVDev.DEV_IDX_CTHC or KVDev.DEV_IDX_CTHS => 4,
+					KVDev.DEV_IDX_CTC or KVDev.DEV_IDX_CTCC or KVDev.DEV_IDX_CTCS => 8,
+					KVDev.DEV_IDX_AT => 8,
 					_ => 500,
 				};
 			}
@@ -1654,12 +1654,12 @@ namespace DummyPLC
 			{
 				rt = typ switch
 				{
-					11 => 512,      // TM
-					12 => 12,       // Z
-					13 or 14 or 15 or 16 or 17 or 18 => 120,         // T,TC,TS,C,CC,CS
-					19 or 20 or 21 => 4, // CTH*
-					22 or 23 or 24 => 8, // CTC*,CTF*
-					25 => 8, // AT
+					KVDev.DEV_IDX_TM => 512,
+					KVDev.DEV_IDX_Z => 12,
+					KVDev.DEV_IDX_T or KVDev.DEV_IDX_TC or KVDev.DEV_IDX_TS or KVDev.DEV_IDX_C or KVDev.DEV_IDX_CC or KVDev.DEV_IDX_CS => 120,
+					KVDev.DEV_IDX_CTH or KVDev.DEV_IDX_CTHC or KVDev.DEV_IDX_CTHS => 4,
+					KVDev.DEV_IDX_CTC or KVDev.DEV_IDX_CTCC or KVDev.DEV_IDX_CTCS => 8,
+					KVDev.DEV_IDX_AT => 8,
 					_ => 1000,
 				};
 			}
@@ -1677,7 +1677,7 @@ namespace DummyPLC
 			// list to decide whether one word means 16 bit positions.
 			return typ switch
 			{
-				0 or 1 or 2 or 3 or 4 or 5 or 13 or 16 or 19 or 22 => true,
+				KVDev.DEV_IDX_R or KVDev.DEV_IDX_B or KVDev.DEV_IDX_MR or KVDev.DEV_IDX_LR or KVDev.DEV_IDX_CR or KVDev.DEV_IDX_VB or KVDev.DEV_IDX_T or KVDev.DEV_IDX_C or KVDev.DEV_IDX_CTH or KVDev.DEV_IDX_CTC => true,
 				_ => false,
 			};
 		}
@@ -1989,7 +1989,7 @@ namespace DummyPLC
 						// ワードデバイスか確認し、ビットデバイスの時だけ補正を入れる
 						if (IsBitDev(DevTyp))
 						{
-							if (DevTyp is 0 or 2 or 3 or 4)
+							if (DevTyp is KVDev.DEV_IDX_R or KVDev.DEV_IDX_MR or KVDev.DEV_IDX_LR or KVDev.DEV_IDX_CR)
 							{
 								// Relay-style numbers are aligned to the start of their hundred,
 								// so R1510 becomes R1500, while B and similar hex-numbered types
