@@ -483,7 +483,7 @@ public class DataConvert {
     /// </summary>
     /// <param name="data">変換するデータ</param>
     /// <param name="fHiLo">Hi(True)/Lo(False)の順</param>
-    /// <param name="CharNum">0の場合は0(Null)またはW.Length x 2になるまで。-1の場合はW.Length x 2まで。それ以上は指定できません。</param>
+    /// <param name="CharNum">0の場合は0(Null)またはdata.Length x 2になるまで。-1の場合はdata.Length x 2まで。それ以上は指定できません。</param>
     /// <returns>変換結果</returns>
     public static string Word2Ascii(Int16[] data, bool fHiLo, Int32 StartIndex = 0, Int32 CharNum = -1) {
         Int32 i, k;
@@ -491,7 +491,7 @@ public class DataConvert {
         // each word is emitted first.
         Int32[] YN = new Int32[2];
         Int32[] X = new Int32[2];
-        System.Text.StringBuilder sb = new System.Text.StringBuilder(256);
+        StringBuilder sb = new StringBuilder(256);
         Int32 n = 0;
         bool fin = false;
 
@@ -875,7 +875,7 @@ public class DataConvert {
         try {
             d2 = bin;
             for (i = 0; i < 8; i++) {
-                d = (uint)(d2 % 10);
+                d = d2 % 10;
                 r += Math.Pow(16, i) * d;
                 d2 = (uint)Math.Round(Math.Floor(d2 / 10.0));  //小数点以下を捨てる
                 if (d2 == 0) {
