@@ -63,7 +63,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)Current;
+            _DlgData.Result = Current;
 
             // None and OnlyDEC start in decimal; HEX1st and OnlyHEX start in hex. This must agree
             // with the radio selection made in InitializeControls.
@@ -109,7 +109,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)Current;
+            _DlgData.Result = Current;
 
             if (Limit == LimitType.None || Limit == LimitType.OnlyDEC)
             {
@@ -148,7 +148,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)Current;
+            _DlgData.Result = Current;
 
             if (Limit == LimitType.None || Limit == LimitType.OnlyDEC)
             {
@@ -187,7 +187,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)Current;
+            _DlgData.Result = Current;
 
             if (Limit == LimitType.None || Limit == LimitType.OnlyDEC)
             {
@@ -226,7 +226,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)Current;
+            _DlgData.Result = Current;
 
             if (Limit == LimitType.None || Limit == LimitType.OnlyDEC)
             {
@@ -265,7 +265,7 @@ namespace CommonLib
                 _DlgData.Min = Max;
                 _DlgData.Max = Min;
             }
-            _DlgData.Result = (object)Current;
+            _DlgData.Result = Current;
 
             if (Limit == LimitType.None || Limit == LimitType.OnlyDEC)
             {
@@ -443,19 +443,19 @@ namespace CommonLib
             switch (this._DlgData.InType)
             {
                 case ValueType.INT16:
-                    if (System.Convert.ToInt16(this._DlgData.Min) < 0)
+                    if (Convert.ToInt16(this._DlgData.Min) < 0)
                     {
                         this.btnSign.Enabled = true;
                     }
                     break;
                 case ValueType.INT32:
-                    if (System.Convert.ToInt32(this._DlgData.Min) < 0)
+                    if (Convert.ToInt32(this._DlgData.Min) < 0)
                     {
                         this.btnSign.Enabled = true;
                     }
                     break;
                 case ValueType.INT64:
-                    if (System.Convert.ToInt64(this._DlgData.Min) < 0)
+                    if (Convert.ToInt64(this._DlgData.Min) < 0)
                     {
                         this.btnSign.Enabled = true;
                     }
@@ -534,90 +534,90 @@ namespace CommonLib
                         // X4 pads to four digits and shows negative values as two's complement, so
                         // -1 is "FFFF" and -32768 is "8000". These strings parse back to the same
                         // values with HexNumber in TextChanged.
-                        lblCurrent.Text = System.Convert.ToInt16(this._DlgData.Current).ToString("X4");
-                        lblMin.Text = System.Convert.ToInt16(this._DlgData.Min).ToString("X4");
-                        lblMax.Text = System.Convert.ToInt16(this._DlgData.Max).ToString("X4");
+                        lblCurrent.Text = Convert.ToInt16(this._DlgData.Current).ToString("X4");
+                        lblMin.Text = Convert.ToInt16(this._DlgData.Min).ToString("X4");
+                        lblMax.Text = Convert.ToInt16(this._DlgData.Max).ToString("X4");
                     }
                     else
                     {
-                        lblCurrent.Text = System.Convert.ToInt16(this._DlgData.Current).ToString();
-                        lblMin.Text = System.Convert.ToInt16(this._DlgData.Min).ToString();
-                        lblMax.Text = System.Convert.ToInt16(this._DlgData.Max).ToString();
+                        lblCurrent.Text = Convert.ToInt16(this._DlgData.Current).ToString();
+                        lblMin.Text = Convert.ToInt16(this._DlgData.Min).ToString();
+                        lblMax.Text = Convert.ToInt16(this._DlgData.Max).ToString();
                     }
                     break;
 
                 case ValueType.UINT16:
                     if (fHex)
                     {
-                        lblCurrent.Text = System.Convert.ToUInt16(this._DlgData.Current).ToString("X4");
-                        lblMin.Text = System.Convert.ToUInt16(this._DlgData.Min).ToString("X4");
-                        lblMax.Text = System.Convert.ToUInt16(this._DlgData.Max).ToString("X4");
+                        lblCurrent.Text = Convert.ToUInt16(this._DlgData.Current).ToString("X4");
+                        lblMin.Text = Convert.ToUInt16(this._DlgData.Min).ToString("X4");
+                        lblMax.Text = Convert.ToUInt16(this._DlgData.Max).ToString("X4");
                     }
                     else
                     {
-                        lblCurrent.Text = System.Convert.ToUInt16(this._DlgData.Current).ToString();
-                        lblMin.Text = System.Convert.ToUInt16(this._DlgData.Min).ToString();
-                        lblMax.Text = System.Convert.ToUInt16(this._DlgData.Max).ToString();
+                        lblCurrent.Text = Convert.ToUInt16(this._DlgData.Current).ToString();
+                        lblMin.Text = Convert.ToUInt16(this._DlgData.Min).ToString();
+                        lblMax.Text = Convert.ToUInt16(this._DlgData.Max).ToString();
                     }
                     break;
 
                 case ValueType.INT32:
                     if (fHex)
                     {
-                        lblCurrent.Text = System.Convert.ToInt32(this._DlgData.Current).ToString("X8");
-                        lblMin.Text = System.Convert.ToInt32(this._DlgData.Min).ToString("X8");
-                        lblMax.Text = System.Convert.ToInt32(this._DlgData.Max).ToString("X8");
+                        lblCurrent.Text = Convert.ToInt32(this._DlgData.Current).ToString("X8");
+                        lblMin.Text = Convert.ToInt32(this._DlgData.Min).ToString("X8");
+                        lblMax.Text = Convert.ToInt32(this._DlgData.Max).ToString("X8");
                     }
                     else
                     {
-                        lblCurrent.Text = System.Convert.ToInt32(this._DlgData.Current).ToString();
-                        lblMin.Text = System.Convert.ToInt32(this._DlgData.Min).ToString();
-                        lblMax.Text = System.Convert.ToInt32(this._DlgData.Max).ToString();
+                        lblCurrent.Text = Convert.ToInt32(this._DlgData.Current).ToString();
+                        lblMin.Text = Convert.ToInt32(this._DlgData.Min).ToString();
+                        lblMax.Text = Convert.ToInt32(this._DlgData.Max).ToString();
                     }
                     break;
 
                 case ValueType.UINT32:
                     if (fHex)
                     {
-                        lblCurrent.Text = System.Convert.ToUInt32(this._DlgData.Current).ToString("X8");
-                        lblMin.Text = System.Convert.ToUInt32(this._DlgData.Min).ToString("X8");
-                        lblMax.Text = System.Convert.ToUInt32(this._DlgData.Max).ToString("X8");
+                        lblCurrent.Text = Convert.ToUInt32(this._DlgData.Current).ToString("X8");
+                        lblMin.Text = Convert.ToUInt32(this._DlgData.Min).ToString("X8");
+                        lblMax.Text = Convert.ToUInt32(this._DlgData.Max).ToString("X8");
                     }
                     else
                     {
-                        lblCurrent.Text = System.Convert.ToUInt32(this._DlgData.Current).ToString();
-                        lblMin.Text = System.Convert.ToUInt32(this._DlgData.Min).ToString();
-                        lblMax.Text = System.Convert.ToUInt32(this._DlgData.Max).ToString();
+                        lblCurrent.Text = Convert.ToUInt32(this._DlgData.Current).ToString();
+                        lblMin.Text = Convert.ToUInt32(this._DlgData.Min).ToString();
+                        lblMax.Text = Convert.ToUInt32(this._DlgData.Max).ToString();
                     }
                     break;
 
                 case ValueType.INT64:
                     if (fHex)
                     {
-                        lblCurrent.Text = System.Convert.ToInt64(this._DlgData.Current).ToString("X16");
-                        lblMin.Text = System.Convert.ToInt64(this._DlgData.Min).ToString("X16");
-                        lblMax.Text = System.Convert.ToInt64(this._DlgData.Max).ToString("X16");
+                        lblCurrent.Text = Convert.ToInt64(this._DlgData.Current).ToString("X16");
+                        lblMin.Text = Convert.ToInt64(this._DlgData.Min).ToString("X16");
+                        lblMax.Text = Convert.ToInt64(this._DlgData.Max).ToString("X16");
                     }
                     else
                     {
-                        lblCurrent.Text = System.Convert.ToInt64(this._DlgData.Current).ToString();
-                        lblMin.Text = System.Convert.ToInt64(this._DlgData.Min).ToString();
-                        lblMax.Text = System.Convert.ToInt64(this._DlgData.Max).ToString();
+                        lblCurrent.Text = Convert.ToInt64(this._DlgData.Current).ToString();
+                        lblMin.Text = Convert.ToInt64(this._DlgData.Min).ToString();
+                        lblMax.Text = Convert.ToInt64(this._DlgData.Max).ToString();
                     }
                     break;
 
                 case ValueType.UINT64:
                     if (fHex)
                     {
-                        lblCurrent.Text = System.Convert.ToUInt64(this._DlgData.Current).ToString("X16");
-                        lblMin.Text = System.Convert.ToUInt64(this._DlgData.Min).ToString("X16");
-                        lblMax.Text = System.Convert.ToUInt64(this._DlgData.Max).ToString("X16");
+                        lblCurrent.Text = Convert.ToUInt64(this._DlgData.Current).ToString("X16");
+                        lblMin.Text = Convert.ToUInt64(this._DlgData.Min).ToString("X16");
+                        lblMax.Text = Convert.ToUInt64(this._DlgData.Max).ToString("X16");
                     }
                     else
                     {
-                        lblCurrent.Text = System.Convert.ToUInt64(this._DlgData.Current).ToString();
-                        lblMin.Text = System.Convert.ToUInt64(this._DlgData.Min).ToString();
-                        lblMax.Text = System.Convert.ToUInt64(this._DlgData.Max).ToString();
+                        lblCurrent.Text = Convert.ToUInt64(this._DlgData.Current).ToString();
+                        lblMin.Text = Convert.ToUInt64(this._DlgData.Min).ToString();
+                        lblMax.Text = Convert.ToUInt64(this._DlgData.Max).ToString();
                     }
                     break;
             }
@@ -630,7 +630,7 @@ namespace CommonLib
             // open. Setting DialogResult on a modal form closes it.
             if (this._fInputOK)
             {
-                this.DialogResult = System.Windows.Forms.DialogResult.OK;
+                this.DialogResult = DialogResult.OK;
             }
         }
 
@@ -808,42 +808,42 @@ namespace CommonLib
 
         #region コントロールイベントハンドル
         /// <summary>OKボタンが押されたとき</summary>
-        private void BtnOK_Click(System.Object sender, System.EventArgs e)
+        private void BtnOK_Click(object sender, EventArgs e)
         {
             FinishDialog();
         }
 
         /// <summary>クリアボタンが押されたとき</summary>
-        private void BtnClear_Click(System.Object sender, System.EventArgs e)
+        private void BtnClear_Click(object sender, EventArgs e)
         {
             this.txtInput.Clear();
         }
 
         /// <summary>退行ボタンが押されたとき</summary>
-        private void BtnBack_Click(System.Object sender, System.EventArgs e)
+        private void BtnBack_Click(object sender, EventArgs e)
         {
             // SendKeys goes to the control that has focus, so this only edits txtInput while
             // txtInput keeps the focus.
-            System.Windows.Forms.SendKeys.Send("{BACKSPACE}");
+            SendKeys.Send("{BACKSPACE}");
         }
 
         /// <summary>数字キーボタン(0-9,A-F)の処理</summary>
-        private void BtnNum0_Click(System.Object sender, System.EventArgs e)
+        private void BtnNum0_Click(object sender, EventArgs e)
         {
             // Shared by all sixteen digit keys. The key's own text is sent as keystrokes, so it
             // passes through the same KeyDown and KeyPress filtering as typing. Key texts must
             // avoid the characters SendKeys treats specially, such as + ^ % ~ ( ) { }.
-            System.Windows.Forms.SendKeys.Send(((UnselectButton)sender).Text);
+            SendKeys.Send(((UnselectButton)sender).Text);
         }
 
         /// <summary>+/-ボタンの処理</summary>
-        private void BtnSign_Click(System.Object sender, System.EventArgs e)
+        private void BtnSign_Click(object sender, EventArgs e)
         {
             EditSign();
         }
 
         /// <summary>最小値のクリック処理</summary>
-        private void LblMin_Click(System.Object sender, System.EventArgs e)
+        private void LblMin_Click(object sender, EventArgs e)
         {
             // The bound is copied in the radix currently shown, so it parses back in the same
             // mode. Changing the text runs the range check in TextChanged.
@@ -852,14 +852,14 @@ namespace CommonLib
         }
 
         /// <summary>最大値のクリック処理</summary>
-        private void LblMax_Click(System.Object sender, System.EventArgs e)
+        private void LblMax_Click(object sender, EventArgs e)
         {
             this.txtInput.Text = this.lblMax.Text;
             this.txtInput.SelectionStart = this.txtInput.Text.Length;
         }
 
         /// <summary>10進表示ラジオボタンの状態変更時の処理</summary>
-        private void RdoDEC_CheckedChanged(System.Object sender, System.EventArgs e)
+        private void RdoDEC_CheckedChanged(object sender, EventArgs e)
         {
             // This handler is attached to both radio buttons, so one switch raises it twice;
             // rdoDec.Checked decides which mode is applied. Before _fInitComplete it does nothing,
@@ -933,7 +933,7 @@ namespace CommonLib
         }
 
         /// <summary>ダイアログ起動時の処理</summary>
-        private void InputInteger_Load(object sender, System.EventArgs e)
+        private void InputInteger_Load(object sender, EventArgs e)
         {
             // Focus starts in the text box so that Enter, Escape and the keystrokes sent by the
             // on-screen keys land there.
@@ -941,19 +941,19 @@ namespace CommonLib
         }
 
         /// <summary>キーが押されたとき</summary>
-        private void TxtInput_KeyDown(System.Object sender, System.Windows.Forms.KeyEventArgs e)
+        private void TxtInput_KeyDown(object sender, KeyEventArgs e)
         {
             switch (e.KeyCode)
             {
                 // Enter closes the dialog only when the current text is valid.
-                case System.Windows.Forms.Keys.Enter:
+                case Keys.Enter:
                     FinishDialog();
                     e.Handled = true;
                     break;
 
                 // Escape cancels regardless of the text.
-                case System.Windows.Forms.Keys.Escape:
-                    this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                case Keys.Escape:
+                    this.DialogResult = DialogResult.Cancel;
                     e.Handled = true;
                     break;
 
@@ -967,7 +967,7 @@ namespace CommonLib
                     {
                         if (_DlgData.InType == ValueType.INT16) // 2byte
                         {
-                            if (System.Convert.ToInt16(_DlgData.Min) < 0)
+                            if (Convert.ToInt16(_DlgData.Min) < 0)
                             {
                                 // 負値が入る画面の時のみ対応
                                 EditSign();
@@ -975,14 +975,14 @@ namespace CommonLib
                         }
                         else if (_DlgData.InType == ValueType.INT32) // 4byte
                         {
-                            if (System.Convert.ToInt32(_DlgData.Min) < 0)
+                            if (Convert.ToInt32(_DlgData.Min) < 0)
                             {
                                 EditSign();
                             }
                         }
                         else if (_DlgData.InType == ValueType.INT64) // 8byte
                         {
-                            if (System.Convert.ToInt64(_DlgData.Min) < 0)
+                            if (Convert.ToInt64(_DlgData.Min) < 0)
                             {
                                 EditSign();
                             }
@@ -998,7 +998,7 @@ namespace CommonLib
 
         /// <summary>キーが押された(KeyDownの後に処理される)とき</summary>
         /// <remarks>数値以外の入力キーは受け付けない</remarks>
-        private void TxtInput_KeyPress(System.Object sender, System.Windows.Forms.KeyPressEventArgs e)
+        private void TxtInput_KeyPress(object sender, KeyPressEventArgs e)
         {
             // KeyChar is compared as a character code: 8 is backspace, 48–57 are '0'–'9', 65–70
             // are 'A'–'F', 97–102 are 'a'–'f'.
@@ -1040,7 +1040,7 @@ namespace CommonLib
 
         /// <summary>テキスト編集率の状態変化</summary>
         /// <remarks>編集結果が最大値を超える場合に背景色で警告する</remarks>
-        private void TxtInput_TextChanged(System.Object sender, System.EventArgs e)
+        private void TxtInput_TextChanged(object sender, EventArgs e)
         {
             // TextChanged can fire while the constructor is still setting up the text box. Until
             // initialisation ends, input is never accepted.
@@ -1074,13 +1074,13 @@ namespace CommonLib
                         }
 
                         // Both bounds are inclusive and come from the ordered _DlgData values.
-                        if (outData >= System.Convert.ToInt16(this._DlgData.Min) && outData <= System.Convert.ToInt16(this._DlgData.Max))
+                        if (outData >= Convert.ToInt16(this._DlgData.Min) && outData <= Convert.ToInt16(this._DlgData.Max))
                         {
                             this._fInputOK = true;
                             // Result is boxed as the dialog's own type (short, ushort and so on).
                             // Callers that unbox it directly must use that exact type; the
                             // ResultTo* properties convert instead.
-                            this._DlgData.Result = (object)outData;
+                            this._DlgData.Result = outData;
                         }
                         else
                         {
@@ -1109,10 +1109,10 @@ namespace CommonLib
                         {
                             outData = ushort.Parse(this.txtInput.Text, System.Globalization.NumberStyles.HexNumber);
                         }
-                        if (outData >= System.Convert.ToUInt16(this._DlgData.Min) && outData <= System.Convert.ToUInt16(this._DlgData.Max))
+                        if (outData >= Convert.ToUInt16(this._DlgData.Min) && outData <= Convert.ToUInt16(this._DlgData.Max))
                         {
                             this._fInputOK = true;
-                            this._DlgData.Result = (object)outData;
+                            this._DlgData.Result = outData;
                         }
                         else
                         {
@@ -1140,10 +1140,10 @@ namespace CommonLib
                             outData = int.Parse(this.txtInput.Text, System.Globalization.NumberStyles.HexNumber);
                         }
 
-                        if (outData >= System.Convert.ToInt32(this._DlgData.Min) && outData <= System.Convert.ToInt32(this._DlgData.Max))
+                        if (outData >= Convert.ToInt32(this._DlgData.Min) && outData <= Convert.ToInt32(this._DlgData.Max))
                         {
                             this._fInputOK = true;
-                            this._DlgData.Result = (object)outData;
+                            this._DlgData.Result = outData;
                         }
                         else
                         {
@@ -1171,10 +1171,10 @@ namespace CommonLib
                             outData = uint.Parse(this.txtInput.Text, System.Globalization.NumberStyles.HexNumber);
                         }
 
-                        if (outData >= System.Convert.ToUInt32(this._DlgData.Min) && outData <= System.Convert.ToUInt32(this._DlgData.Max))
+                        if (outData >= Convert.ToUInt32(this._DlgData.Min) && outData <= Convert.ToUInt32(this._DlgData.Max))
                         {
                             this._fInputOK = true;
-                            this._DlgData.Result = (object)outData;
+                            this._DlgData.Result = outData;
                         }
                         else
                         {
@@ -1202,10 +1202,10 @@ namespace CommonLib
                             outData = long.Parse(this.txtInput.Text, System.Globalization.NumberStyles.HexNumber);
                         }
 
-                        if (outData >= System.Convert.ToInt64(this._DlgData.Min) && outData <= System.Convert.ToInt64(this._DlgData.Max))
+                        if (outData >= Convert.ToInt64(this._DlgData.Min) && outData <= Convert.ToInt64(this._DlgData.Max))
                         {
                             this._fInputOK = true;
-                            this._DlgData.Result = (object)outData;
+                            this._DlgData.Result = outData;
                         }
                         else
                         {
@@ -1233,10 +1233,10 @@ namespace CommonLib
                             outData = ulong.Parse(this.txtInput.Text, System.Globalization.NumberStyles.HexNumber);
                         }
 
-                        if (outData >= System.Convert.ToUInt64(this._DlgData.Min) && outData <= System.Convert.ToUInt64(this._DlgData.Max))
+                        if (outData >= Convert.ToUInt64(this._DlgData.Min) && outData <= Convert.ToUInt64(this._DlgData.Max))
                         {
                             this._fInputOK = true;
-                            this._DlgData.Result = (object)outData;
+                            this._DlgData.Result = outData;
                         }
                         else
                         {
