@@ -330,19 +330,19 @@ namespace CommonLib
         }
 
         //OKボタン
-        private void BtnOK_Click(object sender, System.EventArgs e)
+        private void BtnOK_Click(object sender, EventArgs e)
         {
             FinishDialog();
         }
 
         //クリアボタン
-        private void BtnClear_Click(object sender, System.EventArgs e)
+        private void BtnClear_Click(object sender, EventArgs e)
         {
             txtInput.Clear();
         }
 
         //BSボタン
-        private void BtnBack_Click(object sender, System.EventArgs e)
+        private void BtnBack_Click(object sender, EventArgs e)
         {
             // SendKeys goes to the control that has focus, so this relies on txtInput keeping
             // focus while buttons are clicked.
@@ -350,7 +350,7 @@ namespace CommonLib
         }
 
         //各文字ボタン押下
-        private void BtnChar0_Click(object sender, System.EventArgs e)
+        private void BtnChar0_Click(object sender, EventArgs e)
         {
             string sendStr;
 
@@ -371,13 +371,13 @@ namespace CommonLib
         }
 
         //スペース
-        private void BtnSpace_Click(object sender, System.EventArgs e)
+        private void BtnSpace_Click(object sender, EventArgs e)
         {
             SendKeys.Send(" ");
         }
 
         //CapsLock
-        private void BtnCapsLock_Click(object sender, System.EventArgs e)
+        private void BtnCapsLock_Click(object sender, EventArgs e)
         {
             // Toggles the system Caps Lock. The button colour and labels are updated on the next
             // timer tick, not here.
@@ -385,14 +385,14 @@ namespace CommonLib
         }
 
         //Capsロックタイマー
-        private void TmrCaps_Tick(object sender, System.EventArgs e)
+        private void TmrCaps_Tick(object sender, EventArgs e)
         {
             CheckCapsStatus();
             CheckIMEStatus();
         }
 
         //Shiftボタン
-        private void BtnShift_Click(object sender, System.EventArgs e)
+        private void BtnShift_Click(object sender, EventArgs e)
         {
             // Shift is a toggle. It is not cleared after a character, so it stays on until pressed
             // again.
@@ -412,7 +412,7 @@ namespace CommonLib
         }
 
         //TXTキー押下
-        private void TxtInput_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void TxtInput_KeyDown(object sender, KeyEventArgs e)
         {
             switch (e.KeyCode)
             {
@@ -439,7 +439,7 @@ namespace CommonLib
         }
 
         //TXTキー押し
-        private void TxtInput_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
+        private void TxtInput_KeyPress(object sender, KeyPressEventArgs e)
         {
             int chrVal;
 
@@ -454,7 +454,7 @@ namespace CommonLib
         }
 
         //TXT値変更時
-        private void TxtInput_TextChanged(object sender, System.EventArgs e)
+        private void TxtInput_TextChanged(object sender, EventArgs e)
         {
             IsInputOK();
         }

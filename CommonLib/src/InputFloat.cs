@@ -435,7 +435,7 @@ namespace CommonLib {
     #endregion
 
     #region Windows フォーム デザイナで生成されたコード 
-        private System.ComponentModel.IContainer components;
+        private IContainer components;
         private GroupBox grpInput;
         private Label label4;
         private Label lblMin;
@@ -738,7 +738,7 @@ namespace CommonLib {
             Controls.Add(grpData);
             Font = new Font("MS UI Gothic", 9F, FontStyle.Regular, GraphicsUnit.Point);
             FormBorderStyle = FormBorderStyle.FixedSingle;
-            Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
+            Margin = new Padding(3, 2, 3, 2);
             MaximizeBox = false;
             MinimizeBox = false;
             Name = "InputFloat";
@@ -755,7 +755,7 @@ namespace CommonLib {
         }
         #endregion
 
-        void BtnOK_Click(object sender, System.EventArgs e) {       // "OK"ボタン
+        void BtnOK_Click(object sender, EventArgs e) {       // "OK"ボタン
             FinishDialog();
         }
 
@@ -763,17 +763,17 @@ namespace CommonLib {
             txtInput.Clear();
         }
 
-        void BtnBack_Click(object sender, System.EventArgs e) {      // "<"ボタン
+        void BtnBack_Click(object sender, EventArgs e) {      // "<"ボタン
             // The key is sent to the focused control; this relies on UnselectButton leaving focus
             // in txtInput.
             SendKeys.Send("{BACKSPACE}");
         }
 
-        void BtnNum0_Click(object sender, System.EventArgs e) {      // "0"～"9"ボタン
+        void BtnNum0_Click(object sender, EventArgs e) {      // "0"～"9"ボタン
             SendKeys.Send(((UnselectButton)sender).Text);
         }
 
-         void BtnExp_Click(object sender, System.EventArgs e) {      // "E"ボタン
+         void BtnExp_Click(object sender, EventArgs e) {      // "E"ボタン
            // Only one exponent marker is allowed; either case is checked because pasted text can
            // contain 'e'.
            if (!txtInput.Text.Contains('e')  &&  !txtInput.Text.Contains('E')) {
@@ -781,14 +781,14 @@ namespace CommonLib {
             }
          }
 
-        void BtnDot_Click(object sender, System.EventArgs e) {    // "."ボタン
+        void BtnDot_Click(object sender, EventArgs e) {    // "."ボタン
             EditDecimalPoint();
         }
 
-        void BtnSign_Click(object sender, System.EventArgs e) {     // "+/-"ボタン
+        void BtnSign_Click(object sender, EventArgs e) {     // "+/-"ボタン
             EditSign();
         }
-        void LblMin_Click(object sender, System.EventArgs e) {        // "Min"
+        void LblMin_Click(object sender, EventArgs e) {        // "Min"
             if (_Info.fSingle) {
                 // 単精度値
                 if (float.TryParse(lblMin.Text, out float sf) && sf >= Convert.ToSingle(_Info.Min)) {
@@ -808,7 +808,7 @@ namespace CommonLib {
             // overwrites.
             txtInput.SelectionStart = txtInput.Text.Length;
         }
-        void LblMax_Click(object sender, System.EventArgs e) {        // "Max"
+        void LblMax_Click(object sender, EventArgs e) {        // "Max"
             if (_Info.fSingle) {
                 // 単精度値
                 if (float.TryParse(lblMax.Text, out float sf) && sf <= Convert.ToSingle(_Info.Max)) {
