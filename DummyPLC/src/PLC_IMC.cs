@@ -809,46 +809,46 @@ namespace DummyPLC
                     int devno;
                     switch (devc)
                     {
-                    case "SM": devno = int.Parse(devnoc); dev = "SM" + devno.ToString(); devidx = 0; break;
-                    case "SD": devno = int.Parse(devnoc); dev = "SD" + devno.ToString(); devidx = 1; break;
+                    case "SM": devno = int.Parse(devnoc); dev = "SM" + devno.ToString(); devidx = MCDev.DEV_IDX_SM; break;
+                    case "SD": devno = int.Parse(devnoc); dev = "SD" + devno.ToString(); devidx = MCDev.DEV_IDX_SD; break;
                     case "X*":
-                    case "X ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "X" + devno.ToString("X"); devidx = 2; break;
+                    case "X ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "X" + devno.ToString("X"); devidx = MCDev.DEV_IDX_X; break;
                     case "Y*":
-                    case "Y ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "Y" + devno.ToString("X"); devidx = 3; break;
+                    case "Y ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "Y" + devno.ToString("X"); devidx = MCDev.DEV_IDX_Y; break;
                     case "M*":
-                    case "M ": devno = int.Parse(devnoc); dev = "M" + devno.ToString(); devidx = 4; break;
+                    case "M ": devno = int.Parse(devnoc); dev = "M" + devno.ToString(); devidx = MCDev.DEV_IDX_M; break;
                     case "L*":
-                    case "L ": devno = int.Parse(devnoc); dev = "L" + devno.ToString(); devidx = 5; break;
+                    case "L ": devno = int.Parse(devnoc); dev = "L" + devno.ToString(); devidx = MCDev.DEV_IDX_L; break;
                     case "F*":
-                    case "F ": devno = int.Parse(devnoc); dev = "F" + devno.ToString(); devidx = 6; break;
+                    case "F ": devno = int.Parse(devnoc); dev = "F" + devno.ToString(); devidx = MCDev.DEV_IDX_F; break;
                     case "V*":
-                    case "V ": devno = int.Parse(devnoc); dev = "V" + devno.ToString(); devidx = 7; break;
+                    case "V ": devno = int.Parse(devnoc); dev = "V" + devno.ToString(); devidx = MCDev.DEV_IDX_V; break;
                     case "B*":
-                    case "B ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "B" + devno.ToString("X"); devidx = 8; break;
+                    case "B ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "B" + devno.ToString("X"); devidx = MCDev.DEV_IDX_B; break;
                     case "D*":
-                    case "D ": devno = int.Parse(devnoc); dev = "D" + devno.ToString(); devidx = 9; break;
+                    case "D ": devno = int.Parse(devnoc); dev = "D" + devno.ToString(); devidx = MCDev.DEV_IDX_D; break;
                     case "W*":
-                    case "W ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "W" + devno.ToString("X"); devidx = 10; break;
-                    case "TS": devno = int.Parse(devnoc); dev = "TS" + devno.ToString(); devidx = 11; break;
-                    case "TC": devno = int.Parse(devnoc); dev = "TC" + devno.ToString(); devidx = 12; break;
-                    case "TN": devno = int.Parse(devnoc); dev = "TN" + devno.ToString(); devidx = 13; break;
-                    case "SS": devno = int.Parse(devnoc); dev = "SS" + devno.ToString(); devidx = 14; break;
-                    case "SC": devno = int.Parse(devnoc); dev = "SC" + devno.ToString(); devidx = 15; break;
-                    case "SN": devno = int.Parse(devnoc); dev = "SN" + devno.ToString(); devidx = 16; break;
-                    case "CS": devno = int.Parse(devnoc); dev = "CS" + devno.ToString(); devidx = 17; break;
-                    case "CC": devno = int.Parse(devnoc); dev = "CC" + devno.ToString(); devidx = 18; break;
-                    case "CN": devno = int.Parse(devnoc); dev = "CN" + devno.ToString(); devidx = 19; break;
-                    case "SB": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "SB" + devno.ToString("X"); devidx = 20; break;
-                    case "SW": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "SW" + devno.ToString("X"); devidx = 21; break;
+                    case "W ": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "W" + devno.ToString("X"); devidx = MCDev.DEV_IDX_W; break;
+                    case "TS": devno = int.Parse(devnoc); dev = "TS" + devno.ToString(); devidx = MCDev.DEV_IDX_TS; break;
+                    case "TC": devno = int.Parse(devnoc); dev = "TC" + devno.ToString(); devidx = MCDev.DEV_IDX_TC; break;
+                    case "TN": devno = int.Parse(devnoc); dev = "TN" + devno.ToString(); devidx = MCDev.DEV_IDX_TN; break;
+                    case "SS": devno = int.Parse(devnoc); dev = "SS" + devno.ToString(); devidx = MCDev.DEV_IDX_SS; break;
+                    case "SC": devno = int.Parse(devnoc); dev = "SC" + devno.ToString(); devidx = MCDev.DEV_IDX_SC; break;
+                    case "SN": devno = int.Parse(devnoc); dev = "SN" + devno.ToString(); devidx = MCDev.DEV_IDX_SN; break;
+                    case "CS": devno = int.Parse(devnoc); dev = "CS" + devno.ToString(); devidx = MCDev.DEV_IDX_CS; break;
+                    case "CC": devno = int.Parse(devnoc); dev = "CC" + devno.ToString(); devidx = MCDev.DEV_IDX_CC; break;
+                    case "CN": devno = int.Parse(devnoc); dev = "CN" + devno.ToString(); devidx = MCDev.DEV_IDX_CN; break;
+                    case "SB": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "SB" + devno.ToString("X"); devidx = MCDev.DEV_IDX_SB; break;
+                    case "SW": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "SW" + devno.ToString("X"); devidx = MCDev.DEV_IDX_SW; break;
                     case "S*":
-                    case "S ": devno = int.Parse(devnoc); dev = "S" + devno.ToString(); devidx = 22; break;
-                    case "DX": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "DX" + devno.ToString("X"); devidx = 23; break;
-                    case "DY": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "DY" + devno.ToString("X"); devidx = 24; break;
+                    case "S ": devno = int.Parse(devnoc); dev = "S" + devno.ToString(); devidx = MCDev.DEV_IDX_S; break;
+                    case "DX": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "DX" + devno.ToString("X"); devidx = MCDev.DEV_IDX_DX; break;
+                    case "DY": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "DY" + devno.ToString("X"); devidx = MCDev.DEV_IDX_DY; break;
                     case "Z*":
-                    case "Z ": devno = int.Parse(devnoc); dev = "Z" + devno.ToString(); devidx = 25; break;
+                    case "Z ": devno = int.Parse(devnoc); dev = "Z" + devno.ToString(); devidx = MCDev.DEV_IDX_Z; break;
                     case "R*":
-                    case "R ": devno = int.Parse(devnoc); dev = "R" + devno.ToString(); devidx = 26; break;
-                    case "ZR": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "ZR" + devno.ToString(); devidx = 27; break;
+                    case "R ": devno = int.Parse(devnoc); dev = "R" + devno.ToString(); devidx = MCDev.DEV_IDX_R; break;
+                    case "ZR": devno = int.Parse(devnoc, System.Globalization.NumberStyles.HexNumber); dev = "ZR" + devno.ToString(); devidx = MCDev.DEV_IDX_ZR; break;
                     default: return false;
                     }
                     devnum = devno;
@@ -865,34 +865,34 @@ namespace DummyPLC
                 idx++;
                 switch (rdevc)
                 {
-                case 0x91: dev = "SM" + devno.ToString(); devidx = 0; break;
-                case 0xA9: dev = "SD" + devno.ToString(); devidx = 1; break;
-                case 0x9C: dev = "X" + devno.ToString("X"); devidx = 2; break;
-                case 0x9D: dev = "Y" + devno.ToString("X"); devidx = 3; break;
-                case 0x90: dev = "M" + devno.ToString(); devidx = 4; break;
-                case 0x92: dev = "L" + devno.ToString(); devidx = 5; break;
-                case 0x93: dev = "F" + devno.ToString(); devidx = 6; break;
-                case 0x94: dev = "V" + devno.ToString(); devidx = 7; break;
-                case 0xA0: dev = "B" + devno.ToString("X"); devidx = 8; break;
-                case 0xA8: dev = "D" + devno.ToString(); devidx = 9; break;
-                case 0xB4: dev = "W" + devno.ToString("X"); devidx = 10; break;
-                case 0xC1: dev = "TS" + devno.ToString(); devidx = 11; break;
-                case 0xC0: dev = "TC" + devno.ToString(); devidx = 12; break;
-                case 0xC2: dev = "TN" + devno.ToString(); devidx = 13; break;
-                case 0xC7: dev = "SS" + devno.ToString(); devidx = 14; break;
-                case 0xC6: dev = "SC" + devno.ToString(); devidx = 15; break;
-                case 0xC8: dev = "SN" + devno.ToString(); devidx = 16; break;
-                case 0xC4: dev = "CS" + devno.ToString(); devidx = 17; break;
-                case 0xC3: dev = "CC" + devno.ToString(); devidx = 18; break;
-                case 0xC5: dev = "CN" + devno.ToString(); devidx = 19; break;
-                case 0xA1: dev = "SB" + devno.ToString("X"); devidx = 20; break;
-                case 0xB5: dev = "SW" + devno.ToString("X"); devidx = 21; break;
-                case 0x98: dev = "S" + devno.ToString(); devidx = 22; break;
-                case 0xA2: dev = "DX" + devno.ToString("X"); devidx = 23; break;
-                case 0xA3: dev = "DY" + devno.ToString("X"); devidx = 24; break;
-                case 0xCC: dev = "Z" + devno.ToString(); devidx = 25; break;
-                case 0xAF: dev = "R" + devno.ToString(); devidx = 26; break;
-                case 0xB0: dev = "ZR" + devno.ToString(); devidx = 27; break;
+                case 0x91: dev = "SM" + devno.ToString(); devidx = MCDev.DEV_IDX_SM; break;
+                case 0xA9: dev = "SD" + devno.ToString(); devidx = MCDev.DEV_IDX_SD; break;
+                case 0x9C: dev = "X" + devno.ToString("X"); devidx = MCDev.DEV_IDX_X; break;
+                case 0x9D: dev = "Y" + devno.ToString("X"); devidx = MCDev.DEV_IDX_Y; break;
+                case 0x90: dev = "M" + devno.ToString(); devidx = MCDev.DEV_IDX_M; break;
+                case 0x92: dev = "L" + devno.ToString(); devidx = MCDev.DEV_IDX_L; break;
+                case 0x93: dev = "F" + devno.ToString(); devidx = MCDev.DEV_IDX_F; break;
+                case 0x94: dev = "V" + devno.ToString(); devidx = MCDev.DEV_IDX_V; break;
+                case 0xA0: dev = "B" + devno.ToString("X"); devidx = MCDev.DEV_IDX_B; break;
+                case 0xA8: dev = "D" + devno.ToString(); devidx = MCDev.DEV_IDX_D; break;
+                case 0xB4: dev = "W" + devno.ToString("X"); devidx = MCDev.DEV_IDX_W; break;
+                case 0xC1: dev = "TS" + devno.ToString(); devidx = MCDev.DEV_IDX_TS; break;
+                case 0xC0: dev = "TC" + devno.ToString(); devidx = MCDev.DEV_IDX_TC; break;
+                case 0xC2: dev = "TN" + devno.ToString(); devidx = MCDev.DEV_IDX_TN; break;
+                case 0xC7: dev = "SS" + devno.ToString(); devidx = MCDev.DEV_IDX_SS; break;
+                case 0xC6: dev = "SC" + devno.ToString(); devidx = MCDev.DEV_IDX_SC; break;
+                case 0xC8: dev = "SN" + devno.ToString(); devidx = MCDev.DEV_IDX_SN; break;
+                case 0xC4: dev = "CS" + devno.ToString(); devidx = MCDev.DEV_IDX_CS; break;
+                case 0xC3: dev = "CC" + devno.ToString(); devidx = MCDev.DEV_IDX_CC; break;
+                case 0xC5: dev = "CN" + devno.ToString(); devidx = MCDev.DEV_IDX_CN; break;
+                case 0xA1: dev = "SB" + devno.ToString("X"); devidx = MCDev.DEV_IDX_SB; break;
+                case 0xB5: dev = "SW" + devno.ToString("X"); devidx = MCDev.DEV_IDX_SW; break;
+                case 0x98: dev = "S" + devno.ToString(); devidx = MCDev.DEV_IDX_S; break;
+                case 0xA2: dev = "DX" + devno.ToString("X"); devidx = MCDev.DEV_IDX_DX; break;
+                case 0xA3: dev = "DY" + devno.ToString("X"); devidx = MCDev.DEV_IDX_DY; break;
+                case 0xCC: dev = "Z" + devno.ToString(); devidx = MCDev.DEV_IDX_Z; break;
+                case 0xAF: dev = "R" + devno.ToString(); devidx = MCDev.DEV_IDX_R; break;
+                case 0xB0: dev = "ZR" + devno.ToString(); devidx = MCDev.DEV_IDX_ZR; break;
                 default: return false;
                 }
                 devnum = devno;
@@ -904,24 +904,24 @@ namespace DummyPLC
         {
             switch (typ)
             {
-            case 0:         // "SM"
-            case 2:         // "X"
-            case 3:         // "Y"
-            case 4:         // "M"
-            case 5:         // "L"
-            case 6:         // "F"
-            case 7:         // "V"
-            case 8:         // "B"
-            case 11:        // "TS"
-            case 12:        // "TC"
-            case 14:        // "SS"
-            case 15:        // "SC"
-            case 17:        // "CS"
-            case 18:        // "CC"
-            case 20:        // "SB"
-            case 22:        // "S"
-            case 23:        // "DX"
-            case 24:        // "DY"
+            case MCDev.DEV_IDX_SM:
+            case MCDev.DEV_IDX_X:
+            case MCDev.DEV_IDX_Y:
+            case MCDev.DEV_IDX_M:
+            case MCDev.DEV_IDX_L:
+            case MCDev.DEV_IDX_F:
+            case MCDev.DEV_IDX_V:
+            case MCDev.DEV_IDX_B:
+            case MCDev.DEV_IDX_TS:
+            case MCDev.DEV_IDX_TC:
+            case MCDev.DEV_IDX_SS:
+            case MCDev.DEV_IDX_SC:
+            case MCDev.DEV_IDX_CS:
+            case MCDev.DEV_IDX_CC:
+            case MCDev.DEV_IDX_SB:
+            case MCDev.DEV_IDX_S:
+            case MCDev.DEV_IDX_DX:
+            case MCDev.DEV_IDX_DY:
                 return true;
             default:
                 return false;
@@ -932,16 +932,16 @@ namespace DummyPLC
         {
             switch (typ)
             {
-            case 1:         // "SD"
-            case 9:         // "D"
-            case 10:        // "W"
-            case 13:        // "TN"
-            case 16:        // "SN"
-            case 19:        // "CN"
-            case 21:        // "SW"
-            case 25:        // "Z"
-            case 26:        // "R"
-            case 27:        // "ZR"
+            case MCDev.DEV_IDX_SD:
+            case MCDev.DEV_IDX_D:
+            case MCDev.DEV_IDX_W:
+            case MCDev.DEV_IDX_TN:
+            case MCDev.DEV_IDX_SN:
+            case MCDev.DEV_IDX_CN:
+            case MCDev.DEV_IDX_SW:
+            case MCDev.DEV_IDX_Z:
+            case MCDev.DEV_IDX_R:
+            case MCDev.DEV_IDX_ZR:
                 return true;
             default:
                 return false;

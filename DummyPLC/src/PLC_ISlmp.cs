@@ -298,14 +298,14 @@ namespace DummyPLC
                 return;
             }
 
-            // 28, 29, 31, 32 and 37 cannot be block-read. 30 and 33 must be read as whole devices
-            // of 4 points, and 36 as whole devices of 2 points.
-            if (devidx == 28 || devidx == 29 ||
-                devidx == 31 || devidx == 32 ||
-                devidx == 37 ||
-                (devidx == 30 && dnum % 4 != 0) ||
-                (devidx == 33 && dnum % 4 != 0) ||
-                (devidx == 36 && dnum % 2 != 0)) {
+            // LTS, LTC, LSTS, LSTC and LZ cannot be block-read. LTN and LSTN must be read as whole
+            // devices of 4 points, and LCN as whole devices of 2 points.
+            if (devidx == MCDev.DEV_IDX_LTS || devidx == MCDev.DEV_IDX_LTC ||
+                devidx == MCDev.DEV_IDX_LSTS || devidx == MCDev.DEV_IDX_LSTC ||
+                devidx == MCDev.DEV_IDX_LZ ||
+                (devidx == MCDev.DEV_IDX_LTN && dnum % 4 != 0) ||
+                (devidx == MCDev.DEV_IDX_LSTN && dnum % 4 != 0) ||
+                (devidx == MCDev.DEV_IDX_LCN && dnum % 2 != 0)) {
                 MakeHeaderErrorData(-16292, ref rdat, ref sdat, out slen);
                 return;
             }
@@ -335,7 +335,7 @@ namespace DummyPLC
 
             // Each LTN/LSTN device is 4 points: a 2-word current value, a status word and a zero
             // word. dnum/4 devices are read, and the last one must exist.
-            if (devidx == 30 || devidx == 33) { // LTN, LSTN
+            if (devidx == MCDev.DEV_IDX_LTN || devidx == MCDev.DEV_IDX_LSTN) {
                 long offs_dv, offs_ts, offs_tc;
                 int mask_ts, mask_tc;
                 int dmyMask;
@@ -347,8 +347,8 @@ namespace DummyPLC
                 // memory word, 4 bytes on, at 65536.
                 if (!MCDev.CheckDeviceNumber(devidx, (devnum + dnum / 4) - 1)
                     || !MCDev.GetMemoryIndex(dev, out offs_dv, out dmyMask)
-                    || !MCDev.GetMemoryIndex((devidx == 30 ? "LTC" : "LSTC") + devnum.ToString(), out offs_tc, out mask_tc)
-                    || !MCDev.GetMemoryIndex((devidx == 30 ? "LTS" : "LSTS") + devnum.ToString(), out offs_ts, out mask_ts)) {
+                    || !MCDev.GetMemoryIndex((devidx == MCDev.DEV_IDX_LTN ? "LTC" : "LSTC") + devnum.ToString(), out offs_tc, out mask_tc)
+                    || !MCDev.GetMemoryIndex((devidx == MCDev.DEV_IDX_LTN ? "LTS" : "LSTS") + devnum.ToString(), out offs_ts, out mask_ts)) {
                     MakeHeaderErrorData(-16303, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
                     return;
                 }
@@ -432,7 +432,7 @@ namespace DummyPLC
                 }
                 return;
             }
-            else if (devidx == 36) {    // LCN
+            else if (devidx == MCDev.DEV_IDX_LCN) {
                 long offset;
                 int mask;
                 int i4v;
@@ -716,11 +716,11 @@ namespace DummyPLC
                 return;
             }
 
-            // Writes refuse 28 to 33 and 37 outright, including LTN and LSTN, which can be read.
+            // Writes refuse LTS to LSTN and LZ outright, including LTN and LSTN, which can be read.
             // LCN needs an even count.
-            if (devidx == 28 || devidx == 29 || devidx == 30 || devidx == 31 ||
-                devidx == 32 || devidx == 33 || devidx == 37 ||
-                (devidx == 36 && dnum % 2 != 0)) {
+            if (devidx == MCDev.DEV_IDX_LTS || devidx == MCDev.DEV_IDX_LTC || devidx == MCDev.DEV_IDX_LTN || devidx == MCDev.DEV_IDX_LSTS ||
+                devidx == MCDev.DEV_IDX_LSTC || devidx == MCDev.DEV_IDX_LSTN || devidx == MCDev.DEV_IDX_LZ ||
+                (devidx == MCDev.DEV_IDX_LCN && dnum % 2 != 0)) {
                 MakeHeaderErrorData(-16292, ref rdat, ref sdat, out slen);
                 return;
             }
@@ -814,7 +814,7 @@ namespace DummyPLC
             long ofs;
             int msk;
 
-            if (devidx == 36) { // LCN
+            if (devidx == MCDev.DEV_IDX_LCN) {
                 int i4v;
                 if (!MCDev.CheckDeviceNumber(devidx, devnum + dnum / 2 - 1)
                     || !MCDev.GetMemoryIndex(dev, out ofs, out msk)) {
@@ -996,10 +996,10 @@ namespace DummyPLC
                     return;
                 }
 
-                // Devices 28 to 37 cannot be word entries.
-                if (devidx == 28 || devidx == 29 || devidx == 30 || devidx == 31 ||
-                    devidx == 32 || devidx == 33 || devidx == 34 || devidx == 35 ||
-                    devidx == 36 || devidx == 37 ||
+                // Devices LTS to LZ cannot be word entries.
+                if (devidx == MCDev.DEV_IDX_LTS || devidx == MCDev.DEV_IDX_LTC || devidx == MCDev.DEV_IDX_LTN || devidx == MCDev.DEV_IDX_LSTS ||
+                    devidx == MCDev.DEV_IDX_LSTC || devidx == MCDev.DEV_IDX_LSTN || devidx == MCDev.DEV_IDX_LCS || devidx == MCDev.DEV_IDX_LCC ||
+                    devidx == MCDev.DEV_IDX_LCN || devidx == MCDev.DEV_IDX_LZ ||
                     (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 15) ||
                     (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum)))) {
                     MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
@@ -1025,10 +1025,10 @@ namespace DummyPLC
                     return;
                 }
 
-                // For double-word entries only 28, 29, 31, 32, 34 and 35 are refused. 30, 33, 36
-                // and 37 are read below as single 32-bit values.
-                if (devidx == 28 || devidx == 29 || devidx == 31 ||
-                    devidx == 32 || devidx == 34 || devidx == 35 ||
+                // For double-word entries only LTS, LTC, LSTS, LSTC, LCS and LCC are refused. LTN,
+                // LSTN, LCN and LZ are read below as single 32-bit values.
+                if (devidx == MCDev.DEV_IDX_LTS || devidx == MCDev.DEV_IDX_LTC || devidx == MCDev.DEV_IDX_LSTS ||
+                    devidx == MCDev.DEV_IDX_LSTC || devidx == MCDev.DEV_IDX_LCS || devidx == MCDev.DEV_IDX_LCC ||
                     (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 31) ||
                     (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 1)))) {
                     MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);
@@ -1111,7 +1111,7 @@ namespace DummyPLC
 
                     // These indices hold a native 32-bit value and are read in one call. Other
                     // word devices take the next branch.
-                    if (ltyp[i] == 30 || ltyp[i] == 33 || ltyp[i] == 36 || ltyp[i] == 37) {
+                    if (ltyp[i] == MCDev.DEV_IDX_LTN || ltyp[i] == MCDev.DEV_IDX_LSTN || ltyp[i] == MCDev.DEV_IDX_LCN || ltyp[i] == MCDev.DEV_IDX_LZ) {
                         resstr = PLCMemory.ReadMemoryINT32L(Index, offset).ToString("X8");
                     }
                     else if (IsBitDev(ltyp[i])) {
@@ -1189,7 +1189,7 @@ namespace DummyPLC
                 MCDev.GetMemoryIndex(ldev[i], out offset, out work);
                 int outData;
 
-                if (ltyp[i] == 30 || ltyp[i] == 33 || ltyp[i] == 36 || ltyp[i] == 37) {
+                if (ltyp[i] == MCDev.DEV_IDX_LTN || ltyp[i] == MCDev.DEV_IDX_LSTN || ltyp[i] == MCDev.DEV_IDX_LCN || ltyp[i] == MCDev.DEV_IDX_LZ) {
                     outData = PLCMemory.ReadMemoryINT32L(Index, offset);
                 }
                 else if (IsBitDev(ltyp[i])) {
@@ -1288,9 +1288,9 @@ namespace DummyPLC
                         return;
                     }
 
-                    if (devidx == 28 || devidx == 29 || devidx == 30 || devidx == 31 ||
-                        devidx == 32 || devidx == 33 || devidx == 34 || devidx == 35 ||
-                        devidx == 36 || devidx == 37 ||
+                    if (devidx == MCDev.DEV_IDX_LTS || devidx == MCDev.DEV_IDX_LTC || devidx == MCDev.DEV_IDX_LTN || devidx == MCDev.DEV_IDX_LSTS ||
+                        devidx == MCDev.DEV_IDX_LSTC || devidx == MCDev.DEV_IDX_LSTN || devidx == MCDev.DEV_IDX_LCS || devidx == MCDev.DEV_IDX_LCC ||
+                        devidx == MCDev.DEV_IDX_LCN || devidx == MCDev.DEV_IDX_LZ ||
                         (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 15) ||
                         (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum)))) {
                         MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
@@ -1323,8 +1323,8 @@ namespace DummyPLC
                         return;
                     }
 
-                    if (devidx == 28 || devidx == 29 || devidx == 31 ||
-                        devidx == 32 || devidx == 34 || devidx == 35 ||
+                    if (devidx == MCDev.DEV_IDX_LTS || devidx == MCDev.DEV_IDX_LTC || devidx == MCDev.DEV_IDX_LSTS ||
+                        devidx == MCDev.DEV_IDX_LSTC || devidx == MCDev.DEV_IDX_LCS || devidx == MCDev.DEV_IDX_LCC ||
                         (IsBitDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 31) ||
                         (IsWordDev(devidx) && !MCDev.CheckDeviceNumber(devidx, devnum + 1)))) {
                         MakeHeaderErrorData(-16293, ref rdat, ref sdat, out slen);    // No of device points or device No. wrong
@@ -1404,7 +1404,7 @@ namespace DummyPLC
                     MCDev.GetMemoryIndex(ldev[i], out offset, out work);
 
                     // The same 32-bit devices as in random read, written in one call.
-                    if (ltyp[i] == 30 || ltyp[i] == 33 || ltyp[i] == 36 || ltyp[i] == 37) {
+                    if (ltyp[i] == MCDev.DEV_IDX_LTN || ltyp[i] == MCDev.DEV_IDX_LSTN || ltyp[i] == MCDev.DEV_IDX_LCN || ltyp[i] == MCDev.DEV_IDX_LZ) {
                         PLCMemory.WriteMemoryL(Index, offset, ldat[i]);
                     }
                     else if (IsBitDev(ltyp[i])) {
@@ -1810,98 +1810,98 @@ namespace DummyPLC
                     case "SM  ":
                         x = int.Parse(n);
                         dev = "SM" + x.ToString();
-                        devidx = 0;
+                        devidx = MCDev.DEV_IDX_SM;
                         break;
 
                     case "SD**":
                     case "SD  ":
                         x = int.Parse(n);
                         dev = "SD" + x.ToString();
-                        devidx = 1;
+                        devidx = MCDev.DEV_IDX_SD;
                         break;
 
                     case "X***":
                     case "X   ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "X" + x.ToString("X");
-                        devidx = 2;
+                        devidx = MCDev.DEV_IDX_X;
                         break;
 
                     case "Y***":
                     case "Y   ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "Y" + x.ToString("X");
-                        devidx = 3;
+                        devidx = MCDev.DEV_IDX_Y;
                         break;
 
                     case "M***":
                     case "M   ":
                         x = int.Parse(n);
                         dev = "M" + x.ToString();
-                        devidx = 4;
+                        devidx = MCDev.DEV_IDX_M;
                         break;
 
                     case "L***":
                     case "L   ":
                         x = int.Parse(n);
                         dev = "L" + x.ToString();
-                        devidx = 5;
+                        devidx = MCDev.DEV_IDX_L;
                         break;
 
                     case "F***":
                     case "F   ":
                         x = int.Parse(n);
                         dev = "F" + x.ToString();
-                        devidx = 6;
+                        devidx = MCDev.DEV_IDX_F;
                         break;
 
                     case "V***":
                     case "V   ":
                         x = int.Parse(n);
                         dev = "V" + x.ToString();
-                        devidx = 7;
+                        devidx = MCDev.DEV_IDX_V;
                         break;
 
                     case "B***":
                     case "B   ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "B" + x.ToString("X");
-                        devidx = 8;
+                        devidx = MCDev.DEV_IDX_B;
                         break;
 
                     case "D***":
                     case "D   ":
                         x = int.Parse(n);
                         dev = "D" + x.ToString();
-                        devidx = 9;
+                        devidx = MCDev.DEV_IDX_D;
                         break;
 
                     case "W***":
                     case "W   ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "W" + x.ToString("X");
-                        devidx = 10;
+                        devidx = MCDev.DEV_IDX_W;
                         break;
 
                     case "TS**":
                     case "TS  ":
                         x = int.Parse(n);
                         dev = "TS" + x.ToString();
-                        devidx = 11;
+                        devidx = MCDev.DEV_IDX_TS;
                         break;
 
                     case "TC**":
                     case "TC  ":
                         x = int.Parse(n);
                         dev = "TC" + x.ToString();
-                        devidx = 12;
+                        devidx = MCDev.DEV_IDX_TC;
                         break;
 
                     case "TN**":
                     case "TN  ":
                         x = int.Parse(n);
                         dev = "TN" + x.ToString();
-                        devidx = 13;
+                        devidx = MCDev.DEV_IDX_TN;
                         break;
 
                     // STS, STC and STN are named SS, SC and SN, the same names the binary branch
@@ -1910,173 +1910,173 @@ namespace DummyPLC
                     case "STS ":
                         x = int.Parse(n);
                         dev = "SS" + x.ToString();
-                        devidx = 14;
+                        devidx = MCDev.DEV_IDX_SS;
                         break;
 
                     case "STC*":
                     case "STC ":
                         x = int.Parse(n);
                         dev = "SC" + x.ToString();
-                        devidx = 15;
+                        devidx = MCDev.DEV_IDX_SC;
                         break;
 
                     case "STN*":
                     case "STN ":
                         x = int.Parse(n);
                         dev = "SN" + x.ToString();
-                        devidx = 16;
+                        devidx = MCDev.DEV_IDX_SN;
                         break;
 
                     case "CS**":
                     case "CS  ":
                         x = int.Parse(n);
                         dev = "CS" + x.ToString();
-                        devidx = 17;
+                        devidx = MCDev.DEV_IDX_CS;
                         break;
 
                     case "CC**":
                     case "CC  ":
                         x = int.Parse(n);
                         dev = "CC" + x.ToString();
-                        devidx = 18;
+                        devidx = MCDev.DEV_IDX_CC;
                         break;
 
                     case "CN**":
                     case "CN  ":
                         x = int.Parse(n);
                         dev = "CN" + x.ToString();
-                        devidx = 19;
+                        devidx = MCDev.DEV_IDX_CN;
                         break;
 
                     case "SB**":
                     case "SB  ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "SB" + x.ToString("X");
-                        devidx = 20;
+                        devidx = MCDev.DEV_IDX_SB;
                         break;
 
                     case "SW**":
                     case "SW  ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "SW" + x.ToString("X");
-                        devidx = 21;
+                        devidx = MCDev.DEV_IDX_SW;
                         break;
 
                     case "S***":
                     case "S   ":
                         x = int.Parse(n);
                         dev = "S" + x.ToString();
-                        devidx = 22;
+                        devidx = MCDev.DEV_IDX_S;
                         break;
 
                     case "DX**":
                     case "DX  ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "DX" + x.ToString("X");
-                        devidx = 23;
+                        devidx = MCDev.DEV_IDX_DX;
                         break;
 
                     case "DY**":
                     case "DY  ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "DY" + x.ToString("X");
-                        devidx = 24;
+                        devidx = MCDev.DEV_IDX_DY;
                         break;
 
                     case "Z***":
                     case "Z   ":
                         x = int.Parse(n);
                         dev = "Z" + x.ToString();
-                        devidx = 25;
+                        devidx = MCDev.DEV_IDX_Z;
                         break;
 
                     case "R***":
                     case "R   ":
                         x = int.Parse(n);
                         dev = "R" + x.ToString();
-                        devidx = 26;
+                        devidx = MCDev.DEV_IDX_R;
                         break;
 
                     case "ZR**":
                     case "ZR  ":
                         x = int.Parse(n, System.Globalization.NumberStyles.HexNumber);
                         dev = "ZR" + x.ToString();
-                        devidx = 27;
+                        devidx = MCDev.DEV_IDX_ZR;
                         break;
 
                     case "LTS*":
                     case "LTS ":
                         x = int.Parse(n);
                         dev = "LTS" + x.ToString();
-                        devidx = 28;
+                        devidx = MCDev.DEV_IDX_LTS;
                         break;
 
                     case "LTC*":
                     case "LTC ":
                         x = int.Parse(n);
                         dev = "LTC" + x.ToString();
-                        devidx = 29;
+                        devidx = MCDev.DEV_IDX_LTC;
                         break;
 
                     case "LTN*":
                     case "LTN ":
                         x = int.Parse(n);
                         dev = "LTN" + x.ToString();
-                        devidx = 30;
+                        devidx = MCDev.DEV_IDX_LTN;
                         break;
 
                     // Four-letter codes fill the field, so they have no padded form.
                     case "LSTS":
                         x = int.Parse(n);
                         dev = "LSTS" + x.ToString();
-                        devidx = 31;
+                        devidx = MCDev.DEV_IDX_LSTS;
                         break;
 
                     case "LSTC":
                         x = int.Parse(n);
                         dev = "LSTC" + x.ToString();
-                        devidx = 32;
+                        devidx = MCDev.DEV_IDX_LSTC;
                         break;
 
                     case "LSTN":
                         x = int.Parse(n);
                         dev = "LSTN" + x.ToString();
-                        devidx = 33;
+                        devidx = MCDev.DEV_IDX_LSTN;
                         break;
 
                     case "LCS*":
                     case "LCS ":
                         x = int.Parse(n);
                         dev = "LCS" + x.ToString();
-                        devidx = 34;
+                        devidx = MCDev.DEV_IDX_LCS;
                         break;
 
                     case "LCC*":
                     case "LCC ":
                         x = int.Parse(n);
                         dev = "LCC" + x.ToString();
-                        devidx = 35;
+                        devidx = MCDev.DEV_IDX_LCC;
                         break;
 
                     case "LCN*":
                     case "LCN ":
                         x = int.Parse(n);
                         dev = "LCN" + x.ToString();
-                        devidx = 36;
+                        devidx = MCDev.DEV_IDX_LCN;
                         break;
 
                     case "LZ**":
                     case "LZ  ":
                         x = int.Parse(n);
                         dev = "LZ" + x.ToString();
-                        devidx = 37;
+                        devidx = MCDev.DEV_IDX_LZ;
                         break;
 
                     case "RD**":
                     case "RD  ":
                         x = int.Parse(n);
                         dev = "RD" + x.ToString();
-                        devidx = 38;
+                        devidx = MCDev.DEV_IDX_RD;
                         break;
 
                     default:
@@ -2101,197 +2101,197 @@ namespace DummyPLC
             switch (lw) {
             case 0x0091:                    // SM
                 dev = "SM" + i.ToString();
-                devidx = 0;
+                devidx = MCDev.DEV_IDX_SM;
                 break;
 
             case 0x00A9:                    // SD
                 dev = "SD" + i.ToString();
-                devidx = 1;
+                devidx = MCDev.DEV_IDX_SD;
                 break;
 
             case 0x009C:                    // X(16)
                 dev = "X" + i.ToString("X");
-                devidx = 2;
+                devidx = MCDev.DEV_IDX_X;
                 break;
 
             case 0x009D:                    // Y(16)
                 dev = "Y" + i.ToString("X");
-                devidx = 3;
+                devidx = MCDev.DEV_IDX_Y;
                 break;
 
             case 0x0090:                    // M
                 dev = "M" + i.ToString();
-                devidx = 4;
+                devidx = MCDev.DEV_IDX_M;
                 break;
 
             case 0x0092:                    // L
                 dev = "L" + i.ToString();
-                devidx = 5;
+                devidx = MCDev.DEV_IDX_L;
                 break;
 
             case 0x0093:                    // F
                 dev = "F" + i.ToString();
-                devidx = 6;
+                devidx = MCDev.DEV_IDX_F;
                 break;
 
             case 0x0094:                    // V
                 dev = "V" + i.ToString();
-                devidx = 7;
+                devidx = MCDev.DEV_IDX_V;
                 break;
 
             case 0x00A0:                    // B(16)
                 dev = "B" + i.ToString("X");
-                devidx = 8;
+                devidx = MCDev.DEV_IDX_B;
                 break;
 
             case 0x00A8:                    // D
                 dev = "D" + i.ToString();
-                devidx = 9;
+                devidx = MCDev.DEV_IDX_D;
                 break;
 
             case 0x00B4:                    // W(16)
                 dev = "W" + i.ToString("X");
-                devidx = 10;
+                devidx = MCDev.DEV_IDX_W;
                 break;
 
             case 0x00C1:                    // TS
                 dev = "TS" + i.ToString();
-                devidx = 11;
+                devidx = MCDev.DEV_IDX_TS;
                 break;
 
             case 0x00C0:                    // TC
                 dev = "TC" + i.ToString();
-                devidx = 12;
+                devidx = MCDev.DEV_IDX_TC;
                 break;
 
             case 0x00C2:                    // TN
                 dev = "TN" + i.ToString();
-                devidx = 13;
+                devidx = MCDev.DEV_IDX_TN;
                 break;
 
             case 0x00C7:                    // SS
                 dev = "SS" + i.ToString();
-                devidx = 14;
+                devidx = MCDev.DEV_IDX_SS;
                 break;
 
             case 0x00C6:                    // SC
                 dev = "SC" + i.ToString();
-                devidx = 15;
+                devidx = MCDev.DEV_IDX_SC;
                 break;
 
             case 0x00C8:                    // SN
                 dev = "SN" + i.ToString();
-                devidx = 16;
+                devidx = MCDev.DEV_IDX_SN;
                 break;
 
             case 0x00C4:                    // CS
                 dev = "CS" + i.ToString();
-                devidx = 17;
+                devidx = MCDev.DEV_IDX_CS;
                 break;
 
             case 0x00C3:                    // CC
                 dev = "CC" + i.ToString();
-                devidx = 18;
+                devidx = MCDev.DEV_IDX_CC;
                 break;
 
             case 0x00C5:                    // CN
                 dev = "CN" + i.ToString();
-                devidx = 19;
+                devidx = MCDev.DEV_IDX_CN;
                 break;
 
             case 0x00A1:                    // SB(16)
                 dev = "SB" + i.ToString("X");
-                devidx = 20;
+                devidx = MCDev.DEV_IDX_SB;
                 break;
 
             case 0x00B5:                    // SW(16)
                 dev = "SW" + i.ToString("X");
-                devidx = 21;
+                devidx = MCDev.DEV_IDX_SW;
                 break;
 
             case 0x0098:                    // S
                 dev = "S" + i.ToString();
-                devidx = 22;
+                devidx = MCDev.DEV_IDX_S;
                 break;
 
             case 0x00A2:                    // DX(16)
                 dev = "DX" + i.ToString("X");
-                devidx = 23;
+                devidx = MCDev.DEV_IDX_DX;
                 break;
 
             case 0x00A3:                    // DY(16)
                 dev = "DY" + i.ToString("X");
-                devidx = 24;
+                devidx = MCDev.DEV_IDX_DY;
                 break;
 
             case 0x00CC:                    // Z
                 dev = "Z" + i.ToString();
-                devidx = 25;
+                devidx = MCDev.DEV_IDX_Z;
                 break;
 
             case 0x00AF:                    // R
                 dev = "R" + i.ToString();
-                devidx = 26;
+                devidx = MCDev.DEV_IDX_R;
                 break;
 
             case 0x00B0:                    // ZR
                 dev = "ZR" + i.ToString();
-                devidx = 27;
+                devidx = MCDev.DEV_IDX_ZR;
                 break;
 
             case 0x0051:                    // LTS
                 dev = "LTS" + i.ToString();
-                devidx = 28;
+                devidx = MCDev.DEV_IDX_LTS;
                 break;
 
             case 0x0050:                    // LTC
                 dev = "LTC" + i.ToString();
-                devidx = 29;
+                devidx = MCDev.DEV_IDX_LTC;
                 break;
 
             case 0x0052:                    // LTN
                 dev = "LTN" + i.ToString();
-                devidx = 30;
+                devidx = MCDev.DEV_IDX_LTN;
                 break;
 
             case 0x0059:                    // LSTS
                 dev = "LSTS" + i.ToString();
-                devidx = 31;
+                devidx = MCDev.DEV_IDX_LSTS;
                 break;
 
             case 0x0058:                    // LSTC
                 dev = "LSTC" + i.ToString();
-                devidx = 32;
+                devidx = MCDev.DEV_IDX_LSTC;
                 break;
 
             case 0x005A:                    // LSTN
                 dev = "LSTN" + i.ToString();
-                devidx = 33;
+                devidx = MCDev.DEV_IDX_LSTN;
                 break;
 
             case 0x0055:                    // LCS
                 dev = "LCS" + i.ToString();
-                devidx = 34;
+                devidx = MCDev.DEV_IDX_LCS;
                 break;
 
             case 0x0054:                    // LCC
                 dev = "LCC" + i.ToString();
-                devidx = 35;
+                devidx = MCDev.DEV_IDX_LCC;
                 break;
 
             case 0x0056:                    // LCN
                 dev = "LCN" + i.ToString();
-                devidx = 36;
+                devidx = MCDev.DEV_IDX_LCN;
                 break;
 
             case 0x0062:                    // LZ
                 dev = "LZ" + i.ToString();
-                devidx = 37;
+                devidx = MCDev.DEV_IDX_LZ;
                 break;
 
             case 0x002C:                    // RD
                 dev = "RD" + i.ToString();
-                devidx = 38;
+                devidx = MCDev.DEV_IDX_RD;
                 break;
 
             default:
@@ -2308,34 +2308,34 @@ namespace DummyPLC
         /// <returns>ビットデバイスならTrue</returns>
         static bool IsBitDev(int typ)
         {
-            // Together with IsWordDev this splits indices 0 to 38 with no overlap. The range
+            // Together with IsWordDev this splits indices SM to RD with no overlap. The range
             // checks in the handlers test both functions, so a new index that is in neither would
             // skip those checks.
             switch (typ) {
-            case 0:     // SM
-            case 2:     // X
-            case 3:     // Y
-            case 4:     // M
-            case 5:     // L
-            case 6:     // F
-            case 7:     // V
-            case 8:     // B
-            case 11:    // TS
-            case 12:    // TC
-            case 14:    // SS
-            case 15:    // SC
-            case 17:    // CS
-            case 18:    // CC
-            case 20:    // SB
-            case 22:    // S
-            case 23:    // DX
-            case 24:    // DY
-            case 28:    // LTS
-            case 29:    // LTC
-            case 31:    // LSTS
-            case 32:    // LSTC
-            case 34:    // LCS
-            case 35:    // LCC
+            case MCDev.DEV_IDX_SM:
+            case MCDev.DEV_IDX_X:
+            case MCDev.DEV_IDX_Y:
+            case MCDev.DEV_IDX_M:
+            case MCDev.DEV_IDX_L:
+            case MCDev.DEV_IDX_F:
+            case MCDev.DEV_IDX_V:
+            case MCDev.DEV_IDX_B:
+            case MCDev.DEV_IDX_TS:
+            case MCDev.DEV_IDX_TC:
+            case MCDev.DEV_IDX_SS:
+            case MCDev.DEV_IDX_SC:
+            case MCDev.DEV_IDX_CS:
+            case MCDev.DEV_IDX_CC:
+            case MCDev.DEV_IDX_SB:
+            case MCDev.DEV_IDX_S:
+            case MCDev.DEV_IDX_DX:
+            case MCDev.DEV_IDX_DY:
+            case MCDev.DEV_IDX_LTS:
+            case MCDev.DEV_IDX_LTC:
+            case MCDev.DEV_IDX_LSTS:
+            case MCDev.DEV_IDX_LSTC:
+            case MCDev.DEV_IDX_LCS:
+            case MCDev.DEV_IDX_LCC:
                 return true;
             }
             return false;
@@ -2349,21 +2349,21 @@ namespace DummyPLC
         static bool IsWordDev(int typ)
         {
             switch (typ) {
-            case 1:     // SD
-            case 9:     // D
-            case 10:    // W
-            case 13:    // TN
-            case 16:    // SN
-            case 19:    // CN
-            case 21:    // SW
-            case 25:    // Z
-            case 26:    // R
-            case 27:    // ZR
-            case 30:    // LTN
-            case 33:    // LSTN
-            case 36:    // LCN
-            case 37:    // LZ
-            case 38:    // RD
+            case MCDev.DEV_IDX_SD:
+            case MCDev.DEV_IDX_D:
+            case MCDev.DEV_IDX_W:
+            case MCDev.DEV_IDX_TN:
+            case MCDev.DEV_IDX_SN:
+            case MCDev.DEV_IDX_CN:
+            case MCDev.DEV_IDX_SW:
+            case MCDev.DEV_IDX_Z:
+            case MCDev.DEV_IDX_R:
+            case MCDev.DEV_IDX_ZR:
+            case MCDev.DEV_IDX_LTN:
+            case MCDev.DEV_IDX_LSTN:
+            case MCDev.DEV_IDX_LCN:
+            case MCDev.DEV_IDX_LZ:
+            case MCDev.DEV_IDX_RD:
                 return true;
             }
             return false;
